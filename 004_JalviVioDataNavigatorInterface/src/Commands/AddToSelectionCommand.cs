@@ -1,0 +1,59 @@
+using System.Windows.Forms;
+using System.Windows;
+using Infragistics.Win.UltraWinTree;
+
+using JalviVio.DataNavigatorInterface.Controls;
+using JalviVio.DataNavigatorInterface.Forms;
+
+namespace JalviVio.DataNavigatorInterface.Commands
+{
+    /// <summary>
+    /// Adds the table, view and field nodes selected in the schema tree to the selection grid.
+    /// </summary>
+    public class AddToSelectionCommand: ICommand
+    {
+        #region Private Data
+
+        private Form _form;
+        private NodeSource _nodeSource;
+
+        #endregion
+
+        #region Constructor(s)
+
+        public AddToSelectionCommand(Form form, NodeSource nodeSource)
+        {
+            _form = form;
+            _nodeSource = nodeSource;
+        }
+
+        #endregion
+
+        #region Public Methods (Implementation of IDialogHelper)
+
+        public void Execute()
+        {
+            DataNavigatorUserInterface mainForm = (DataNavigatorUserInterface)_form;
+
+            switch (_nodeSource)
+            {
+                case NodeSource.SchemaTreeView:
+                    // Nodes of any other type are skipped.
+                    foreach (UltraTreeNode node in mainForm.SchemaTreeView.TreeView.SelectedNodes)
+                    {
+                        // The first node that SelectionUltraGrid.AddNode rejects stops the loop
+                        // for the rest of the selection.
+                        if ((node is UltraTableTreeNode || node is UltraFieldTreeNode || node is UltraViewTreeNode) && !SelectionUltraGrid.AddNode(mainForm, node))
+                            break;
+                    }
+
+                    // Any other node source is ignored.
+                    break;
+                default:
+                    break;
+            }
+        }
+
+        #endregion
+    }
+}
