@@ -107,7 +107,8 @@ namespace JalviVio.BEL
 				if (connection.State == Convert.ToInt32(ADODB.ObjectStateEnum.adStateOpen))
 					connection.Close();
 
-				System.Runtime.InteropServices.Marshal.ReleaseComObject(connection);
+				if (System.Runtime.InteropServices.Marshal.IsComObject(connection))
+					System.Runtime.InteropServices.Marshal.ReleaseComObject(connection);
 
 				// Clears only the local copy; the caller's reference still points at the released
 				// object.
@@ -133,7 +134,8 @@ namespace JalviVio.BEL
 						if (connection.State == Convert.ToInt32(ADODB.ObjectStateEnum.adStateOpen))
 							connection.Close();
 
-						System.Runtime.InteropServices.Marshal.ReleaseComObject(connection);
+						if (System.Runtime.InteropServices.Marshal.IsComObject(connection))
+							System.Runtime.InteropServices.Marshal.ReleaseComObject(connection);
 
 						connection = null;
 					}
@@ -164,7 +166,8 @@ namespace JalviVio.BEL
 				if (recordSet.State == Convert.ToInt32(ADODB.ObjectStateEnum.adStateOpen))
 					recordSet.Close();
 
-				System.Runtime.InteropServices.Marshal.ReleaseComObject(recordSet);
+				if (System.Runtime.InteropServices.Marshal.IsComObject(recordSet))
+					System.Runtime.InteropServices.Marshal.ReleaseComObject(recordSet);
 
 				recordSet = null;
 			}

@@ -1,5 +1,3 @@
-using Infragistics.Win.UltraWinGrid;
-using Infragistics.Win.UltraWinTree;
 using System.Windows.Forms;
 
 using JalviVio.DataNavigatorInterface.Commands;

@@ -254,7 +254,7 @@ namespace JalviVio.DataNavigatorInterface
                 queryFileName = form.QueryFileName;
 
                 // Set output data options
-                outputMode = ExcelUtility.ExcelReportDataType.DataTableReport;
+                outputMode = ExcelUtility.ExcelReportDataType.EmbededData;
 
                 // Get the destination workbook name...
                 workbookName = cbDestinationWorkbook.Items[cbDestinationWorkbook.SelectedIndex].ToString();

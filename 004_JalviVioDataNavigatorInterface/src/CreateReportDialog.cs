@@ -1,10 +1,8 @@
 using System;
 using System.Drawing;
-using System.Data.OleDb;
 using System.Collections;
 using System.Windows.Forms;
 using System.Reflection;
-using Infragistics.Win.UltraWinGrid;
 using JalviVio.BIExcelTools;
 using JalviVio.BEL;
 using JalviVio.DataNavigatorInterface.Forms;
@@ -305,27 +303,27 @@ namespace JalviVio.DataNavigatorInterface
 		/// </summary>
 		private ExcelUtility.ExcelTableType GetReportType()
 		{
-			ExcelUtility.ExcelTableType reportType = ExcelUtility.ExcelTableType.Query;
+			ExcelUtility.ExcelTableType reportType = ExcelUtility.ExcelTableType.QueryTable;
 
 			if(this.chkPivotSelection.Checked == true)
 			{
-				reportType = ExcelUtility.ExcelTableType.Pivot;
+				reportType = ExcelUtility.ExcelTableType.PivotTable;
 			}
 			else if(this.chkQueryTableSelection.Checked == true)
 			{
-				reportType = ExcelUtility.ExcelTableType.Query;
+				reportType = ExcelUtility.ExcelTableType.QueryTable;
 			}
 			return reportType;
 		}
 
 		private ExcelUtility.ExcelReportDataType GetReportDataType()
 		{
-			ExcelUtility.ExcelReportDataType dataType = ExcelUtility.ExcelReportDataType.Refresh;
+			ExcelUtility.ExcelReportDataType dataType = ExcelUtility.ExcelReportDataType.DataSourceLink;
 
 			// Unchecked means the data is copied once and will not reload inside Excel.
 			if(this.chkRefreshable.Checked == false)
 			{
-				dataType = ExcelUtility.ExcelReportDataType.Snapshot;
+				dataType = ExcelUtility.ExcelReportDataType.EmbededData;
 			}
 
 			return dataType;
@@ -506,7 +504,7 @@ namespace JalviVio.DataNavigatorInterface
 						// queryParams, and the SQL is built without runtime parameters. Pivot
 						// tables, and query tables without parameters, always use runtime
 						// parameters.
-						if(reportType == ExcelUtility.ExcelTableType.Query)
+						if(reportType == ExcelUtility.ExcelTableType.QueryTable)
 						{
 							// Get Parameters from the Query
 							QueryTableParameters parm = new QueryTableParameters();

@@ -37,31 +37,31 @@ namespace JalviVio.DataNavigatorInterface
 			for (int i = 0; i < mainForm.ReportDataSet.CriteriaDataTable.Rows.Count; i++)
 			{
 				DataRow dr = mainForm.ReportDataSet.CriteriaDataTable.Rows[i];
-				string val = dr[Convert.ToInt32(CriteriaDataTableColumns.LeftParen, CultureInfo.InvariantCulture)].ToString();
+				string val = dr[Convert.ToInt32(CriteriaDataTableColumns.LeftParenthesis, CultureInfo.InvariantCulture)].ToString();
 				// Parentheses are counted by string length, so a cell holding "((" counts as two.
 				countLeftParen += val.Length;
 
-				val = dr[Convert.ToInt32(CriteriaDataTableColumns.RightParen, CultureInfo.InvariantCulture)].ToString();
+				val = dr[Convert.ToInt32(CriteriaDataTableColumns.RightParenthesis, CultureInfo.InvariantCulture)].ToString();
 				countRightParen += val.Length;
 				
 				// Criterias is newly built here, so Find looks a type up by column name only to
 				// allow an empty value for an IS_NULL criterion.
-				Criteria criteria = criterias.Find(dr[Convert.ToInt32(CriteriaDataTableColumns.ColumnName, CultureInfo.InvariantCulture)].ToString());
+				Criteria criteria = criterias.Find(dr[Convert.ToInt32(CriteriaDataTableColumns.Criteria, CultureInfo.InvariantCulture)].ToString());
 
 				if (dr[Convert.ToInt32(CriteriaDataTableColumns.Value, CultureInfo.InvariantCulture)].ToString().Length == 0)
 				{
-					if ((criteria == null) ||(criteria.CriteriaType != CriteriaType.IS_NULL))
+					if ((criteria == null) ||(criteria.CriteriaType != CriteriaType.NullComparison))
 					{
-						string message = string.Format(CultureInfo.InvariantCulture, "Action cannot be performed until all Criteria rows have a value in the '{0}' column. Add a value to row {1} - '{2}' prior to using this action.", EnumUtility.GetDescription(CriteriaDataTableColumns.Value), i + 1, dr[Convert.ToInt32(CriteriaDataTableColumns.DisplayName, CultureInfo.InvariantCulture)]);
+						string message = string.Format(CultureInfo.InvariantCulture, "Action cannot be performed until all Criteria rows have a value in the '{0}' column. Add a value to row {1} - '{2}' prior to using this action.", EnumUtility.GetDescription(CriteriaDataTableColumns.Value), i + 1, dr[Convert.ToInt32(CriteriaDataTableColumns.Field, CultureInfo.InvariantCulture)]);
 						throw new ValidateReportException(message);
 					}
 				}
 
 				// Row i needs a condition only while a row i+1 follows; the last row may leave it
 				// empty.
-				if (i + 1 < mainForm.ReportDataSet.CriteriaDataTable.Rows.Count && dr[Convert.ToInt32(CriteriaDataTableColumns.AddOperator, CultureInfo.InvariantCulture)].ToString().Length == 0)
+				if (i + 1 < mainForm.ReportDataSet.CriteriaDataTable.Rows.Count && dr[Convert.ToInt32(CriteriaDataTableColumns.AndOr, CultureInfo.InvariantCulture)].ToString().Length == 0)
 				{
-					string message = string.Format(CultureInfo.InvariantCulture, "Action cannot be performed until a condition has been added to all Criteria rows except the last row.  Add a condition to row {0} - '{1}' prior to using this action.", i + 1, dr[Convert.ToInt32(CriteriaDataTableColumns.DisplayName, CultureInfo.InvariantCulture)]);
+					string message = string.Format(CultureInfo.InvariantCulture, "Action cannot be performed until a condition has been added to all Criteria rows except the last row.  Add a condition to row {0} - '{1}' prior to using this action.", i + 1, dr[Convert.ToInt32(CriteriaDataTableColumns.Field, CultureInfo.InvariantCulture)]);
 					throw new ValidateReportException(message);
 				}
 			}
@@ -89,7 +89,7 @@ namespace JalviVio.DataNavigatorInterface
 
 			foreach (DataRow dr in mainForm.ReportDataSet.SelectionDataTable.Rows)
 			{
-				if ((bool)dr[Convert.ToInt32(SelectionDataTableColumns.GroupBy, CultureInfo.InvariantCulture)])
+				if ((bool)dr[Convert.ToInt32(SelectionDataTableColumns.Visible, CultureInfo.InvariantCulture)])
 				{
 					allowCriteral = false;
 				}
@@ -129,19 +129,19 @@ namespace JalviVio.DataNavigatorInterface
 
 			foreach (DataRow dr in mainForm.ReportDataSet.SelectionDataTable.Rows)
 			{
-				if ((bool)dr[Convert.ToInt32(SelectionDataTableColumns.ControlBreakCheckBox, CultureInfo.InvariantCulture)])
+				if ((bool)dr[Convert.ToInt32(SelectionDataTableColumns.ReportBy, CultureInfo.InvariantCulture)])
 				{
 					rowByChecked = true;
 				}
 
-				if (dr[Convert.ToInt32(SelectionDataTableColumns.DataType, CultureInfo.InvariantCulture)].ToString() == "Date")
+				if (dr[Convert.ToInt32(SelectionDataTableColumns.ReadyReportsOptions, CultureInfo.InvariantCulture)].ToString() == "Date")
 				{
 					hasDate = true;
 				}
 
-				if ((dr[Convert.ToInt32(SelectionDataTableColumns.DataType, CultureInfo.InvariantCulture)].ToString() == EnumUtility.GetDescription(ReadyReportsOptions.SUM)) || 
-					(dr[Convert.ToInt32(SelectionDataTableColumns.DataType, CultureInfo.InvariantCulture)].ToString() == EnumUtility.GetDescription(ReadyReportsOptions.AVG)) || 
-					(dr[Convert.ToInt32(SelectionDataTableColumns.DataType, CultureInfo.InvariantCulture)].ToString() == EnumUtility.GetDescription(ReadyReportsOptions.COUNT)))
+				if ((dr[Convert.ToInt32(SelectionDataTableColumns.ReadyReportsOptions, CultureInfo.InvariantCulture)].ToString() == EnumUtility.GetDescription(ReadyReportsOptions.Sum)) || 
+					(dr[Convert.ToInt32(SelectionDataTableColumns.ReadyReportsOptions, CultureInfo.InvariantCulture)].ToString() == EnumUtility.GetDescription(ReadyReportsOptions.Average)) || 
+					(dr[Convert.ToInt32(SelectionDataTableColumns.ReadyReportsOptions, CultureInfo.InvariantCulture)].ToString() == EnumUtility.GetDescription(ReadyReportsOptions.Count)))
 				{
 					hasAggregate = true;
 				}

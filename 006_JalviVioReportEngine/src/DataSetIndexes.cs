@@ -1,6 +1,5 @@
 using JalviVio.BEL;
 using JalviVio.BEL.DataBaseModel;
-using JalviVio.BEL.Utility;
 
 namespace JalviVio.ReportEngine
 {

@@ -3,7 +3,6 @@ using System.Globalization;
 
 using JalviVio.BEL;
 using JalviVio.BEL.DataBaseModel;
-using JalviVio.BEL.FilterModel;
 
 using System.Data;
 using System.Collections;

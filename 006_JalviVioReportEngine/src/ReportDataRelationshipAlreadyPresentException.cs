@@ -6,7 +6,7 @@ namespace JalviVio.ReportEngine {
 	/// ReportDataRelationshipAlreadyPresentException class
 	/// </summary>
 	[Serializable()]
-	public class ReportDataRelationshipAlreadyPresentException : ApplicationException {
+	public class ReportDataRelationshipAlreadyPresentException : ReportDataException {
 		/// <summary>
 		/// Default constructor.
 		/// </summary>

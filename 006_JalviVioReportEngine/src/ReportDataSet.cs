@@ -633,9 +633,9 @@ namespace JalviVio.ReportEngine
             string relationshipName = "";
             // These defaults apply when a type, join or operator element is missing. Present
             // values are parsed case-insensitively from the names written by ToString.
-            RelationshipType relationshipType = RelationshipType.User;
-            JoinType joinType = JoinType.Exists;
-            OperatorType operatorType = OperatorType.Equal;
+            RelationshipType relationshipType = RelationshipType.UserDefined;
+            JoinType joinType = JoinType.InnerJoin;
+            OperatorType operatorType = OperatorType.Equals;
        
             // get the data
             foreach( XmlNode element in fieldInfoRootElement.ChildNodes )

@@ -77,9 +77,9 @@ namespace JalviVio.SchemaBuilder
 				fields [ "FK_TABLE_SCHEMA" ].Value.ToString ( ) , 
 				fields [ "FK_TABLE_NAME" ].Value.ToString ( ) ,
 				fields [ "FK_COLUMN_NAME" ].Value.ToString ( ) , 
-				RelationshipType.Undefined , 
-				JoinType.Inner , 
-				OperatorType.Equal
+				RelationshipType.Declarative , 
+				JoinType.InnerJoin , 
+				OperatorType.Equals
 				) ;
 			// Contains keeps one relationship object per match, so a key found both per table and
 			// in the full scan is stored once. This relies on RelationshipInfo's equality.
@@ -889,7 +889,7 @@ namespace JalviVio.SchemaBuilder
 					}
 
 					// Used on SQL Server only now... 
-					if ( _dataSourceInfo.Provider == DataSourceProvider.SQLServer2005 )
+					if ( _dataSourceInfo.Provider == DataSourceProvider.SQLServer )
 					{
 						try
 						{
@@ -1014,7 +1014,7 @@ namespace JalviVio.SchemaBuilder
 					// This code reads Foreign keys for SQL SERVER only now
 					if ( _userPreferences.ImportRelatedTables )
 					{
-						if ( _dataSourceInfo.Provider == DataSourceProvider.SQLServer2005 )
+						if ( _dataSourceInfo.Provider == DataSourceProvider.SQLServer )
 						{
 							if ( ! ( adodbUtils.RecordSetEmpty ( schemaForeignKeys ) ) )
 							{
@@ -1072,7 +1072,7 @@ namespace JalviVio.SchemaBuilder
 						// Add the Related Tables, (MS-SQL only)
 						if ( _userPreferences.ImportRelatedTables )
 						{
-							if ( _dataSourceInfo.Provider == DataSourceProvider.SQLServer2005 )
+							if ( _dataSourceInfo.Provider == DataSourceProvider.SQLServer )
 							{
 								if ( ! ( adodbUtils.RecordSetEmpty ( schemaReferencingForeignKeys ) ) )
 								{
@@ -1130,7 +1130,7 @@ namespace JalviVio.SchemaBuilder
 					try
 					{
 						// Constraints are read only for the Access and SQLServer providers, so
-						// SQLServer2005 and AS400 tables get none. An OleDbException is passed on,
+						// SQLServer and AS400 tables get none. An OleDbException is passed on,
 						// while any other failure is written to the console and skipped.
 						switch ( _dataSourceInfo.Provider )
 						{
@@ -1202,7 +1202,7 @@ namespace JalviVio.SchemaBuilder
 			// Puts a the owner of every TableInfo and ViewInfo object in the database where necessary. 
 			bool setOwner = true; // We never would want to see bloated tables names in the ui
 			// Keyed by each table's or view's own schema name, so rows that share a schema name
-			// under different catalogs fall into one entry. For SQLServer2005 this map replaces
+			// under different catalogs fall into one entry. For SQLServer this map replaces
 			// databaseInfo.Schemas at the end of the method.
 			Hashtable schemaHash = new Hashtable() ; // Keep track of all the unique tables and stuff. 
 
@@ -1394,9 +1394,9 @@ namespace JalviVio.SchemaBuilder
 				}
 
 				// Just a reinsertion of the schemas,( doesn't sync up tables by Catalog ), but sync up by Schema alone. 
-				if  ( _dataSourceInfo.Provider == DataSourceProvider.SQLServer2005 )
+				if  ( _dataSourceInfo.Provider == DataSourceProvider.SQLServer )
 				{
-					// Only SQLServer2005 regroups the results by schema name alone. The order then
+					// Only SQLServer regroups the results by schema name alone. The order then
 					// follows Hashtable enumeration, not the order the schemata query returned.
 					databaseInfo.Schemas.Clear () ; 
 					IDictionaryEnumerator listEn = schemaHash.GetEnumerator();
@@ -1453,7 +1453,7 @@ namespace JalviVio.SchemaBuilder
 				DisplayStatus ( "Retrieving '" + _dataSourceInfo.Name + "' Relationships..." ) ;
 
 				// Load Foreign Keys for SQL SERVER only now
-				if ( _dataSourceInfo.Provider == DataSourceProvider.SQLServer2005 )
+				if ( _dataSourceInfo.Provider == DataSourceProvider.SQLServer )
 				{
 					try
 					{

@@ -437,7 +437,7 @@ namespace JalviVio.SchemaBuilder
                 DetermineProviderSupportedSchemaCalls2(connection, diag, tables);
                 // The AS/400 catalog read runs only for the Microsoft DB2 OLE DB provider, and it
                 // writes to its own file.
-                if (dataSourceInfo.Provider == DataSourceProvider.MicrosoftDB2OLEDB)
+                if (dataSourceInfo.Provider == DataSourceProvider.AS400)
                 {
                     TestReadAS400Tables(connection);
                 }

@@ -127,7 +127,7 @@ namespace JalviVio.SchemaBuilder
             return recordSet;
         }
 
-        public Recordset OpenSchema(SchemaEnum schemaEnum, object[] criteria)
+        public Recordset OpenSchema(SchemaEnum schemaEnum, params object[] criteria)
         {
             object result = null;
             try

@@ -87,7 +87,7 @@ namespace JalviVio.SQLBuilder
 				DataRow row = selectionDataTable.Rows[i];
 
 				FieldInfo fieldInfo = selectionDataTable.GetFieldInfoAt(i);
-				bool isSelected = (bool)row[Convert.ToInt32(SelectionDataTableColumns._Selected, CultureInfo.InvariantCulture)];
+				bool isSelected = (bool)row[Convert.ToInt32(SelectionDataTableColumns.Visible, CultureInfo.InvariantCulture)];
 
 				if(isSelected)
 				{
@@ -105,12 +105,12 @@ namespace JalviVio.SQLBuilder
 					selectitems.AppendFormat("{0}{1}{2}",
 						fullTableName,
 						FieldDelimiter,
-						EncloseInQuotedCharacters(row[Convert.ToInt32(SelectionDataTableColumns._Field, CultureInfo.InvariantCulture)].ToString()));
+						EncloseInQuotedCharacters(row[Convert.ToInt32(SelectionDataTableColumns.Field, CultureInfo.InvariantCulture)].ToString()));
 
-					if(row[Convert.ToInt32(SelectionDataTableColumns._Alias, CultureInfo.InvariantCulture)].ToString().Length != 0)
+					if(row[Convert.ToInt32(SelectionDataTableColumns.Alias, CultureInfo.InvariantCulture)].ToString().Length != 0)
 					{
 						selectitems.AppendFormat(" AS {0}",
-							EncloseInQuotedCharacters(row[Convert.ToInt32(SelectionDataTableColumns._Alias, CultureInfo.InvariantCulture)].ToString()));
+							EncloseInQuotedCharacters(row[Convert.ToInt32(SelectionDataTableColumns.Alias, CultureInfo.InvariantCulture)].ToString()));
 					}
 
 					selectitems.Append(", ");
@@ -183,20 +183,20 @@ namespace JalviVio.SQLBuilder
 						fullTableName = MakeFullTableName(fieldInfo.ParentTable.TableName);
 					}
 
-					string fieldName = row[Convert.ToInt32(CriteriaDataTableColumns._Field, CultureInfo.InvariantCulture)].ToString();
-					if(row[Convert.ToInt32(CriteriaDataTableColumns._Open, CultureInfo.InvariantCulture)].ToString().Length != 0)
+					string fieldName = row[Convert.ToInt32(CriteriaDataTableColumns.Field, CultureInfo.InvariantCulture)].ToString();
+					if(row[Convert.ToInt32(CriteriaDataTableColumns.LeftParenthesis, CultureInfo.InvariantCulture)].ToString().Length != 0)
 					{
-						where.Append(row[Convert.ToInt32(CriteriaDataTableColumns._Open, CultureInfo.InvariantCulture)].ToString() + " ");
+						where.Append(row[Convert.ToInt32(CriteriaDataTableColumns.LeftParenthesis, CultureInfo.InvariantCulture)].ToString() + " ");
 					}
 
 					where.Append(fullTableName + FieldDelimiter + EncloseInQuotedCharacters(fieldName) + " ");
 
-					string criteriaItem = row[Convert.ToInt32(CriteriaDataTableColumns._Criteria, CultureInfo.InvariantCulture)].ToString();
-					string objectItem = row[Convert.ToInt32(CriteriaDataTableColumns._Object, CultureInfo.InvariantCulture)].ToString();
+					string criteriaItem = row[Convert.ToInt32(CriteriaDataTableColumns.Criteria, CultureInfo.InvariantCulture)].ToString();
+					string objectItem = row[Convert.ToInt32(CriteriaDataTableColumns.Value, CultureInfo.InvariantCulture)].ToString();
 
 					//Begin parameter replace 
 					criteria = criterias.Find(criteriaItem);
-					int parameterId = Convert.ToInt32(row[Convert.ToInt32(CriteriaDataTableColumns._ParameterId, CultureInfo.InvariantCulture)], CultureInfo.InvariantCulture);
+					int parameterId = Convert.ToInt32(row[Convert.ToInt32(CriteriaDataTableColumns.ParameterId, CultureInfo.InvariantCulture)], CultureInfo.InvariantCulture);
 					if(parameterId != -1)
 					{
 						if(EmbedParameterValues)
@@ -206,7 +206,7 @@ namespace JalviVio.SQLBuilder
 							{
 								throw new ApplicationException("Could not find Parameter Id ["+parameterId+"] in Parameter Table.");
 							}
-							objectItem = dataRow[Convert.ToInt32(ParameterDataTableColumns._CurrentValue, CultureInfo.InvariantCulture)].ToString();
+							objectItem = dataRow[Convert.ToInt32(ParameterDataTableColumns.ParameterValue, CultureInfo.InvariantCulture)].ToString();
 						}
 						else
 						{
@@ -217,13 +217,13 @@ namespace JalviVio.SQLBuilder
 
 					switch(criteria.CriteriaType)
 					{
-						case CriteriaType.NoObject:
+						case CriteriaType.NullComparison:
 							where.Append(criteriaItem);
 							break;
-						case CriteriaType.OptionalObject:
+						case CriteriaType.Between:
 							where.AppendFormat(criteriaItem, objectItem);
 							break;
-						case CriteriaType.FieldName:
+						case CriteriaType.Comparison:
 							if(parameterId != -1 && EmbedParameterValues == false)
 							{
 								where.AppendFormat("{0} ?", criteriaItem);
@@ -233,20 +233,20 @@ namespace JalviVio.SQLBuilder
 								where.AppendFormat("{0} {1}", criteriaItem, GetValueString(fieldInfo, objectItem));
 							}
 							break;
-						case CriteriaType.StringValue:
-						case CriteriaType.ArrayObject:
+						case CriteriaType.Like:
+						case CriteriaType.In:
 							where.AppendFormat(criteriaItem, objectItem);
 							break;
 					}
 
-					if(row[Convert.ToInt32(CriteriaDataTableColumns._Close, CultureInfo.InvariantCulture)].ToString().Length != 0)
+					if(row[Convert.ToInt32(CriteriaDataTableColumns.RightParenthesis, CultureInfo.InvariantCulture)].ToString().Length != 0)
 					{
-						where.Append(" " + row[Convert.ToInt32(CriteriaDataTableColumns._Close, CultureInfo.InvariantCulture)].ToString());
+						where.Append(" " + row[Convert.ToInt32(CriteriaDataTableColumns.RightParenthesis, CultureInfo.InvariantCulture)].ToString());
 					}
 
 					if(i+1 < criteriaDataTable.Rows.Count)
 					{
-						where.AppendFormat(" {0}{1}", row[Convert.ToInt32(CriteriaDataTableColumns._AndOr, CultureInfo.InvariantCulture)], seperator);
+						where.AppendFormat(" {0}{1}", row[Convert.ToInt32(CriteriaDataTableColumns.AndOr, CultureInfo.InvariantCulture)], seperator);
 					}
 
 				}
@@ -291,9 +291,9 @@ namespace JalviVio.SQLBuilder
 					fullTableName = MakeFullTableName(fieldInfo.ParentTable.TableName);
 				}
 
-				string field = row[Convert.ToInt32(SelectionDataTableColumns._Field, CultureInfo.InvariantCulture)].ToString();
+				string field = row[Convert.ToInt32(SelectionDataTableColumns.Field, CultureInfo.InvariantCulture)].ToString();
 
-				sort = row[Convert.ToInt32(SelectionDataTableColumns._Sort, CultureInfo.InvariantCulture)].ToString();
+				sort = row[Convert.ToInt32(SelectionDataTableColumns.SortType, CultureInfo.InvariantCulture)].ToString();
 				if(sort.Length != 0 && sort != "None")
 				{
 					string text = string.Format(CultureInfo.InvariantCulture, "{0}{1}{2}",

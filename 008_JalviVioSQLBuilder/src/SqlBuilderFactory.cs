@@ -12,8 +12,8 @@ namespace JalviVio.SQLBuilder
 		}
 
 		/// <summary>
-		/// Picks the dialect builder for the provider. A provider with no case here yields null, so
-		/// callers must check before use.
+		/// Picks the dialect builder for the provider; a provider with no dialect of its own gets
+		/// plain ANSI-92 SQL.
 		/// </summary>
 		public static ISqlBuilderBase GetSqlBuilder(DataSourceInfo dataSourceInfo)
 		{
@@ -21,34 +21,30 @@ namespace JalviVio.SQLBuilder
 
 			switch (dataSourceInfo.Provider)
 			{
-				case DataSourceProvider.MicrosoftAccess :
+				case DataSourceProvider.Access :
 					sqlBuilder = new AccessSqlBuilder (dataSourceInfo.SqlDelimiters);
 					break;
 
-				case DataSourceProvider.MicrosoftSQLServer:
-                // SQL Server Compact and SQL Anywhere share the SQL Server dialect, including the
-                // TOP row limit.
-                case DataSourceProvider.MicrosoftSQLServerCompact:
-                case DataSourceProvider.SQLAnyWhere9:
+				case DataSourceProvider.SQLServer:
 					sqlBuilder = new SqlServerSqlBuilder(dataSourceInfo.SqlDelimiters);
 					break;
 
-				case DataSourceProvider.IBMDB2UsingOLEDBDriver:
-				case DataSourceProvider.IBMDB2UsingODBCDriver:
+				case DataSourceProvider.DB2:
+				case DataSourceProvider.AS400:
 					sqlBuilder = new DB2SqlBuilder(dataSourceInfo.SqlDelimiters);
 					break;
 
-				case DataSourceProvider.MicrosoftOracleUsingOLEDBDriver:
+				case DataSourceProvider.Oracle:
 					sqlBuilder = new OracleSqlBuilder(dataSourceInfo.SqlDelimiters);
 					break;
 
-				case DataSourceProvider.Odbc :
+				case DataSourceProvider.Generic :
 					// Generic ODBC sources get plain ANSI-92 SQL, since their dialect is not
 					// known.
 					sqlBuilder = new Ansi92SqlBuilder (dataSourceInfo.SqlDelimiters);
 					break;
 
-				case DataSourceProvider.Default:
+				default:
 					sqlBuilder = new Ansi92SqlBuilder(dataSourceInfo.SqlDelimiters);
 					break;
 			}

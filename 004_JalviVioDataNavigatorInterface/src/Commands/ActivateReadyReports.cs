@@ -25,19 +25,19 @@ namespace JalviVio.DataNavigatorInterface.Commands
 
             // Only the Order column is tested, so the Total, Sort and ShowInResult columns are
             // assumed to share its hidden state.
-            if (grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Order, CultureInfo.InvariantCulture)].Hidden)
+            if (grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.QuickFind, CultureInfo.InvariantCulture)].Hidden)
             {
                 // Auto-fit is turned off so the four extra columns and the fixed Condition header
                 // keep their own widths instead of being squeezed into the grid.
                 grid.DisplayLayout.AutoFitColumns = false;
                 grid.DisplayLayout.UseFixedHeaders = true; ;
 
-                grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Condition, CultureInfo.InvariantCulture)].Header.Fixed = true;
-                grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Order, CultureInfo.InvariantCulture)].Hidden = false;
-                grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Total, CultureInfo.InvariantCulture)].Hidden = false;
-                grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Sort, CultureInfo.InvariantCulture)].Hidden = false;
-                grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.ShowInResult, CultureInfo.InvariantCulture)].Hidden = false;
-                grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Column, CultureInfo.InvariantCulture)].Width = 50;
+                grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Field, CultureInfo.InvariantCulture)].Header.Fixed = true;
+                grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.QuickFind, CultureInfo.InvariantCulture)].Hidden = false;
+                grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.QuickSum, CultureInfo.InvariantCulture)].Hidden = false;
+                grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.ReportBy, CultureInfo.InvariantCulture)].Hidden = false;
+                grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.ReadyReportsOptions, CultureInfo.InvariantCulture)].Hidden = false;
+                grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.ReportBy, CultureInfo.InvariantCulture)].Width = 50;
 
                 // Two header lines give room for the headers of the columns that were just shown.
                 grid.DisplayLayout.Bands[0].ColHeaderLines=2;
@@ -54,10 +54,10 @@ namespace JalviVio.DataNavigatorInterface.Commands
                 grid.DisplayLayout.AutoFitColumns = true;
                 grid.DisplayLayout.UseFixedHeaders = false; ;
 
-                grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Order, CultureInfo.InvariantCulture)].Hidden = true;
-                grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Total, CultureInfo.InvariantCulture)].Hidden = true;
-                grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Sort, CultureInfo.InvariantCulture)].Hidden = true;
-                grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.ShowInResult, CultureInfo.InvariantCulture)].Hidden = true;
+                grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.QuickFind, CultureInfo.InvariantCulture)].Hidden = true;
+                grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.QuickSum, CultureInfo.InvariantCulture)].Hidden = true;
+                grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.ReportBy, CultureInfo.InvariantCulture)].Hidden = true;
+                grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.ReadyReportsOptions, CultureInfo.InvariantCulture)].Hidden = true;
                 grid.DisplayLayout.Bands[0].ColHeaderLines = 1;
                 _mainUI.contextMenu_ExportToolbarOptions.MenuItems[0].Visible = false;
 

@@ -4,8 +4,6 @@ using System.Windows.Forms;
 using System.Globalization;
 using Infragistics.Win.UltraWinGrid;
 using JalviVio.ReportEngine;
-using JalviVio.ReportEngine.Interface;
-using JalviVio.DataNavigatorInterface.XmlFactory;
 using JalviVio.BEL;
 using JalviVio.DataNavigatorInterface.Forms;
 using System.Data;
@@ -110,7 +108,7 @@ namespace JalviVio.DataNavigatorInterface.Commands
 									UltraGridRow GridRow = ui.SelectionGrid.Rows[iIndex];
 									// Column indexes come from the enum's numeric value, so the
 									// enum order must match the grid's column order.
-									GridRow.Cells[Convert.ToInt32(SelectionDataTableColumns.Source, CultureInfo.InvariantCulture)].Hidden = true;
+									GridRow.Cells[Convert.ToInt32(SelectionDataTableColumns.Field, CultureInfo.InvariantCulture)].Hidden = true;
 								}
 							}
 
@@ -129,11 +127,11 @@ namespace JalviVio.DataNavigatorInterface.Commands
 								Criteria criteria = null; 
 
 								row = ui.ReportDataSet.CriteriaDataTable.Rows[i];
-								criteria = criterias.Find(row[Convert.ToInt32(CriteriaDataTableColumns.SchemaItem, CultureInfo.InvariantCulture)].ToString());
+								criteria = criterias.Find(row[Convert.ToInt32(CriteriaDataTableColumns.Criteria, CultureInfo.InvariantCulture)].ToString());
 
 								// if criteria is calculation we need to hide the calculation combo box
 								//  else show the calculation combo box and restore its normal color. 
-								if(criteria.CriteriaType == CriteriaType.Calculation)
+								if(criteria.CriteriaType == CriteriaType.NullComparison)
 								{
 									GridRow.Cells[Convert.ToInt32(CriteriaDataTableColumns.Criteria, CultureInfo.InvariantCulture)].Hidden = true;
 								}

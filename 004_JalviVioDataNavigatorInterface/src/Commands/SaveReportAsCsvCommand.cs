@@ -1,14 +1,10 @@
 using System;
 using System.Windows.Forms;
-using Infragistics.Win.UltraWinGrid;
 using JalviVio.ReportEngine;
 using JalviVio.DataNavigatorInterface.Forms;
 using JalviVio.SchemaBuilder;
-using System.Data.OleDb;
 using ADODB;
-using Infragistics.Win.UltraWinStatusBar;
 using JalviVio.ReportEngine.DataExporter;
-using JalviVio.ReportEngine.Interface;
 
 namespace JalviVio.DataNavigatorInterface.Commands
 {
@@ -52,7 +48,7 @@ namespace JalviVio.DataNavigatorInterface.Commands
 						if(saveFileDialog.FileName.Length > 0) 
 						{
 							// Saves the Report in a file in comma delimited format
-							IDataExporter dataExporter = DataExporterFactory.GetDataExporter(ui.DataSourceInfo, sql, DataExportType.CSV);
+							IDataExporter dataExporter = DataExporterFactory.GetDataExporter(ui.DataSourceInfo, sql, DataExportType.CsvFile);
 							// Only DataExporterException is caught here. Any other exception from
 							// the export goes to the caller.
 							dataExporter.SaveToFile( saveFileDialog.FileName);

@@ -1,14 +1,10 @@
 using System;
-using System.Data.OleDb;
 using System.Windows.Forms;
 using ADODB;
-using Infragistics.Win.UltraWinStatusBar;
-using Infragistics.Win.UltraWinGrid;
 using JalviVio.DataNavigatorInterface.Forms;
 using JalviVio.ReportEngine;
 using JalviVio.ReportEngine.DataExporter;
 using JalviVio.SchemaBuilder;
-using JalviVio.ReportEngine.Interface;
 
 namespace JalviVio.DataNavigatorInterface.Commands
 {
@@ -52,7 +48,7 @@ namespace JalviVio.DataNavigatorInterface.Commands
 						if(saveFileDialog.FileName.Length > 0) 
 						{
 							// Saves the Report in a file in XML format
-							IDataExporter dataExporter = DataExporterFactory.GetDataExporter(ui.DataSourceInfo, sql, DataExportType.XML);
+							IDataExporter dataExporter = DataExporterFactory.GetDataExporter(ui.DataSourceInfo, sql, DataExportType.XmlFile);
 							dataExporter.SaveToFile(saveFileDialog.FileName);
 						}
 					}

@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Xml;
 using System.Windows.Forms;
 using JalviVio.DataNavigatorInterface.Forms;
-using JalviVio.DataNavigatorInterface.XmlFactory;
 using JalviVio.BEL;
 using JalviVio.ReportEngine;
 

@@ -7,6 +7,8 @@ using System.Data.SqlTypes;
 using System.Drawing;
 using System.Windows.Forms;
 
+using ColumnStyle = Infragistics.Win.UltraWinGrid.ColumnStyle;
+
 namespace JalviVio.DataNavigatorInterface.Controls
 {
 	public sealed class CriteriaUltraGrid
@@ -188,7 +190,7 @@ namespace JalviVio.DataNavigatorInterface.Controls
 		{
 			// Only a change to the operator column matters here, because the operator decides
 			// whether a value is needed.
-			if (e.Cell.Column.Index == Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.CriteriaDescription, System.Globalization.CultureInfo.InvariantCulture))
+			if (e.Cell.Column.Index == Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.Criteria, System.Globalization.CultureInfo.InvariantCulture))
 			{
 				// SelectedItemIndex is -1 when the list closed without a choice.
 				if (e.Cell.Column.ValueList.SelectedItemIndex != -1)
@@ -207,16 +209,16 @@ namespace JalviVio.DataNavigatorInterface.Controls
 
 					System.Data.DataRow dataRow = criteriaDataTable.Rows[e.Cell.Row.Index];
 
-					// Operators of type NoValue take no value, so the value cell is hidden. Any
-					// other type shows it again if an earlier NoValue choice hid it.
-					if (criteria.CriteriaType == ReportEngine.CriteriaType.NoValue)
+					// Operators of type NullComparison take no value, so the value cell is hidden. Any
+					// other type shows it again if an earlier NullComparison choice hid it.
+					if (criteria.CriteriaType == ReportEngine.CriteriaType.NullComparison)
 					{
-						e.Cell.Row.Cells[Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.CriteriaValue, System.Globalization.CultureInfo.InvariantCulture)].Hidden = true;
+						e.Cell.Row.Cells[Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.Value, System.Globalization.CultureInfo.InvariantCulture)].Hidden = true;
 					}
 					else
 					{
-						if (e.Cell.Row.Cells[Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.CriteriaValue, System.Globalization.CultureInfo.InvariantCulture)].Hidden)
-							e.Cell.Row.Cells[Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.CriteriaValue, System.Globalization.CultureInfo.InvariantCulture)].Hidden = false;
+						if (e.Cell.Row.Cells[Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.Value, System.Globalization.CultureInfo.InvariantCulture)].Hidden)
+							e.Cell.Row.Cells[Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.Value, System.Globalization.CultureInfo.InvariantCulture)].Hidden = false;
 					}
 				}
 			}
@@ -226,7 +228,7 @@ namespace JalviVio.DataNavigatorInterface.Controls
 		{
 			// Every edit except the value column is committed to the data table at once. The value
 			// column is written through the value dialog in LaunchCriteriaValueDialog instead.
-			if (e.Cell.Column.Index != Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.CriteriaValue, System.Globalization.CultureInfo.InvariantCulture))
+			if (e.Cell.Column.Index != Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.Value, System.Globalization.CultureInfo.InvariantCulture))
 			{
 				e.Cell.Row.Update();
 			}
@@ -474,7 +476,7 @@ namespace JalviVio.DataNavigatorInterface.Controls
 				System.Data.DataRow dataRow = criteriaDataTable.Rows[criteriaRowIndex];
 
 				// The criteria is looked up by the text stored in the description column.
-				ReportEngine.Criteria criteria = criterias.Find(dataRow[Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.CriteriaDescription, System.Globalization.CultureInfo.InvariantCulture)].ToString());
+				ReportEngine.Criteria criteria = criterias.Find(dataRow[Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.Criteria, System.Globalization.CultureInfo.InvariantCulture)].ToString());
 
 				BEL.DataBaseModel.FieldInfo fieldInfo = criteriaDataTable.GetFieldInfoAt(criteriaRowIndex);
 
@@ -490,7 +492,7 @@ namespace JalviVio.DataNavigatorInterface.Controls
 				// they were.
 				if (result == DialogResult.OK)
 				{
-					dataRow[Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.CriteriaValue, System.Globalization.CultureInfo.InvariantCulture)] = criteriaValueDialog.CriteriaValue;
+					dataRow[Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.Value, System.Globalization.CultureInfo.InvariantCulture)] = criteriaValueDialog.CriteriaValue;
 					dataRow[Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.ParameterId, System.Globalization.CultureInfo.InvariantCulture)] = criteriaValueDialog.ParameterId;
 
 					// UpdateData pushes these direct writes to the data row through the grid.
@@ -535,7 +537,7 @@ namespace JalviVio.DataNavigatorInterface.Controls
 			criteriaGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.LeftParenthesis, System.Globalization.CultureInfo.InvariantCulture)].ValueList = valueList;
 			criteriaGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.LeftParenthesis, System.Globalization.CultureInfo.InvariantCulture)].CellAppearance.ForeColor = System.Drawing.Color.Blue;
 
-			criteriaGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.CriteriaId, System.Globalization.CultureInfo.InvariantCulture)].Style = ColumnStyle.Default;
+			criteriaGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.Field, System.Globalization.CultureInfo.InvariantCulture)].Style = ColumnStyle.Default;
 
 			valueList = new ValueList();
 			valueList.Key = "Criteria";
@@ -552,14 +554,14 @@ namespace JalviVio.DataNavigatorInterface.Controls
 				valueList.ValueListItems.Add(valueListItem);
 			}
 
-			criteriaGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.CriteriaDescription, System.Globalization.CultureInfo.InvariantCulture)].Style = ColumnStyle.DropDownValidate;
+			criteriaGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.Criteria, System.Globalization.CultureInfo.InvariantCulture)].Style = ColumnStyle.DropDownValidate;
 
-			criteriaGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.CriteriaDescription, System.Globalization.CultureInfo.InvariantCulture)].ValueList = valueList;
+			criteriaGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.Criteria, System.Globalization.CultureInfo.InvariantCulture)].ValueList = valueList;
 
-			criteriaGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.CriteriaValue, System.Globalization.CultureInfo.InvariantCulture)].Style = ColumnStyle.EditButton;
+			criteriaGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.Value, System.Globalization.CultureInfo.InvariantCulture)].Style = ColumnStyle.EditButton;
 			// Index 8 refers to the grid's ImageList, which CriteriaUltraGrid_InitializeLayout
 			// sets from the main form before this method runs.
-			criteriaGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.CriteriaValue, System.Globalization.CultureInfo.InvariantCulture)].CellButtonAppearance.Image = 8;
+			criteriaGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.Value, System.Globalization.CultureInfo.InvariantCulture)].CellButtonAppearance.Image = 8;
 
 			valueList = new ValueList();
 			valueList.Key = "RightParenthesis";

@@ -11,6 +11,8 @@ using JalviVio.ReportEngine;
 
 using JalviVio.DataNavigatorInterface.Forms;
 
+using ColumnStyle = Infragistics.Win.UltraWinGrid.ColumnStyle;
+
 namespace JalviVio.DataNavigatorInterface.Controls
 {
 	/// <summary>
@@ -163,13 +165,13 @@ namespace JalviVio.DataNavigatorInterface.Controls
 			UltraGrid grid = (UltraGrid) sender;
 
 			grid.DisplayLayout.AutoFitColumns = true;
-			grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32( RelationshipDataTableColumns.LeftOrRight, CultureInfo.InvariantCulture )].Style = ColumnStyle.Default;
-			grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32( RelationshipDataTableColumns.LogicalOperator, CultureInfo.InvariantCulture )].Style = ColumnStyle.Default;
-			grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32( RelationshipDataTableColumns.LeftOperand, CultureInfo.InvariantCulture )].Style = ColumnStyle.Default;
-			grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32( RelationshipDataTableColumns.Guid, CultureInfo.InvariantCulture )].Style = ColumnStyle.Default;
+			grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32( RelationshipDataTableColumns.PrimaryColumn, CultureInfo.InvariantCulture )].Style = ColumnStyle.Default;
+			grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32( RelationshipDataTableColumns.Operator, CultureInfo.InvariantCulture )].Style = ColumnStyle.Default;
+			grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32( RelationshipDataTableColumns.ForeignColumn, CultureInfo.InvariantCulture )].Style = ColumnStyle.Default;
+			grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32( RelationshipDataTableColumns.JoinType, CultureInfo.InvariantCulture )].Style = ColumnStyle.Default;
 
-			// The Guid column is only an identifier and is hidden from the user.
-			grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32( RelationshipDataTableColumns.Guid, CultureInfo.InvariantCulture )].Hidden = true;
+			// The join type column is hidden from the user.
+			grid.DisplayLayout.Bands[0].Columns[Convert.ToInt32( RelationshipDataTableColumns.JoinType, CultureInfo.InvariantCulture )].Hidden = true;
 		}
 
 		/// <summary>
@@ -430,7 +432,7 @@ namespace JalviVio.DataNavigatorInterface.Controls
 			bool retVal = true;
 
 			UltraGrid relationshipGrid = mainForm.RelationshipGrid;
-			UserPreferences userPreferences = mainForm.UserPreferences;
+			JalviVio.BEL.UserPreferences userPreferences = mainForm.UserPreferences;
 
 			ReportDataSet reportDataSet = mainForm.ReportDataSet;
 			RelationshipDataTable relationshipDataTable = reportDataSet.RelationshipDataTable;
@@ -497,9 +499,9 @@ namespace JalviVio.DataNavigatorInterface.Controls
 							"",
 							"",
 							"",
-							JalviVio.BEL.DataBaseModel.RelationshipType.Userdefined,
-							JalviVio.BEL.DataBaseModel.JoinType.Default,
-							JalviVio.BEL.DataBaseModel.OperatorType.Equal );
+							JalviVio.BEL.DataBaseModel.RelationshipType.UserDefined,
+							JalviVio.BEL.DataBaseModel.JoinType.InnerJoin,
+							JalviVio.BEL.DataBaseModel.OperatorType.Equals );
 
 						relationshipGrid.BeginUpdate();
 						relationshipDataTable.AddRow( addedRelationshipInfo );

@@ -16,10 +16,7 @@ using JalviVio.BEL.DataBaseModel;
 using JalviVio.SchemaBuilder;
 using JalviVio.ReportEngine;
 
-using JalviVio.DataNavigatorInterface.Configuration;
 using JalviVio.DataNavigatorInterface.Drawing;
-using JalviVio.DataNavigatorInterface.Drawing.TreeView;
-using JalviVio.DataNavigatorInterface.Utilities;
 using JalviVio.DataNavigatorInterface.Forms;
 #endregion
 

@@ -149,8 +149,8 @@ namespace JalviVio.DataNavigatorInterface.Controls
             ultraGrid.DisplayLayout.AutoFitColumns = true;
             ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Table, CultureInfo.InvariantCulture)].Style = ColumnStyle.Default;
             ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Field, CultureInfo.InvariantCulture)].Style = ColumnStyle.Edit;
-            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Header, CultureInfo.InvariantCulture)].Style = ColumnStyle.Default;
-            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Sort, CultureInfo.InvariantCulture)].Style = ColumnStyle.DropDownList;
+            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Table, CultureInfo.InvariantCulture)].Style = ColumnStyle.Default;
+            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.SortType, CultureInfo.InvariantCulture)].Style = ColumnStyle.DropDownList;
             // InitializeLayout can run more than once. The Exists check keeps a second list under
             // the same key from being added. The width is set only on that first pass.
             if (ultraGrid.DisplayLayout.ValueLists.Exists("Sort") == false)
@@ -168,23 +168,23 @@ namespace JalviVio.DataNavigatorInterface.Controls
                     currentListItem.Tag = currentSort;
                     listSortOptions.ValueListItems.Add(currentListItem);
                 }
-                ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Sort, CultureInfo.InvariantCulture)].ValueList = listSortOptions;
-                ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Sort, CultureInfo.InvariantCulture)].Width = 85;
+                ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.SortType, CultureInfo.InvariantCulture)].ValueList = listSortOptions;
+                ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.SortType, CultureInfo.InvariantCulture)].Width = 85;
             }
-            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.SortOrder, CultureInfo.InvariantCulture)].Style = ColumnStyle.CheckBox;
-            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.UniqueField, CultureInfo.InvariantCulture)].Style = ColumnStyle.CheckBox;
-            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.UniqueField, CultureInfo.InvariantCulture)].Hidden = true;
-            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.DefaultHeader, CultureInfo.InvariantCulture)].Style = ColumnStyle.CheckBox;
-            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.DefaultHeader, CultureInfo.InvariantCulture)].Hidden = true;
-            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.DefaultHeader, CultureInfo.InvariantCulture)].Width = 50;
-            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Aggregate, CultureInfo.InvariantCulture)].Style = ColumnStyle.DropDownList;
+            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Visible, CultureInfo.InvariantCulture)].Style = ColumnStyle.CheckBox;
+            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Distinct, CultureInfo.InvariantCulture)].Style = ColumnStyle.CheckBox;
+            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Distinct, CultureInfo.InvariantCulture)].Hidden = true;
+            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.ReportBy, CultureInfo.InvariantCulture)].Style = ColumnStyle.CheckBox;
+            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.ReportBy, CultureInfo.InvariantCulture)].Hidden = true;
+            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.ReportBy, CultureInfo.InvariantCulture)].Width = 50;
+            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.ReadyReportsOptions, CultureInfo.InvariantCulture)].Style = ColumnStyle.DropDownList;
             if (ultraGrid.DisplayLayout.ValueLists.Exists("Aggregate") == false)
             {
                 ValueList listAggregateOptions = new ValueList();
                 listAggregateOptions.Key = "Aggregate";
                 // The first entry is an empty string, which gives a blank choice. The column's
                 // list holds every option; BeforeEnterEditMode narrows it per row.
-                String[] availableRubyihs = {"", EnumUtility.GetDescription(ReadyReportsOptions.Account), EnumUtility.GetDescription(ReadyReportsOptions.Customer), EnumUtility.GetDescription(ReadyReportsOptions.Product), EnumUtility.GetDescription(ReadyReportsOptions.Location), EnumUtility.GetDescription(ReadyReportsOptions.Supplier)};
+                String[] availableRubyihs = {"", EnumUtility.GetDescription(ReadyReportsOptions.Filter), EnumUtility.GetDescription(ReadyReportsOptions.Date), EnumUtility.GetDescription(ReadyReportsOptions.Sum), EnumUtility.GetDescription(ReadyReportsOptions.Count), EnumUtility.GetDescription(ReadyReportsOptions.Average)};
                 foreach (String rubyih in availableRubyihs)
                 {
                     ValueListItem currentListItem = new ValueListItem();
@@ -192,18 +192,18 @@ namespace JalviVio.DataNavigatorInterface.Controls
                     currentListItem.DisplayText = rubyih;
                     listAggregateOptions.ValueListItems.Add(currentListItem);
                 }
-                ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Aggregate, CultureInfo.InvariantCulture)].ValueList = listAggregateOptions;
-                ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Aggregate, CultureInfo.InvariantCulture)].Width = 55;
+                ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.ReadyReportsOptions, CultureInfo.InvariantCulture)].ValueList = listAggregateOptions;
+                ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.ReadyReportsOptions, CultureInfo.InvariantCulture)].Width = 55;
                 // The Aggregate column starts hidden; whatever shows it again is outside this
                 // file.
-                ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Aggregate, CultureInfo.InvariantCulture)].Hidden = true;
+                ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.ReadyReportsOptions, CultureInfo.InvariantCulture)].Hidden = true;
             }
-            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Group, CultureInfo.InvariantCulture)].Style = ColumnStyle.CheckBox;
-            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Group, CultureInfo.InvariantCulture)].Hidden = true;
-            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Group, CultureInfo.InvariantCulture)].Width = 44;
-            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Order, CultureInfo.InvariantCulture)].Style = ColumnStyle.CheckBox;
-            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Order, CultureInfo.InvariantCulture)].Hidden = true;
-            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Order, CultureInfo.InvariantCulture)].Width = 44;
+            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.QuickSum, CultureInfo.InvariantCulture)].Style = ColumnStyle.CheckBox;
+            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.QuickSum, CultureInfo.InvariantCulture)].Hidden = true;
+            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.QuickSum, CultureInfo.InvariantCulture)].Width = 44;
+            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.QuickFind, CultureInfo.InvariantCulture)].Style = ColumnStyle.CheckBox;
+            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.QuickFind, CultureInfo.InvariantCulture)].Hidden = true;
+            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.QuickFind, CultureInfo.InvariantCulture)].Width = 44;
         }
 
         private static void SelectionUltraGrid_CellChange(object sender, Infragistics.Win.UltraWinGrid.CellEventArgs e)
@@ -377,22 +377,22 @@ namespace JalviVio.DataNavigatorInterface.Controls
             
             // Only Aggregate cells get a per-row list. The choices depend on whether the row's
             // field is a string, date or numeric field, checked in that order.
-            if(currentCell.Column == selectionGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Aggregate, CultureInfo.InvariantCulture)])
+            if(currentCell.Column == selectionGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.ReadyReportsOptions, CultureInfo.InvariantCulture)])
             {
                 String[] listItems = null;
                 // Reads the field through the static _mainForm, so MainForm must be set before any
                 // cell is edited. Grid row index and UniqueFields index are assumed to line up.
                 if(((FieldInfo)_mainForm.ReportDataSet.SelectionDataTable.UniqueFields[currentCell.Row.Index]).IsStringField == true)
                 {
-                    listItems = new String[] {"", EnumUtility.GetDescription(ReadyReportsOptions.Account), EnumUtility.GetDescription(ReadyReportsOptions.Location)};
+                    listItems = new String[] {"", EnumUtility.GetDescription(ReadyReportsOptions.Filter), EnumUtility.GetDescription(ReadyReportsOptions.Count)};
                 }
                 else if(((FieldInfo)_mainForm.ReportDataSet.SelectionDataTable.UniqueFields[currentCell.Row.Index]).IsDateField == true)
                 {
-                    listItems = new String[] {"", EnumUtility.GetDescription(ReadyReportsOptions.Customer), EnumUtility.GetDescription(ReadyReportsOptions.Location)};
+                    listItems = new String[] {"", EnumUtility.GetDescription(ReadyReportsOptions.Date), EnumUtility.GetDescription(ReadyReportsOptions.Count)};
                 }
                 else if(((FieldInfo)_mainForm.ReportDataSet.SelectionDataTable.UniqueFields[currentCell.Row.Index]).IsNumericField == true)
                 {
-                    listItems = new String[] {"", EnumUtility.GetDescription(ReadyReportsOptions.Product), EnumUtility.GetDescription(ReadyReportsOptions.Location), EnumUtility.GetDescription(ReadyReportsOptions.Supplier)};
+                    listItems = new String[] {"", EnumUtility.GetDescription(ReadyReportsOptions.Sum), EnumUtility.GetDescription(ReadyReportsOptions.Count), EnumUtility.GetDescription(ReadyReportsOptions.Average)};
                 }   
                 // A field of none of the three kinds keeps the column's full list.
                 if(listItems != null)

@@ -2,8 +2,6 @@ using System;
 using Infragistics.Win.UltraWinTree;
 using System.Windows.Forms;
 using JalviVio.BEL.DataBaseModel;
-using JalviVio.SQLBuilder.BEL;
-using JalviVio.BEL.CommonClasses;
 
 namespace JalviVio.DataNavigatorInterface.Controls
 {

@@ -7,8 +7,7 @@ using JalviVio.ReportEngine;
 using JalviVio.BEL;
 using JalviVio.BEL.DataBaseModel;
 using Infragistics.Win.UltraWinGrid;
-using Infragistics.Shared;
-using SchemaBuilder = JalviVio.SchemaBuilder.Schema;
+using Schema = JalviVio.SchemaBuilder.Schema;
 
 
 namespace JalviVio.DataNavigatorInterface.Forms
@@ -197,7 +196,7 @@ namespace JalviVio.DataNavigatorInterface.Forms
 			}
 
 			DataSourceInfo dataSourceInfo = _mainForm.DataSourceInfo;
-			SchemaBuilder schema = _mainForm.Schema;
+			Schema schema = _mainForm.Schema;
 			// The status text is captured before the schema call and written back after it.
 			string oldStatus = _mainForm.StatusBar.Panels["Status"].Text;
 
@@ -287,12 +286,12 @@ namespace JalviVio.DataNavigatorInterface.Forms
 
 			// Columns are addressed by the enum's integer value, so the enum order must match the
 			// table's column order.
-			this.declarativeRelationships.DisplayLayout.Bands[0].Columns[Convert.ToInt32(RelationshipDataTableColumns.IdlinkID,CultureInfo.InvariantCulture)].Style = Infragistics.Win.UltraWinGrid.ColumnStyle.Default;
-			this.declarativeRelationships.DisplayLayout.Bands[0].Columns[Convert.ToInt32(RelationshipDataTableColumns.Status,CultureInfo.InvariantCulture)].Style = Infragistics.Win.UltraWinGrid.ColumnStyle.Default;
-			this.declarativeRelationships.DisplayLayout.Bands[0].Columns[Convert.ToInt32(RelationshipDataTableColumns.RelatedTable,CultureInfo.InvariantCulture)].Style = Infragistics.Win.UltraWinGrid.ColumnStyle.Default;
-			this.declarativeRelationships.DisplayLayout.Bands[0].Columns[Convert.ToInt32(RelationshipDataTableColumns.RelatedFields,CultureInfo.InvariantCulture)].Style = Infragistics.Win.UltraWinGrid.ColumnStyle.Default;
+			this.declarativeRelationships.DisplayLayout.Bands[0].Columns[Convert.ToInt32(RelationshipDataTableColumns.PrimaryColumn,CultureInfo.InvariantCulture)].Style = Infragistics.Win.UltraWinGrid.ColumnStyle.Default;
+			this.declarativeRelationships.DisplayLayout.Bands[0].Columns[Convert.ToInt32(RelationshipDataTableColumns.Operator,CultureInfo.InvariantCulture)].Style = Infragistics.Win.UltraWinGrid.ColumnStyle.Default;
+			this.declarativeRelationships.DisplayLayout.Bands[0].Columns[Convert.ToInt32(RelationshipDataTableColumns.ForeignColumn,CultureInfo.InvariantCulture)].Style = Infragistics.Win.UltraWinGrid.ColumnStyle.Default;
+			this.declarativeRelationships.DisplayLayout.Bands[0].Columns[Convert.ToInt32(RelationshipDataTableColumns.JoinType,CultureInfo.InvariantCulture)].Style = Infragistics.Win.UltraWinGrid.ColumnStyle.Default;
 
-			this.declarativeRelationships.DisplayLayout.Bands[0].Columns[Convert.ToInt32(RelationshipDataTableColumns.RelatedFields,CultureInfo.InvariantCulture)].Hidden = true;
+			this.declarativeRelationships.DisplayLayout.Bands[0].Columns[Convert.ToInt32(RelationshipDataTableColumns.JoinType,CultureInfo.InvariantCulture)].Hidden = true;
 
 		}
 

@@ -353,7 +353,7 @@ namespace JalviVio.DataNavigatorInterface.Forms
 				// Value cell visibility is recomputed on every refresh so that a row whose
 				// criteria is no longer a subreport gets its Value cell back.
 				criteria = criterias.Find(row[Convert.ToInt32(CriteriaDataTableColumns.Criteria, CultureInfo.InvariantCulture)].ToString());
-				if (criteria.CriteriaType ==CriteriaType.Subreport)
+				if (criteria.CriteriaType ==CriteriaType.NullComparison)
 				{
 					// hide it
 					criteriaRow.Cells[Convert.ToInt32(CriteriaDataTableColumns.Value, CultureInfo.InvariantCulture)].Hidden = true;
@@ -370,7 +370,7 @@ namespace JalviVio.DataNavigatorInterface.Forms
 				//--------------------------------------------------------------
 				//first parms
 				//--------------------------------------------------------------
-				if(row[Convert.ToInt32(CriteriaDataTableColumns.BeginParen, CultureInfo.InvariantCulture)].ToString().Length != 0)
+				if(row[Convert.ToInt32(CriteriaDataTableColumns.LeftParenthesis, CultureInfo.InvariantCulture)].ToString().Length != 0)
 				{
 					int parensCount = 1;
 					// Text[begin] is taken to be the first '(' because the row has a begin paren,
@@ -391,7 +391,7 @@ namespace JalviVio.DataNavigatorInterface.Forms
 				//--------------------------------------------------------------
 				//end parens
 				//--------------------------------------------------------------
-				if(row[Convert.ToInt32(CriteriaDataTableColumns.EndParen, CultureInfo.InvariantCulture)].ToString().Length != 0)
+				if(row[Convert.ToInt32(CriteriaDataTableColumns.RightParenthesis, CultureInfo.InvariantCulture)].ToString().Length != 0)
 				{
 					int parensCount = 1;
 					// Searches backwards from the end of the current line over maxLength - begin
@@ -415,11 +415,11 @@ namespace JalviVio.DataNavigatorInterface.Forms
 				//--------------------------------------------------------------
 				//bold the field name for any specified criteria
 				//--------------------------------------------------------------
-				if(row[Convert.ToInt32(CriteriaDataTableColumns.FieldName, CultureInfo.InvariantCulture)].ToString().Length != 0)
+				if(row[Convert.ToInt32(CriteriaDataTableColumns.Field, CultureInfo.InvariantCulture)].ToString().Length != 0)
 				{
 					string fieldName = "";
 
-					fieldName = row[Convert.ToInt32(CriteriaDataTableColumns.FieldName, CultureInfo.InvariantCulture)].ToString();
+					fieldName = row[Convert.ToInt32(CriteriaDataTableColumns.Field, CultureInfo.InvariantCulture)].ToString();
 					// Searched backwards within the current line only, so the same field name on
 					// another criteria's line is not matched. If the name is not on this line,
 					// nothing is bolded.
@@ -653,7 +653,7 @@ namespace JalviVio.DataNavigatorInterface.Forms
 					//--------------------------------------------------------------
 					Criteria criteria = null;
 					criteria = criterias.Find(row[Convert.ToInt32(CriteriaDataTableColumns.Criteria, CultureInfo.InvariantCulture)].ToString());
-					if (criteria.CriteriaType ==CriteriaType.Subreport)
+					if (criteria.CriteriaType ==CriteriaType.NullComparison)
 					{
 						// hide it
 						criteriaRow.Cells[Convert.ToInt32(CriteriaDataTableColumns.Value, CultureInfo.InvariantCulture)].Hidden = true;

@@ -408,12 +408,11 @@ namespace JalviVio.DataNavigatorInterface.Forms
             // MultiExtended.
             switch (_criteria.CriteriaType)
             {
-                case ReportEngine.CriteriaType.Equals:
-                case ReportEngine.CriteriaType.NotEquals:
+                case ReportEngine.CriteriaType.Comparison:
                     lbValues.SelectionMode = SelectionMode.One;
                     break;
 
-                case ReportEngine.CriteriaType.IN:
+                case ReportEngine.CriteriaType.In:
                 case ReportEngine.CriteriaType.Between:
                     lbValues.SelectionMode = SelectionMode.MultiSimple;
                     break;
@@ -453,8 +452,7 @@ namespace JalviVio.DataNavigatorInterface.Forms
 
             switch (_criteria.CriteriaType)
             {
-                case ReportEngine.CriteriaType.Equals:
-                case ReportEngine.CriteriaType.NotEquals:
+                case ReportEngine.CriteriaType.Comparison:
                     if (_criteriaValue.Length > 0)
                     {
                         // Stored values keep their surrounding single quotes, and these are
@@ -469,7 +467,7 @@ namespace JalviVio.DataNavigatorInterface.Forms
                     btnSelectAll.Enabled = false;
                     break;
 
-                case ReportEngine.CriteriaType.IN:
+                case ReportEngine.CriteriaType.In:
                     if (_criteriaValue.Length > 0)
                     {
                         string[] values = _criteriaValue.Split(',');
@@ -545,8 +543,7 @@ namespace JalviVio.DataNavigatorInterface.Forms
 
                 switch (_criteria.CriteriaType)
                 {
-                    case ReportEngine.CriteriaType.Equals:
-                    case ReportEngine.CriteriaType.NotEquals:
+                    case ReportEngine.CriteriaType.Comparison:
                         // Single quotes are doubled so the value can sit inside a quoted SQL
                         // literal, e.g. O'Neil becomes O''Neil.
                         _criteriaValue = lbValues.SelectedItem.ToString().Replace("'", "''");
@@ -558,7 +555,7 @@ namespace JalviVio.DataNavigatorInterface.Forms
                             sqlBuilder.GetBetweenCriteriaString(_fieldInfo, lbValues.SelectedItems[0].ToString().Replace("'", "''")),
                             sqlBuilder.GetBetweenCriteriaString(_fieldInfo, lbValues.SelectedItems[1].ToString().Replace("'", "''")));
                         break;
-                    case ReportEngine.CriteriaType.IN:
+                    case ReportEngine.CriteriaType.In:
                         for (int i = 0; i < lbValues.SelectedItems.Count; i++)
                         {
                             // Each IN value goes through the same formatting as a Between end, and
@@ -617,7 +614,7 @@ namespace JalviVio.DataNavigatorInterface.Forms
             }
 
             // Select All stays available only for IN and only while some item is still unselected.
-            if (lbValues.SelectedIndices.Count == lbValues.Items.Count || _criteria.CriteriaType != ReportEngine.CriteriaType.IN)
+            if (lbValues.SelectedIndices.Count == lbValues.Items.Count || _criteria.CriteriaType != ReportEngine.CriteriaType.In)
             {
                 btnSelectAll.Enabled = false;
             }

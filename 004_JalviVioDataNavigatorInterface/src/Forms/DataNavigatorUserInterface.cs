@@ -2228,7 +2228,7 @@ namespace JalviVio.DataNavigatorInterface.Forms
 
                 dsi = new DataSourceInfo("Sample", DataSourceProvider.Access, 
                     "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + dataSetFile + "Persist Security Info=False;", 
-                    ConfigurationType.System, false);
+                    ConfigurationType.String, false);
                 datasourceseXml.SaveDataSourceInfoToXml(xmlDoc, dsi );
                 
                 // A null encoding makes XmlTextWriter write UTF-8.
@@ -2269,11 +2269,11 @@ namespace JalviVio.DataNavigatorInterface.Forms
                         case DataSourceProvider.Access:
                             providerNode.Override.NodeAppearance = DataSourcesTreeView.Appearances["AccessIcon"];
                             break;
-                        case DataSourceProvider.MySql:
+                        case DataSourceProvider.MySQL:
 							providerNode.Override.NodeAppearance = DataSourcesTreeView.Appearances["MySQLIcon"];
                             providerNode.Enabled = false;
                             break;
-                        case DataSourceProvider.Sql:
+                        case DataSourceProvider.SQLServer:
                             providerNode.Override.NodeAppearance = DataSourcesTreeView.Appearances["SQLIcon"];
 							providerNode.Enabled = false;
                             break;
@@ -2484,7 +2484,7 @@ namespace JalviVio.DataNavigatorInterface.Forms
                         KeyValueTextMessage message = new KeyValueTextMessage();
                         message.Message = msg;
 
-						if( (message.CommandType == BIExcelTools.Commands.CommandType.CommandType_Prompt) &&
+						if( (message.CommandType == BIExcelTools.Commands.CommandType.EditReport) &&
                             (message.UserQueryFile.Length > 0) && (File.Exists(message.UserQueryFile)) )
 						{
 							OpenReportCommand openReportCommand = new OpenReportCommand( this );

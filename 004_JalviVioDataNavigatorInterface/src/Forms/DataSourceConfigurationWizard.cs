@@ -865,12 +865,12 @@ namespace JalviVio.DataNavigatorInterface.Forms
 
             if (this.rbUseDataLinkWizard.Checked == true)
             {
-                configurationType = JalviVio.BEL.ConfigurationType.Wizard;
+                configurationType = JalviVio.BEL.ConfigurationType.DataLink;
                 connectionString = _dataLinkConnectionString;
             }
             else
             {
-                configurationType = JalviVio.BEL.ConfigurationType.Manual;
+                configurationType = JalviVio.BEL.ConfigurationType.String;
                 connectionString = this.tbConnectionString.Text;
             }
 
@@ -1204,7 +1204,7 @@ namespace JalviVio.DataNavigatorInterface.Forms
 
                 this.tbDataSourceName.Text = this._originalDataSourceInfo.Name;
 
-                if (this._originalDataSourceInfo.ConfigType == JalviVio.BEL.ConfigurationType.Wizard)
+                if (this._originalDataSourceInfo.ConfigType == JalviVio.BEL.ConfigurationType.DataLink)
                 {
                     rbUseDataLinkWizard.Checked = true;
                     // The stored string is kept unchanged for saving; only the display copy is

@@ -453,7 +453,7 @@ namespace JalviVio.DataNavigatorInterface.Forms
 			UserPreferences _userPreferences = _mainForm.UserPreferences;
 
 			// Every save stamps the file with version UV0002.
-			_userPreferences.UserInfoVersionNumber = UserInfoVersionNumbers.UV0002;
+			_userPreferences.UserInfoVersionNumber = UserInfoVersionNumbers.Version2;
 
 			_userPreferences.ConnectionTimeOut = Convert.ToInt32( nudConnetionTimeOut.Value,
 				CultureInfo.InvariantCulture );
