@@ -146,13 +146,15 @@ namespace JalviVio.BIExcelTools
 				// workbook.
 				if(workbooks != null)
 				{
-					Marshal.ReleaseComObject(workbooks);
+					if (Marshal.IsComObject(workbooks))
+						Marshal.ReleaseComObject(workbooks);
 					workbooks = null;
 				}
 
 				if(application != null)
 				{
-					Marshal.ReleaseComObject(application);
+					if (Marshal.IsComObject(application))
+						Marshal.ReleaseComObject(application);
 					application = null;
 				}
 
@@ -176,8 +178,10 @@ namespace JalviVio.BIExcelTools
 			Excel.Workbook workbook = workbooks.Add(ExcelFunctions.OptionalArgument);
 			workbook.Activate();
 
-			Marshal.ReleaseComObject(workbooks);
-			Marshal.ReleaseComObject(workbook);
+			if (Marshal.IsComObject(workbooks))
+				Marshal.ReleaseComObject(workbooks);
+			if (Marshal.IsComObject(workbook))
+				Marshal.ReleaseComObject(workbook);
 
 			return excelApplication;
 		}
@@ -202,7 +206,8 @@ namespace JalviVio.BIExcelTools
 				}
 				else
 				{
-					Marshal.ReleaseComObject(workbook);
+					if (Marshal.IsComObject(workbook))
+						Marshal.ReleaseComObject(workbook);
 				}
 			}
 
@@ -276,19 +281,22 @@ namespace JalviVio.BIExcelTools
 				// shut down once the user closes it.
 				if(addins != null)
 				{
-					Marshal.ReleaseComObject(addins);
+					if (Marshal.IsComObject(addins))
+						Marshal.ReleaseComObject(addins);
 					addins = null;
 				}
 
 				if(addin != null)
 				{
-					Marshal.ReleaseComObject(addin);
+					if (Marshal.IsComObject(addin))
+						Marshal.ReleaseComObject(addin);
 					addin = null;
 				}
 
 				if(messageHandler != null)
 				{
-					Marshal.ReleaseComObject(messageHandler);
+					if (Marshal.IsComObject(messageHandler))
+						Marshal.ReleaseComObject(messageHandler);
 					messageHandler = null;
 				}
 			}
@@ -438,13 +446,15 @@ namespace JalviVio.BIExcelTools
 			{
 				if(workbook != null)
 				{
-					Marshal.ReleaseComObject(workbook);
+					if (Marshal.IsComObject(workbook))
+						Marshal.ReleaseComObject(workbook);
 					workbook = null;
 				}
 
 				if(application != null)
 				{
-					Marshal.ReleaseComObject(application);
+					if (Marshal.IsComObject(application))
+						Marshal.ReleaseComObject(application);
 					application = null;
 				}
 
@@ -466,7 +476,8 @@ namespace JalviVio.BIExcelTools
 			foreach(Excel.Workbook workbook in workbooks)
 			{
 				workbookNames.Add(workbook.Name);
-				Marshal.ReleaseComObject(workbook);
+				if (Marshal.IsComObject(workbook))
+					Marshal.ReleaseComObject(workbook);
 				GC.Collect();
 				GC.WaitForPendingFinalizers();
 			}
@@ -507,13 +518,15 @@ namespace JalviVio.BIExcelTools
 			{
 				if(application != null)
 				{
-					Marshal.ReleaseComObject(application);
+					if (Marshal.IsComObject(application))
+						Marshal.ReleaseComObject(application);
 					application = null;
 				}
 
 				if(workbook != null)
 				{
-					Marshal.ReleaseComObject(workbook);
+					if (Marshal.IsComObject(workbook))
+						Marshal.ReleaseComObject(workbook);
 					workbook = null;
 				}
 			}
@@ -568,13 +581,15 @@ namespace JalviVio.BIExcelTools
 						application.Quit();
 					}
 
-					Marshal.ReleaseComObject(application);
+					if (Marshal.IsComObject(application))
+						Marshal.ReleaseComObject(application);
 					application = null;
 				}
 
 				if(workbook != null)
 				{
-					Marshal.ReleaseComObject(workbook);
+					if (Marshal.IsComObject(workbook))
+						Marshal.ReleaseComObject(workbook);
 					workbook = null;
 				}
 			}
@@ -612,13 +627,15 @@ namespace JalviVio.BIExcelTools
 			{
 				if(workbook != null)
 				{
-					Marshal.ReleaseComObject(workbook);
+					if (Marshal.IsComObject(workbook))
+						Marshal.ReleaseComObject(workbook);
 					workbook = null;
 				}
 
 				if(application != null)
 				{
-					Marshal.ReleaseComObject(application);
+					if (Marshal.IsComObject(application))
+						Marshal.ReleaseComObject(application);
 					application = null;
 				}
 
@@ -714,7 +731,8 @@ namespace JalviVio.BIExcelTools
 			{
 				if(nullCell != null)
 				{
-					Marshal.ReleaseComObject(nullCell);
+					if (Marshal.IsComObject(nullCell))
+						Marshal.ReleaseComObject(nullCell);
 				}
 			}
 		}
@@ -828,25 +846,29 @@ namespace JalviVio.BIExcelTools
 
 						if(messageHandler != null)
 						{
-							Marshal.ReleaseComObject(messageHandler);
+							if (Marshal.IsComObject(messageHandler))
+								Marshal.ReleaseComObject(messageHandler);
 							messageHandler = null;
 						}
 
 						if(addin != null)
 						{
-							Marshal.ReleaseComObject(addin);
+							if (Marshal.IsComObject(addin))
+								Marshal.ReleaseComObject(addin);
 							addin = null;
 						}
 
 						if(addins != null)
 						{
-							Marshal.ReleaseComObject(addins);
+							if (Marshal.IsComObject(addins))
+								Marshal.ReleaseComObject(addins);
 							addins = null;
 						}
 
 						if(application != null)
 						{
-							Marshal.ReleaseComObject(application);
+							if (Marshal.IsComObject(application))
+								Marshal.ReleaseComObject(application);
 							application = null;
 						}
 					}
@@ -970,7 +992,7 @@ namespace JalviVio.BIExcelTools
 			sqlBuilder.DisplayErrors = false;
 			// Excel and Access query sources get no row limit; every other provider is capped at
 			// the user's maximum row count.
-			if(_dataSourceInfo.Provider != DataSourceProvider.MSExcelQuery && _dataSourceInfo.Provider != DataSourceProvider.MSAccessQuery)
+			if(_dataSourceInfo.Provider != DataSourceProvider.ExcelWorkbook && _dataSourceInfo.Provider != DataSourceProvider.Access)
 			{
 				sqlBuilder.MaxRows = _userPreferences.MaxNumberOfRows;
 			}
@@ -1104,8 +1126,8 @@ namespace JalviVio.BIExcelTools
 			_parameters.Clear();
 			foreach(DataRow row in dataTable.Rows)
 			{
-				string name = row[Convert.ToInt32(ParameterDataTableColumns.Name, CultureInfo.InvariantCulture)].ToString();
-				string pvalue = row[Convert.ToInt32(ParameterDataTableColumns.Value, CultureInfo.InvariantCulture)].ToString();
+				string name = row[Convert.ToInt32(ParameterDataTableColumns.ParameterName, CultureInfo.InvariantCulture)].ToString();
+				string pvalue = row[Convert.ToInt32(ParameterDataTableColumns.ParameterValue, CultureInfo.InvariantCulture)].ToString();
 				QueryTableParameter param = new QueryTableParameter(name, pvalue);
 				_parameters.Add(param);
 			}

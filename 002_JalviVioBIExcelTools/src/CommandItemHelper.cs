@@ -240,7 +240,8 @@ namespace JalviVio.BIExcelTools
                 {
                     // ReleaseComObject decrements the runtime-callable wrapper's count once per
                     // call, so an object added twice is released twice.
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(obj);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(obj))
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(obj);
                 }
             }
             System.GC.Collect();

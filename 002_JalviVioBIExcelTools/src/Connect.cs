@@ -56,7 +56,7 @@ namespace JalviVio.BIExcelTools
 			{
 				// The host reads this Object property to reach this instance; a failure is shown
 				// and rethrown so the load fails instead of running without the hook.
-				addInInst.GetType().InvokeMember("Object", BindingFlags.Public | BindingFlags.SetProperty
+				addInInst.GetType().InvokeMember("Object", BindingFlags.Public | BindingFlags.Instance | BindingFlags.SetProperty
 					, null, addInInst, new object[] { this }
 					, System.Globalization.CultureInfo.InvariantCulture);
 			}
@@ -232,7 +232,8 @@ namespace JalviVio.BIExcelTools
 			{
 				// Release the ExcelApplication object to indicate to Excel that
 				// it is safe to close this Add-in
-				Marshal.ReleaseComObject(_applicationObject);
+				if (Marshal.IsComObject(_applicationObject))
+					Marshal.ReleaseComObject(_applicationObject);
 			}
 		}
 

@@ -35,7 +35,7 @@ namespace JalviVio.BIExcelTools
 				case ConnectionStringType.OleDb:
 					switch (provider)
 					{
-						case DataSourceProvider.DB2Database:
+						case DataSourceProvider.DB2:
 							string[] substring;
 
 							// Example: "Provider=IBMDADB2;Database=SALES" gives

@@ -39,7 +39,7 @@ namespace JalviVio.BIExcelTools
 
 				// Only Command messages are acted on; anything else ends the thread without doing
 				// anything.
-				if(keyValueText.MessageType == Messages.MessageType.Command)
+				if(keyValueText.MessageType == Messages.MessageType.KeyValueTextMessage)
 				{
 					switch (keyValueText.CommandType)
 					{

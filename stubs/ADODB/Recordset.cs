@@ -178,7 +178,7 @@ namespace ADODB
 				DateTime date;
 				string inner = sql.Substring(i + 1, end - i - 1);
 				if (c == '#' && (DateTime.TryParse(inner, CultureInfo.InvariantCulture, DateTimeStyles.None, out date) || DateTime.TryParse(inner, out date)))
-					text.Append(date.ToString("''yyyy-MM-dd HH:mm:ss''", CultureInfo.InvariantCulture));
+					text.Append("'" + date.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "'");
 				else if (c == '#')
 				{
 					text.Append(c);

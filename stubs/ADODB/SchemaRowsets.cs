@@ -310,7 +310,7 @@ namespace ADODB
 				{
 					bool primary = index.Length > 3 && Text(index[3]) == "pk";
 					keyIndexed |= primary;
-					string name = primary ? PrimaryKeyName : (string)index[1];
+					string name = IndexName(db, index);
 					foreach (object[] c in Pragma(db, "index_info", (string)index[1]))
 						rowset.Add(null, null, table, null, null, name, primary, Int(index[2]) != 0, false, 1, Int(c[0]) + 1, c[2], 1);
 				}
@@ -320,6 +320,23 @@ namespace ADODB
 						rowset.Add(null, null, table, null, null, PrimaryKeyName, true, true, false, 1, i + 1, key[i], 1);
 			}
 			return rowset;
+		}
+
+		/// <summary>
+		/// An index's name as an Access file would give it: the primary key's is "PrimaryKey", and
+		/// one SQLite made for a UNIQUE constraint is named after its columns.
+		/// </summary>
+		private static string IndexName(SqliteConnection db, object[] index)
+		{
+			string name = (string)index[1];
+			if (index.Length > 3 && Text(index[3]) == "pk")
+				return PrimaryKeyName;
+			if (!name.StartsWith("sqlite_autoindex_", StringComparison.Ordinal))
+				return name;
+			List<string> columns = new List<string>();
+			foreach (object[] c in Pragma(db, "index_info", name))
+				columns.Add((string)c[2]);
+			return string.Join("_", columns.ToArray());
 		}
 
 		private static Rowset CheckConstraints(SqliteConnection db)
@@ -342,7 +359,7 @@ namespace ADODB
 					rowset.Add(null, null, PrimaryKeyName, null, null, table, "PRIMARY KEY", false, false, null);
 				foreach (object[] index in Pragma(db, "index_list", table))
 					if (index.Length > 3 && Text(index[3]) == "u")
-						rowset.Add(null, null, index[1], null, null, table, "UNIQUE", false, false, null);
+						rowset.Add(null, null, IndexName(db, index), null, null, table, "UNIQUE", false, false, null);
 				foreach (ForeignKey fk in foreignKeys)
 					if (fk.FkTable == table)
 						rowset.Add(null, null, fk.Name, null, null, table, "FOREIGN KEY", false, false, null);

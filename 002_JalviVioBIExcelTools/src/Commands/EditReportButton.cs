@@ -144,7 +144,7 @@ namespace JalviVio.BIExcelTools.Commands
 				// Restores the window before sending so a minimised report tool comes up to show
 				// the edit request.
 				Win32ApiHelper.ShowWindow(instance.MainWindowHandle, Convert.ToInt32(Win32ApiHelper.ShowWindowConstants.SW_RESTORE,CultureInfo.InvariantCulture));
-				WindowsMessage.SendMessage(keyValueTextMessage.Message, instance.MainWindowHandle, IntPtr.Zero);
+				WindowsMessage.SendMessage((string)keyValueTextMessage.Message, instance.MainWindowHandle, IntPtr.Zero);
 			}
 			catch(COMException ex)
 			{

@@ -245,7 +245,7 @@ namespace JalviVio.BIExcelTools.Commands
 				// existing one's cache is re-pointed and refreshed.
 				if(pivotTable == null)
 				{
-					if(_keyValueTextMessage.ReportDataType == KeyValueTextMessage.ReportDataTypes.Recordset)
+					if(_keyValueTextMessage.ReportDataType == ExcelUtility.ExcelReportDataType.EmbededData)
 					{
 						Recordset recordset=null;
 						Connection connection=null;
@@ -305,7 +305,7 @@ namespace JalviVio.BIExcelTools.Commands
 				}
 				else
 				{
-					if(_keyValueTextMessage.ReportDataType == KeyValueTextMessage.ReportDataTypes.Recordset)
+					if(_keyValueTextMessage.ReportDataType == ExcelUtility.ExcelReportDataType.EmbededData)
 					{
 						Recordset recordset=null;
 						Connection connection=null;
@@ -435,7 +435,7 @@ namespace JalviVio.BIExcelTools.Commands
 			{
 				// A recordset file passed in by the message is deleted after use whether the
 				// command succeeded or failed.
-				if((_keyValueTextMessage.ReportDataType == KeyValueTextMessage.ReportDataTypes.Recordset) && (_keyValueTextMessage.EmbededDataSourceType == ExcelUtility.EmbededDataSourceType.XmlFile) && (_keyValueTextMessage.AdoRecordSetFile.Length > 0) && (File.Exists(_keyValueTextMessage.AdoRecordSetFile)))
+				if((_keyValueTextMessage.ReportDataType == ExcelUtility.ExcelReportDataType.EmbededData) && (_keyValueTextMessage.EmbededDataSourceType == ExcelUtility.EmbededDataSourceType.XmlFile) && (_keyValueTextMessage.AdoRecordSetFile.Length > 0) && (File.Exists(_keyValueTextMessage.AdoRecordSetFile)))
 				{
 					File.Delete(_keyValueTextMessage.AdoRecordSetFile);
 				}

@@ -167,7 +167,7 @@ namespace JalviVio.BIExcelTools.Commands
 
 				if (queryTable == null)
 				{
-					if (_keyValueTextMessage.ReportDataType == ReportDataType.Excel)
+					if (_keyValueTextMessage.ReportDataType == ExcelUtility.ExcelReportDataType.EmbededData)
 					{
 						Recordset recordSet = null;
 						ADODB.Connection connection = null;
@@ -217,7 +217,7 @@ namespace JalviVio.BIExcelTools.Commands
 				}
 				else
 				{
-					if (_keyValueTextMessage.ReportDataType == ReportDataType.Excel)
+					if (_keyValueTextMessage.ReportDataType == ExcelUtility.ExcelReportDataType.EmbededData)
 					{
 						Recordset recordSet = null;
 						ADODB.Connection connection = null;
@@ -332,7 +332,7 @@ namespace JalviVio.BIExcelTools.Commands
 			{
 				// Removes the temporary recordset file on every exit path, including errors and
 				// cancellation.
-				if (_keyValueTextMessage.ReportDataType == ReportDataType.Excel && _keyValueTextMessage.EmbededDataSourceType == ExcelUtility.EmbededDataSourceType.XmlFile)
+				if (_keyValueTextMessage.ReportDataType == ExcelUtility.ExcelReportDataType.EmbededData && _keyValueTextMessage.EmbededDataSourceType == ExcelUtility.EmbededDataSourceType.XmlFile)
 				{
 					if (_keyValueTextMessage.AdoRecordSetFile.Length > 0 && System.IO.File.Exists(_keyValueTextMessage.AdoRecordSetFile))
 					{

@@ -16,6 +16,7 @@ using JalviVio.ReportEngine;
 using Infragistics.Win.UltraWinGrid;
 using Microsoft.Office.Interop.Excel;
 using ADODB;
+using ColumnStyle = Infragistics.Win.UltraWinGrid.ColumnStyle;
 
 namespace JalviVio.BIExcelTools.Forms
 {
@@ -457,9 +458,9 @@ namespace JalviVio.BIExcelTools.Forms
 					#region foreach Statment
 					foreach (DataRow row in _queryFile.ReportDataSet.SelectionDataTable.Rows)
 					{
-						// Only columns marked as grouped in the query file are offered as distinct
-						// candidates.
-						if (Convert.ToBoolean(row[Convert.ToInt32(SelectionDataTableColumns.Group, CultureInfo.InvariantCulture)].ToString(), CultureInfo.InvariantCulture))
+						// Only the columns the query returns are offered as distinct candidates, in
+						// the order of the result columns.
+						if (Convert.ToBoolean(row[Convert.ToInt32(SelectionDataTableColumns.Visible, CultureInfo.InvariantCulture)].ToString(), CultureInfo.InvariantCulture))
 						{
 							dataRow = null;
 
@@ -467,7 +468,7 @@ namespace JalviVio.BIExcelTools.Forms
 							//	Determine the formula for the column.
 							//
 							formula = String.Format(CultureInfo.InvariantCulture, "{0}.{1}", 
-								row[Convert.ToInt32(SelectionDataTableColumns.TableName, CultureInfo.InvariantCulture)].ToString(), row[Convert.ToInt32(SelectionDataTableColumns.ColumnName, CultureInfo.InvariantCulture)].ToString());
+								row[Convert.ToInt32(SelectionDataTableColumns.Table, CultureInfo.InvariantCulture)].ToString(), row[Convert.ToInt32(SelectionDataTableColumns.Field, CultureInfo.InvariantCulture)].ToString());
 
 							//
 							//	Add the new row to the table
@@ -600,17 +601,17 @@ namespace JalviVio.BIExcelTools.Forms
 				//	Iterate through the rows of the output.
 				//
 				System.Threading.Thread thread = null;
-				ShowStatusThreadFunction threadFunction = null;
-				MergeStatus statusForm = new MergeStatus();
+				JalviVio.BEL.Forms.ShowStatusDialogThreadFunction threadFunction = null;
+				JalviVio.BEL.Forms.StatusDialog statusForm = new JalviVio.BEL.Forms.StatusDialog(StatusDialogType.ElementCount);
 				try
 				{
 					statusForm.Owner = this;
 					// The source row count sets the progress range, which IncrementProgressBar
 					// then advances by row index.
-					statusForm.SetRowCount(sourceDataTable.Rows.Count);
+					statusForm.SetMaximum(sourceDataTable.Rows.Count);
 					statusForm.Description = "Creating Distinct Data Set...";
 
-					threadFunction = new ShowStatusThreadFunction(statusForm);
+					threadFunction = new JalviVio.BEL.Forms.ShowStatusDialogThreadFunction(statusForm);
 					thread = new Thread(new ThreadStart(threadFunction.ThreadFunction));
 
 					thread.Start();
@@ -639,9 +640,8 @@ namespace JalviVio.BIExcelTools.Forms
 						dataRow = _dataTable.Rows[i];
 						if (Convert.ToBoolean(dataRow[Convert.ToInt32(SelectDistinctColumn.Distinct, CultureInfo.InvariantCulture)],CultureInfo.InvariantCulture))
 						{
-							// The grid row index is used as the column index in the query result.
-							// The grouped rows must therefore line up with the first result
-							// columns in the same order.
+							// The grid row index is used as the column index in the query result;
+							// the grid lists the returned columns in result order.
 							list.Add(i);
 						}
 					}

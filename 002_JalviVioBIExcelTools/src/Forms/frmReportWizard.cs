@@ -13,9 +13,6 @@ using Infragistics.Win.UltraWinSchedule;
 using JalviVio.BEL;
 using Microsoft.Office.Interop.Excel;
 
-using Tools.ReportEngine;
-using Exceptions = Tools.ReportEngine.Exceptions;
-
 
 namespace JalviVio.BIExcelTools.Forms
 {

@@ -1078,7 +1078,7 @@ namespace JalviVio.DataNavigatorInterface.Forms
 
             // The two ODBC providers use the custom wizard; every other provider uses the OLE DB
             // Data Link dialog.
-            if (dataSourceProvider == DataSourceProvider.MicrosoftJetEngineODBC || dataSourceProvider == DataSourceProvider.ODBC)
+            if (dataSourceProvider == DataSourceProvider.CsvFiles || dataSourceProvider == DataSourceProvider.Generic)
             {
                 CustomDataLinkWizard dataLinkWizard = null;
                 dataLinkWizard = new CustomDataLinkWizard(dataSourceProvider, _dataLinkConnectionString);
@@ -1170,7 +1170,7 @@ namespace JalviVio.DataNavigatorInterface.Forms
                     // character is dropped and everything before the first "DSN" is cut off. The
                     // stored string then starts at that attribute, and the ODBC box is ticked to
                     // match.
-                    if (dataSourceProvider == DataSourceProvider.MsJetOLEDB40 &&
+                    if (dataSourceProvider == DataSourceProvider.Access &&
                         this._dataLinkConnectionString.IndexOf("DSN") != -1)
                     {
                         this._dataLinkConnectionString = this._dataLinkConnectionString.Remove(this._dataLinkConnectionString.Length - 1, 1);

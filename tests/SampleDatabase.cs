@@ -1,0 +1,27 @@
+using System;
+using System.IO;
+using JalviVio.BEL;
+
+namespace JalviVio.Tests
+{
+	/// <summary>A private copy of the shipped sample database, as the "Sample" Access source.</summary>
+	public static class SampleDatabase
+	{
+		public static string CopyToTemp()
+		{
+			string copy = Path.Combine(Path.GetTempPath(), "jv-" + Guid.NewGuid().ToString("N") + ".mdb");
+			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Samples", "BIIDataSet.mdb"), copy);
+			return copy;
+		}
+
+		public static string ConnectionString(string file)
+		{
+			return "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + file + ";Persist Security Info=False;";
+		}
+
+		public static DataSourceInfo Source()
+		{
+			return new DataSourceInfo("Sample", DataSourceProvider.Access, ConnectionString(CopyToTemp()), ConfigurationType.String, false);
+		}
+	}
+}
