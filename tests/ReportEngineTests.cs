@@ -27,23 +27,17 @@ namespace JalviVio.Tests
 		public SampleSource()
 		{
 			Directory.CreateDirectory(Folder);
-			string file = Path.Combine(Folder, "BIIDataSet.mdb");
-			File.Copy(Environment.GetEnvironmentVariable("JV_SAMPLE_TMP") ?? FindSample(AppDomain.CurrentDomain.BaseDirectory), file);
+			_file = SampleDatabase.CopyToTemp();
 			Info = NewInfo("Sample");
 			Schema = new Schema(Info, null, Preferences);
 			Info.Database = Schema.GetTablesAndViews();
 		}
 
+		readonly string _file;
+
 		public DataSourceInfo NewInfo(string name)
 		{
-			string file = Path.Combine(Folder, "BIIDataSet.mdb");
-			return new DataSourceInfo(name, DataSourceProvider.Access, "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + file + ";Persist Security Info=False;", ConfigurationType.String, false);
-		}
-
-		static string FindSample(string dir)
-		{
-			string file = Path.Combine(dir, "003_JalviVio", "Samples", "BIIDataSet.mdb");
-			return File.Exists(file) ? file : FindSample(Path.GetDirectoryName(dir.TrimEnd('/')));
+			return new DataSourceInfo(name, DataSourceProvider.Access, SampleDatabase.ConnectionString(_file), ConfigurationType.String, false);
 		}
 
 		public string In(string name) { return Path.Combine(Folder, name); }
@@ -92,6 +86,7 @@ namespace JalviVio.Tests
 		public void Dispose()
 		{
 			Directory.Delete(Folder, true);
+			File.Delete(_file);
 		}
 	}
 
@@ -114,12 +109,12 @@ namespace JalviVio.Tests
 			DataRow company = source.Select(report, "Customers", "CompanyName");
 			company[(int)SelectionDataTableColumns.Alias] = "Company";
 			company[(int)SelectionDataTableColumns.SortType] = "ASC";
-			source.Select(report, "Orders", "Amount");
-			DataRow city = source.Criterion(report, "Customers", "City", "=", "Berlin", "AND");
+			source.Select(report, "Orders", "Freight");
+			DataRow city = source.Criterion(report, "Customers", "City", "=", "Innsbruck", "AND");
 			city[(int)CriteriaDataTableColumns.LeftParenthesis] = "(";
-			DataRow amount = source.Criterion(report, "Orders", "Amount", ">", "", "");
+			DataRow amount = source.Criterion(report, "Orders", "Freight", ">", "", "");
 			amount[(int)CriteriaDataTableColumns.RightParenthesis] = ")";
-			amount[(int)CriteriaDataTableColumns.ParameterId] = report.ParameterDataTable.AddRow("MinAmount", "10");
+			amount[(int)CriteriaDataTableColumns.ParameterId] = report.ParameterDataTable.AddRow("MinFreight", "10");
 			return report;
 		}
 
@@ -165,13 +160,13 @@ namespace JalviVio.Tests
 				DataRow company = loaded.SelectionDataTable.Rows[0];
 				Assert.Equal("Company", company[(int)SelectionDataTableColumns.Alias]);
 				Assert.Equal("ASC", company[(int)SelectionDataTableColumns.SortType]);
-				Assert.Same(source.Field("Orders", "Amount"), loaded.SelectionDataTable.GetFieldInfoAt(1));
+				Assert.Same(source.Field("Orders", "Freight"), loaded.SelectionDataTable.GetFieldInfoAt(1));
 				Assert.Equal(2, loaded.CriteriaDataTable.Rows.Count);
 				Assert.Equal("(", loaded.CriteriaDataTable.Rows[0][(int)CriteriaDataTableColumns.LeftParenthesis]);
-				Assert.Equal("Berlin", loaded.CriteriaDataTable.Rows[0][(int)CriteriaDataTableColumns.Value]);
+				Assert.Equal("Innsbruck", loaded.CriteriaDataTable.Rows[0][(int)CriteriaDataTableColumns.Value]);
 				Assert.Equal(1, loaded.CriteriaDataTable.Rows[1][(int)CriteriaDataTableColumns.ParameterId]);
 				Assert.Equal(saved.RelationshipDataTable.Relations[0], loaded.RelationshipDataTable.Relations[0]);
-				Assert.Equal("MinAmount", loaded.ParameterDataTable.Rows[0][(int)ParameterDataTableColumns.ParameterName]);
+				Assert.Equal("MinFreight", loaded.ParameterDataTable.Rows[0][(int)ParameterDataTableColumns.ParameterName]);
 				Assert.Equal(source.Sql(saved, false, 0), source.Sql(loaded, false, 0));
 			}
 		}
@@ -183,7 +178,7 @@ namespace JalviVio.Tests
 			{
 				ReportDataSet saved = new ReportDataSet(source.Preferences);
 				source.Select(saved, "Customers", "CompanyName");
-				source.Select(saved, "Orders", "Amount");
+				source.Select(saved, "Orders", "Freight");
 				ReportData legacy = new ReportData();
 				legacy.SetReportFieldsInfoFromReportFields(saved, DataSourceProvider.Access, "Sample");
 				string file = source.In("old.drf");
@@ -193,7 +188,7 @@ namespace JalviVio.Tests
 
 				Assert.Equal(2, loaded.SelectionDataTable.Rows.Count);
 				Assert.Equal("CompanyName", loaded.SelectionDataTable.Rows[0][(int)SelectionDataTableColumns.Field]);
-				Assert.Same(source.Field("Orders", "Amount"), loaded.SelectionDataTable.GetFieldInfoAt(1));
+				Assert.Same(source.Field("Orders", "Freight"), loaded.SelectionDataTable.GetFieldInfoAt(1));
 				Assert.Equal(1, loaded.RelationshipDataTable.Rows.Count);
 			}
 		}
@@ -257,9 +252,9 @@ namespace JalviVio.Tests
 			using (SampleSource source = new SampleSource())
 			{
 				ReportDataSet report = new ReportDataSet(source.Preferences);
-				source.Criterion(report, "Customers", "City", "=", "Berlin", "");
+				source.Criterion(report, "Customers", "City", "=", "Innsbruck", "");
 
-				ReportDataException error = Assert.Throws<ReportDataException>(() => report.CriteriaDataTable.AddRow(source.Field("Orders", "Amount")));
+				ReportDataException error = Assert.Throws<ReportDataException>(() => report.CriteriaDataTable.AddRow(source.Field("Orders", "Freight")));
 				Assert.Contains("AND/OR", error.Message);
 				Assert.Equal(1, report.CriteriaDataTable.Rows.Count);
 			}
@@ -271,15 +266,15 @@ namespace JalviVio.Tests
 			using (SampleSource source = new SampleSource())
 			{
 				ReportDataSet report = new ReportDataSet(source.Preferences);
-				source.Select(report, "Customers", "CompanyName");
-				source.Select(report, "Customers", "City")[(int)SelectionDataTableColumns.SortType] = "ASC";
+				source.Select(report, "Customers", "CompanyName")[(int)SelectionDataTableColumns.SortType] = "ASC";
+				source.Select(report, "Customers", "ContactName");
 				string sql = source.Sql(report, false, 0);
 
 				DataExporterFactory.GetDataExporter(source.Info, sql, DataExportType.CsvFile).SaveToFile(source.In("out"));
 
 				string[] lines = File.ReadAllLines(source.In("out.csv"));
-				Assert.Equal("CompanyName,City", lines[0]);
-				Assert.Contains("\"Beta, Ltd\",Paris", lines);
+				Assert.Equal(new[] { "CompanyName,ContactName", "Alpine Outfitters,Maria Berg", "Bistro Lumiere,Paul Girard" }, lines.Take(3));
+				Assert.Contains("Green Valley Co-op,", lines);
 				Assert.Equal(CountRows(source, "Customers") + 1, lines.Length);
 			}
 		}
@@ -299,7 +294,7 @@ namespace JalviVio.Tests
 				read.ReadXml(source.In("out.xml"));
 				Assert.Equal(XmlDataSourceExporter.DATA_SET_NAME, read.DataSetName);
 				Assert.Equal(CountRows(source, "Customers"), read.Tables[0].Rows.Count);
-				Assert.Contains(read.Tables[0].Rows.Cast<DataRow>(), r => (string)r["Company"] == "Beta, Ltd");
+				Assert.Contains(read.Tables[0].Rows.Cast<DataRow>(), r => (string)r["Company"] == "Harbour Foods");
 			}
 		}
 

@@ -48,21 +48,21 @@ namespace JalviVio.Tests
 				DataRow company = source.Select(report, "Customers", "CompanyName");
 				company[(int)SelectionDataTableColumns.Alias] = "Company";
 				company[(int)SelectionDataTableColumns.SortType] = "DESC";
-				source.Select(report, "Orders", "Amount")[(int)SelectionDataTableColumns.SortType] = "ASC";
+				source.Select(report, "Orders", "Freight")[(int)SelectionDataTableColumns.SortType] = "ASC";
 				source.Select(report, "Customers", "City")[(int)SelectionDataTableColumns.Visible] = false;
-				source.Criterion(report, "Customers", "City", "=", "Berlin", "OR")[(int)CriteriaDataTableColumns.LeftParenthesis] = "(";
-				DataRow amount = source.Criterion(report, "Orders", "Amount", ">", "1", "AND");
-				amount[(int)CriteriaDataTableColumns.RightParenthesis] = ")";
-				amount[(int)CriteriaDataTableColumns.ParameterId] = report.ParameterDataTable.AddRow("Min", "50");
-				source.Criterion(report, "Orders", "Amount", "<", "1000", "");
+				source.Criterion(report, "Customers", "Country", "=", "Austria", "OR")[(int)CriteriaDataTableColumns.LeftParenthesis] = "(";
+				DataRow freight = source.Criterion(report, "Orders", "Freight", ">", "1", "AND");
+				freight[(int)CriteriaDataTableColumns.RightParenthesis] = ")";
+				freight[(int)CriteriaDataTableColumns.ParameterId] = report.ParameterDataTable.AddRow("Min", "30");
+				source.Criterion(report, "Orders", "Freight", "<", "40", "");
 
-				string sql = source.Sql(report, ansi89, 3);
+				string sql = source.Sql(report, ansi89, 2);
 
-				Assert.StartsWith("SELECT Top 3 [Customers].[CompanyName] AS [Company], [Orders].[Amount]" + Environment.NewLine + "FROM ", sql);
-				Assert.Contains("( [Customers].[City] = 'Berlin' OR [Orders].[Amount] > 50 ) AND [Orders].[Amount] < 1000", sql);
-				Assert.EndsWith("ORDER BY [Customers].[CompanyName] DESC, [Orders].[Amount] ASC", sql);
+				Assert.StartsWith("SELECT Top 2 [Customers].[CompanyName] AS [Company], [Orders].[Freight]" + Environment.NewLine + "FROM ", sql);
+				Assert.Contains("( [Customers].[Country] = 'Austria' OR [Orders].[Freight] > 30 ) AND [Orders].[Freight] < 40", sql);
+				Assert.EndsWith("ORDER BY [Customers].[CompanyName] DESC, [Orders].[Freight] ASC", sql);
 				Assert.Equal(!ansi89, sql.Contains("INNER JOIN"));
-				Assert.Equal(new[] { "Gamma|5", "Beta, Ltd|75", "Alpha|20" }, Run(source, sql));
+				Assert.Equal(new[] { "Prairie Grocers|31.1", "Alpine Outfitters|6.75" }, Run(source, sql));
 			}
 		}
 
@@ -74,16 +74,16 @@ namespace JalviVio.Tests
 				ReportDataSet report = new ReportDataSet(source.Preferences);
 				source.Select(report, "Customers", "CompanyName")[(int)SelectionDataTableColumns.SortType] = "ASC";
 				ISqlBuilderBase builder = SqlBuilderFactory.GetSqlBuilder(source.Info);
-				string inList = builder.GetBetweenCriteriaString(source.Field("Customers", "City"), "Paris") + "," + builder.GetBetweenCriteriaString(source.Field("Customers", "City"), "Rome");
+				string inList = builder.GetBetweenCriteriaString(source.Field("Customers", "City"), "Cork") + "," + builder.GetBetweenCriteriaString(source.Field("Customers", "City"), "Lyon");
 				source.Criterion(report, "Customers", "CompanyName", "LIKE '{0}%'", "A", "OR");
 				source.Criterion(report, "Customers", "City", "IN ({0})", inList, "OR");
-				source.Criterion(report, "Customers", "CustomerID", "BETWEEN {0}", "3 AND 9", "AND");
-				source.Criterion(report, "Customers", "City", "IS NOT NULL", "", "");
+				source.Criterion(report, "Customers", "CustomerID", "BETWEEN {0}", "5 AND 6", "AND");
+				source.Criterion(report, "Customers", "ContactName", "IS NOT NULL", "", "");
 
 				string where = builder.BuildSQLWhereClause(report);
 
-				Assert.Equal("[Customers].[CompanyName] LIKE 'A%' OR [Customers].[City] IN ('Paris','Rome') OR [Customers].[CustomerID] BETWEEN 3 AND 9 AND [Customers].[City] IS NOT NULL", where);
-				Assert.Equal(new[] { "Alpha", "Beta, Ltd", "Gamma" }, Run(source, source.Sql(report, false, 0)));
+				Assert.Equal("[Customers].[CompanyName] LIKE 'A%' OR [Customers].[City] IN ('Cork','Lyon') OR [Customers].[CustomerID] BETWEEN 5 AND 6 AND [Customers].[ContactName] IS NOT NULL", where);
+				Assert.Equal(new[] { "Alpine Outfitters", "Bistro Lumiere", "Harbour Foods", "Lotus Trading", "Prairie Grocers" }, Run(source, source.Sql(report, false, 0)));
 			}
 		}
 
@@ -94,14 +94,14 @@ namespace JalviVio.Tests
 			{
 				// As CriteriaValueDialog lists the values of one field.
 				ReportDataSet report = new ReportDataSet(source.Preferences);
-				report.SelectionDataTable.AddRow(source.Field("Customers", "City"));
+				report.SelectionDataTable.AddRow(source.Field("Orders", "ShipCity"));
 				ISqlBuilderBase builder = SqlBuilderFactory.GetSqlBuilder(source.Info);
 				builder.DisplayErrors = false;
 				builder.EmbedParameterValues = false;
 
 				string sql = builder.BuildSQL(report, source.Info).Insert(6, " DISTINCT");
 
-				Assert.Equal(new[] { "Berlin", "Paris" }, Run(source, sql + " ORDER BY 1"));
+				Assert.Equal(new[] { "Cork", "Innsbruck", "Kiel", "Lyon", "Portland", "Regina", "Singapore", "Valencia" }, Run(source, sql + " ORDER BY 1"));
 			}
 		}
 
