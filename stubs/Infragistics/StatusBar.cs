@@ -1,7 +1,6 @@
 // Stand-in for the Infragistics WinForms status bar (UltraStatusBar), built on the WinForms
-// StatusStrip: text panels are status labels, a progress panel is a ToolStripProgressBar.
+// StatusStrip: text panels are status labels, a progress panel is a label that paints its bar.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using ProgressBarStyle = Infragistics.Win.UltraWinProgressBar.ProgressBarStyle;
@@ -29,7 +28,7 @@ namespace Infragistics.Win.UltraWinStatusBar
 		}
 	}
 
-	public class StatusPanelsCollection : IEnumerable
+	public class StatusPanelsCollection
 	{
 		readonly UltraStatusBar _owner;
 		readonly List<UltraStatusPanel> _items = new List<UltraStatusPanel>();
@@ -37,8 +36,6 @@ namespace Infragistics.Win.UltraWinStatusBar
 		internal StatusPanelsCollection(UltraStatusBar owner) { _owner = owner; }
 
 		public UltraStatusPanel this[string key] { get { return _items.Find(p => p.Key == key); } }
-		public UltraStatusPanel this[int index] { get { return _items[index]; } }
-		public int Count { get { return _items.Count; } }
 
 		public void AddRange(UltraStatusPanel[] panels)
 		{
@@ -48,8 +45,6 @@ namespace Infragistics.Win.UltraWinStatusBar
 				_owner.Items.Add(panel.CreateItem());
 			}
 		}
-
-		public IEnumerator GetEnumerator() { return _items.GetEnumerator(); }
 	}
 
 	/// <summary>A panel of the bar; its ToolStripItem is made when the panel is added to a bar.</summary>
@@ -118,12 +113,11 @@ namespace Infragistics.Win.UltraWinStatusBar
 	public class ProgressBarInfo
 	{
 		readonly UltraStatusPanel _panel;
-		int _minimum, _maximum = 100, _value;
+		int _maximum = 100, _value;
 		ProgressBarStyle _style;
 
 		internal ProgressBarInfo(UltraStatusPanel panel) { _panel = panel; }
 
-		public int Minimum { get { return _minimum; } set { _minimum = value; Apply(); } }
 		public int Maximum { get { return _maximum; } set { _maximum = value; Apply(); } }
 		public int Value { get { return _value; } set { _value = value; Apply(); } }
 		public bool ShowLabel { get; set; }
@@ -133,8 +127,7 @@ namespace Infragistics.Win.UltraWinStatusBar
 		{
 			ProgressItem bar = _panel.Bar;
 			if (bar == null) return;
-			double range = _maximum - _minimum;
-			bar.Fraction = range <= 0 ? 0 : Math.Min(1, Math.Max(0, (_value - _minimum) / range));
+			bar.Fraction = _maximum <= 0 ? 0 : Math.Min(1, Math.Max(0, (double)_value / _maximum));
 			bar.Invalidate();
 		}
 	}

@@ -32,10 +32,14 @@ namespace Infragistics.Win
 	{
 		public Appearance() { }
 		public Appearance(string key, int handle) { Key = key; }
+		object _image;
 		public Color BackColor { get; set; }
 		public Color ForeColor { get; set; }
 		public GradientStyle BackGradientStyle { get; set; }
-		public object Image { get; set; }
+		public object Image { get { return _image; } set { _image = value; if (Changed != null) Changed(this, EventArgs.Empty); } }
+
+		/// <summary>Raised when Image changes, for an owner that shows it.</summary>
+		internal event EventHandler Changed;
 
 		/// <summary>The image to show: Image itself, or that entry of the list.</summary>
 		internal Image GetImage(ImageList list)
@@ -46,12 +50,11 @@ namespace Infragistics.Win
 		}
 	}
 
-	public class AppearancesCollection : IEnumerable
+	public class AppearancesCollection
 	{
 		readonly List<Appearance> _items = new List<Appearance>();
 		public Appearance this[string key] { get { return _items.Find(a => a.Key == key); } }
 		public void AddRange(Appearance[] appearances) { _items.AddRange(appearances); }
-		public IEnumerator GetEnumerator() { return _items.GetEnumerator(); }
 	}
 
 	public interface IValueList
@@ -65,6 +68,18 @@ namespace Infragistics.Win
 		readonly ValueListItemsCollection _items = new ValueListItemsCollection();
 		public ValueListItemsCollection ValueListItems { get { return _items; } }
 		public int SelectedItemIndex { get; internal set; } = -1;
+
+		internal ValueListItem Find(object dataValue)
+		{
+			foreach (ValueListItem item in _items) if (object.Equals(item.DataValue, dataValue)) return item;
+			return null;
+		}
+
+		internal ValueListItem FindByText(string text)
+		{
+			foreach (ValueListItem item in _items) if (item.ToString() == text) return item;
+			return null;
+		}
 	}
 
 	public class ValueListItem
@@ -83,35 +98,32 @@ namespace Infragistics.Win
 		public ValueListItem this[int index] { get { return _items[index]; } }
 		public int Count { get { return _items.Count; } }
 		public ValueListItem Add(ValueListItem item) { _items.Add(item); return item; }
+		internal int IndexOf(ValueListItem item) { return _items.IndexOf(item); }
 		public IEnumerator GetEnumerator() { return _items.GetEnumerator(); }
 	}
 }
 
 namespace Infragistics.Win.Misc
 {
-	/// <summary>A push button whose image comes from Appearance.Image (an index into ImageList or an Image).</summary>
+	/// <summary>A push button whose image is Appearance.Image: an index into ImageList, or an Image.</summary>
 	public class UltraButton : Button
 	{
-		readonly Appearance _appearance = new Appearance();
-		public UltraButton() { }
-		public Appearance Appearance { get { return _appearance; } set { _appearance.Image = value == null ? null : value.Image; UpdateImage(); } }
+		Appearance _appearance = new Appearance();
+		public Appearance Appearance
+		{
+			get { return _appearance; }
+			set
+			{
+				_appearance = value ?? new Appearance();
+				if (_appearance.Image is int) ImageIndex = (int)_appearance.Image;
+				else if (_appearance.Image is Image) Image = (Image)_appearance.Image;
+			}
+		}
 		public UIElementButtonStyle ButtonStyle { get; set; }
 		public new Size Padding { get; set; }
 		public bool ShowFocusRect { get; set; }
 		public bool ShowOutline { get; set; }
 		public bool SupportThemes { get; set; }
-
-		void UpdateImage()
-		{
-			Image image = _appearance.GetImage(ImageList);
-			if (image != null) { base.ImageList = null; Image = image; }
-		}
-
-		protected override void OnCreateControl()
-		{
-			UpdateImage();
-			base.OnCreateControl();
-		}
 	}
 }
 
@@ -142,11 +154,11 @@ namespace Infragistics.Win.UltraWinSchedule
 		public string Caption { get; set; }
 	}
 
-	public class DateButtonsCollection : IEnumerable
+	/// <summary>The quick-pick buttons under the calendar (kept, not shown).</summary>
+	public class DateButtonsCollection
 	{
 		readonly List<DateButton> _items = new List<DateButton>();
 		public DateButton Add(DateButton button) { _items.Add(button); return button; }
-		public IEnumerator GetEnumerator() { return _items.GetEnumerator(); }
 	}
 
 	/// <summary>A date picker whose Text is the chosen date (today until one is picked), shown or not.</summary>

@@ -768,15 +768,15 @@ namespace JalviVio.DataNavigatorInterface.Forms
 				}
 				
 				// A join type outside these three leaves Inner checked, the designer default.
-				if (this._relationshipToEdit.JoinType == JoinType.Inner)
+				if (this._relationshipToEdit.JoinType == JoinType.InnerJoin)
 				{
 					this.rbInnerJoin.Checked = true;
 				}
-				else if (this._relationshipToEdit.JoinType == JoinType.LeftOuter)
+				else if (this._relationshipToEdit.JoinType == JoinType.LeftOuterJoin)
 				{
 					this.rbLeftOuterJoin.Checked = true;
 				}
-				else if (this._relationshipToEdit.JoinType == JoinType.RightOuter)
+				else if (this._relationshipToEdit.JoinType == JoinType.RightOuterJoin)
 				{
 					this.rbRightOuterJoin.Checked = true;
 				}
@@ -805,22 +805,22 @@ namespace JalviVio.DataNavigatorInterface.Forms
 			TableInfo sourceTableInfo = this._leftTables[this.cbLeftTable.SelectedIndex];
 			TableInfo destinationTableInfo = this._rightTables[this.cbRightTable.SelectedIndex];
 
-			RelationshipType relationshipType = RelationshipType.Foreign;
+			RelationshipType relationshipType = RelationshipType.UserDefined;
 
-			OperatorType operatorType = OperatorType.Equal;
-			JoinType joinType = JoinType.Inner;
+			OperatorType operatorType = OperatorType.Equals;
+			JoinType joinType = JoinType.InnerJoin;
 
 			if (this.rbInnerJoin.Checked)
 			{
-				joinType = JoinType.Inner;
+				joinType = JoinType.InnerJoin;
 			}
 			else if (this.rbLeftOuterJoin.Checked)
 			{
-				joinType = JoinType.LeftOuter;
+				joinType = JoinType.LeftOuterJoin;
 			}
 			else if (this.rbRightOuterJoin.Checked)
 			{
-				joinType = JoinType.RightOuter;
+				joinType = JoinType.RightOuterJoin;
 			}
 
 			// The operator is found by matching each OperatorType description against the combo
