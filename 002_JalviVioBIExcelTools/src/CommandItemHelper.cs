@@ -110,9 +110,9 @@ namespace JalviVio.BIExcelTools
 
             /* SAVE THE CLIPBOARD BEFORE THE SETTING ANY BUTTON FACES */
             IDataObject dataObject = Clipboard.GetDataObject();
-            // Clipboard.GetDataObject returns null when the clipboard cannot be read, and this
-            // line would then throw.
-            string[] formats = dataObject.GetFormats();
+            // Clipboard.GetDataObject returns null when the clipboard cannot be read; then nothing
+            // is saved.
+            string[] formats = dataObject != null ? dataObject.GetFormats() : null;
             int x;
 
             if (formats != null)

@@ -1,14 +1,18 @@
 /* Stands in for the Windows user32 and ole32 functions that the program P/Invokes
    (MessageBox, SetForegroundWindow, GetForegroundWindow, ShowWindow, FindWindow, SendMessage,
-   GetWindowPlacement; GetRunningObjectTable, CreateBindCtx). Mono maps "user32.dll" and
-   "ole32.dll" onto this library with <dllmap> entries in each assembly's .config.
-   There are no native windows here: window calls do nothing, a message box writes its caption
-   and text to standard error and answers its default button, and the running object table
-   is an empty COM object (a C vtable) whose enumerator yields no monikers. */
+   GetWindowPlacement; GetRunningObjectTable, CreateBindCtx, CreateItemMoniker, CreateFileMoniker).
+   Mono maps "user32.dll" and "ole32.dll" onto this library with <dllmap> entries in each
+   assembly's .config.
+   There are no native windows here: window calls do nothing, and a message box writes its caption
+   and text to standard error and answers its default button. The running object table is a COM
+   object (a C vtable) of this process: it keeps what is registered under a moniker (AddRef'd until
+   revoked), finds it again by the moniker's display name, and enumerates the registered monikers.
+   Item and file monikers are small C objects whose display name is "<delimiter><item>" / the path. */
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 #include <stdint.h>
+#include <pthread.h>
 
 typedef int32_t HRESULT;
 typedef struct { uint32_t d1; uint16_t d2, d3; uint8_t d4[8]; } GUID;
@@ -62,8 +66,11 @@ intptr_t SendMessageA(void *hWnd, uint32_t msg, intptr_t wParam, void *lParam) {
 
 /* ---------- ole32: COM objects as C vtables ---------- */
 
+typedef uint16_t WCHAR; /* Mono marshals LPWStr as UTF-16 */
 typedef struct Unknown { const void *vtbl; } Unknown;
 typedef struct { HRESULT (*QueryInterface)(Unknown *, const GUID *, void **); uint32_t (*AddRef)(Unknown *); uint32_t (*Release)(Unknown *); } UnknownVtbl;
+static Unknown *add_ref(Unknown *p) { ((const UnknownVtbl *)p->vtbl)->AddRef(p); return p; }
+static void release(Unknown *p) { ((const UnknownVtbl *)p->vtbl)->Release(p); }
 
 /* The interfaces here all have IIDs of the form {xxxxxxxx-0000-0000-C000-000000000046}. */
 static int is_iid(const GUID *iid, uint32_t d1)
@@ -73,49 +80,232 @@ static int is_iid(const GUID *iid, uint32_t d1)
 }
 #define IID_IUnknown 0x00000000
 #define IID_IBindCtx 0x0000000E
+#define IID_IMoniker 0x0000000F
 #define IID_IRunningObjectTable 0x00000010
 #define IID_IEnumMoniker 0x00000102
 
-/* Static objects (the table and its enumerator) live for the whole process. */
-static uint32_t static_addref(Unknown *self) { return 2; }
-static uint32_t static_release(Unknown *self) { return 1; }
+static HRESULT not_implemented(void) { return E_NOTIMPL; }
 
-/* IEnumMoniker over an empty set */
-static HRESULT enum_qi(Unknown *self, const GUID *iid, void **out);
-static HRESULT enum_next(Unknown *self, uint32_t celt, void **rgelt, uint32_t *fetched)
-{
-	if (fetched) *fetched = 0;
-	return celt == 0 ? S_OK : S_FALSE;
-}
-static HRESULT enum_skip(Unknown *self, uint32_t celt) { return celt == 0 ? S_OK : S_FALSE; }
-static HRESULT enum_reset(Unknown *self) { return S_OK; }
-static HRESULT enum_clone(Unknown *self, Unknown **out) { if (!out) return E_POINTER; *out = self; return S_OK; }
-static const struct { UnknownVtbl u; void *m[4]; } enum_vtbl = {
-	{ enum_qi, static_addref, static_release },
-	{ (void *)enum_next, (void *)enum_skip, (void *)enum_reset, (void *)enum_clone }
-};
-static Unknown empty_enum = { &enum_vtbl };
-static HRESULT enum_qi(Unknown *self, const GUID *iid, void **out)
+/* A reference-counted object answering for IUnknown and one interface. */
+typedef struct Object { Unknown base; uint32_t refs, iid; void (*destroy)(struct Object *); } Object;
+static HRESULT obj_qi(Unknown *self, const GUID *iid, void **out)
 {
 	if (!out) return E_POINTER;
-	*out = (is_iid(iid, IID_IUnknown) || is_iid(iid, IID_IEnumMoniker)) ? self : NULL;
-	return *out ? S_OK : E_NOINTERFACE;
+	*out = (is_iid(iid, IID_IUnknown) || is_iid(iid, ((Object *)self)->iid)) ? self : NULL;
+	if (!*out) return E_NOINTERFACE;
+	add_ref(self);
+	return S_OK;
+}
+static uint32_t obj_addref(Unknown *self) { return __sync_add_and_fetch(&((Object *)self)->refs, 1); }
+static uint32_t obj_release(Unknown *self)
+{
+	Object *o = (Object *)self;
+	uint32_t refs = __sync_sub_and_fetch(&o->refs, 1);
+	if (refs == 0) { if (o->destroy) o->destroy(o); free(o); }
+	return refs;
+}
+static void *obj_new(size_t size, const void *vtbl, uint32_t iid, void (*destroy)(Object *))
+{
+	Object *o = calloc(1, size);
+	if (o) { o->base.vtbl = vtbl; o->refs = 1; o->iid = iid; o->destroy = destroy; }
+	return o;
 }
 
-/* IRunningObjectTable with nothing registered */
+/* UTF-16 strings; a returned string is malloc'd, which is CoTaskMemAlloc under Mono. */
+static size_t wlen(const WCHAR *s) { size_t n = 0; while (s && s[n]) n++; return n; }
+static int wequal(const WCHAR *a, const WCHAR *b) { size_t n = wlen(a); return n == wlen(b) && memcmp(a, b, n * sizeof(WCHAR)) == 0; }
+static WCHAR *wconcat(const WCHAR *a, const WCHAR *b)
+{
+	size_t la = wlen(a), lb = wlen(b);
+	WCHAR *s = malloc((la + lb + 1) * sizeof(WCHAR));
+	if (!s) return NULL;
+	memcpy(s, a, la * sizeof(WCHAR));
+	memcpy(s + la, b, lb * sizeof(WCHAR));
+	s[la + lb] = 0;
+	return s;
+}
+/* The display name of any IMoniker (GetDisplayName is slot 20 of its vtable), or NULL. */
+static WCHAR *display_name(Unknown *mk)
+{
+	WCHAR *name = NULL;
+	if (!mk || ((HRESULT (*)(Unknown *, Unknown *, Unknown *, WCHAR **))((void *const *)mk->vtbl)[20])(mk, NULL, NULL, &name) < 0) return NULL;
+	return name;
+}
+
+/* IMoniker: an item moniker ("!item") or a file moniker (the path); binds nothing itself. */
+typedef struct { Object o; uint32_t mksys; WCHAR *name; } Moniker;
+static void mk_destroy(Object *o) { free(((Moniker *)o)->name); }
+static HRESULT mk_isequal(Unknown *self, Unknown *other)
+{
+	WCHAR *name = display_name(other);
+	HRESULT hr = name && wequal(name, ((Moniker *)self)->name) ? S_OK : S_FALSE;
+	free(name);
+	return hr;
+}
+static HRESULT mk_hash(Unknown *self, uint32_t *hash)
+{
+	const WCHAR *s = ((Moniker *)self)->name;
+	if (!hash) return E_POINTER;
+	for (*hash = 0; *s; s++) *hash = *hash * 31 + *s;
+	return S_OK;
+}
+static HRESULT mk_getdisplayname(Unknown *self, Unknown *bc, Unknown *left, WCHAR **out)
+{
+	if (!out) return E_POINTER;
+	*out = wconcat(((Moniker *)self)->name, NULL);
+	return *out ? S_OK : E_OUTOFMEMORY;
+}
+static HRESULT mk_issystemmoniker(Unknown *self, uint32_t *mksys) { if (!mksys) return E_POINTER; *mksys = ((Moniker *)self)->mksys; return S_OK; }
+#define NI (void *)not_implemented
+static const struct { UnknownVtbl u; void *m[20]; } mk_vtbl = {
+	{ obj_qi, obj_addref, obj_release },
+	{ NI, NI, NI, NI, NI, /* IPersistStream: GetClassID, IsDirty, Load, Save, GetSizeMax */
+	  NI, NI, NI, NI, NI, /* BindToObject, BindToStorage, Reduce, ComposeWith, Enum */
+	  (void *)mk_isequal, (void *)mk_hash, NI, NI, NI, NI, NI, /* ..., IsRunning, GetTimeOfLastChange, Inverse, CommonPrefixWith, RelativePathTo */
+	  (void *)mk_getdisplayname, NI, (void *)mk_issystemmoniker }
+};
+static HRESULT new_moniker(uint32_t mksys, const WCHAR *delim, const WCHAR *name, Unknown **out)
+{
+	Moniker *mk;
+	if (!out) return E_POINTER;
+	*out = NULL;
+	if (!name) return E_INVALIDARG;
+	if (!(mk = obj_new(sizeof(Moniker), &mk_vtbl, IID_IMoniker, mk_destroy)) || !(mk->name = wconcat(delim, name))) { free(mk); return E_OUTOFMEMORY; }
+	mk->mksys = mksys;
+	*out = &mk->o.base;
+	return S_OK;
+}
+HRESULT CreateItemMoniker(const WCHAR *delim, const WCHAR *item, Unknown **out) { return new_moniker(4 /* MKSYS_ITEMMONIKER */, delim, item, out); }
+HRESULT CreateFileMoniker(const WCHAR *path, Unknown **out) { return new_moniker(2 /* MKSYS_FILEMONIKER */, NULL, path, out); }
+
+/* IEnumMoniker over a snapshot of monikers */
+typedef struct { Object o; uint32_t count, pos; Unknown **monikers; } Enum;
+static void enum_destroy(Object *o)
+{
+	Enum *en = (Enum *)o;
+	while (en->count) release(en->monikers[--en->count]);
+	free(en->monikers);
+}
+static HRESULT enum_next(Unknown *self, uint32_t celt, Unknown **rgelt, uint32_t *fetched)
+{
+	Enum *en = (Enum *)self;
+	uint32_t n = 0;
+	for (; n < celt && en->pos < en->count; n++) rgelt[n] = add_ref(en->monikers[en->pos++]);
+	if (fetched) *fetched = n;
+	return n == celt ? S_OK : S_FALSE;
+}
+static HRESULT enum_skip(Unknown *self, uint32_t celt)
+{
+	Enum *en = (Enum *)self;
+	uint32_t left = en->count - en->pos;
+	en->pos += celt < left ? celt : left;
+	return celt <= left ? S_OK : S_FALSE;
+}
+static HRESULT enum_reset(Unknown *self) { ((Enum *)self)->pos = 0; return S_OK; }
+static HRESULT enum_clone(Unknown *self, Unknown **out);
+static const struct { UnknownVtbl u; void *m[4]; } enum_vtbl = {
+	{ obj_qi, obj_addref, obj_release },
+	{ (void *)enum_next, (void *)enum_skip, (void *)enum_reset, (void *)enum_clone }
+};
+static HRESULT new_enum(Unknown **monikers, uint32_t count, uint32_t pos, Unknown **out)
+{
+	Enum *en;
+	if (!out) return E_POINTER;
+	*out = NULL;
+	if (!(en = obj_new(sizeof(Enum), &enum_vtbl, IID_IEnumMoniker, enum_destroy)) || !(en->monikers = calloc(count + 1, sizeof(Unknown *)))) { free(en); return E_OUTOFMEMORY; }
+	for (en->pos = pos; en->count < count; en->count++) en->monikers[en->count] = add_ref(monikers[en->count]);
+	*out = &en->o.base;
+	return S_OK;
+}
+static HRESULT enum_clone(Unknown *self, Unknown **out) { Enum *en = (Enum *)self; return new_enum(en->monikers, en->count, en->pos, out); }
+
+/* IRunningObjectTable: the registrations of this process, oldest first */
+typedef struct Entry { struct Entry *next; uint32_t cookie; Unknown *object, *moniker; WCHAR *name; } Entry;
+static Entry *entries;
+static uint32_t last_cookie;
+static pthread_mutex_t rot_lock = PTHREAD_MUTEX_INITIALIZER;
+
+/* The table lives for the whole process. */
+static uint32_t static_addref(Unknown *self) { return 2; }
+static uint32_t static_release(Unknown *self) { return 1; }
 static HRESULT rot_qi(Unknown *self, const GUID *iid, void **out)
 {
 	if (!out) return E_POINTER;
 	*out = (is_iid(iid, IID_IUnknown) || is_iid(iid, IID_IRunningObjectTable)) ? self : NULL;
 	return *out ? S_OK : E_NOINTERFACE;
 }
-static HRESULT rot_register(Unknown *self, int32_t flags, Unknown *punk, Unknown *pmk, uint32_t *cookie) { return E_NOTIMPL; }
-static HRESULT rot_revoke(Unknown *self, uint32_t cookie) { return E_INVALIDARG; }
-static HRESULT rot_isrunning(Unknown *self, Unknown *pmk) { return S_FALSE; }
-static HRESULT rot_getobject(Unknown *self, Unknown *pmk, Unknown **out) { if (out) *out = NULL; return MK_E_UNAVAILABLE; }
-static HRESULT rot_notechangetime(Unknown *self, uint32_t cookie, void *filetime) { return E_INVALIDARG; }
+static HRESULT rot_register(Unknown *self, int32_t flags, Unknown *punk, Unknown *pmk, uint32_t *cookie)
+{
+	Entry *e, **p;
+	if (!punk || !pmk || !cookie) return E_INVALIDARG;
+	if (!(e = calloc(1, sizeof(Entry))) || !(e->name = display_name(pmk))) { free(e); return E_INVALIDARG; }
+	e->object = add_ref(punk);
+	e->moniker = add_ref(pmk);
+	pthread_mutex_lock(&rot_lock);
+	*cookie = e->cookie = ++last_cookie;
+	for (p = &entries; *p; p = &(*p)->next) ;
+	*p = e;
+	pthread_mutex_unlock(&rot_lock);
+	return S_OK;
+}
+static HRESULT rot_revoke(Unknown *self, uint32_t cookie)
+{
+	Entry *e, **p;
+	pthread_mutex_lock(&rot_lock);
+	for (p = &entries; *p && (*p)->cookie != cookie; p = &(*p)->next) ;
+	if ((e = *p)) *p = e->next;
+	pthread_mutex_unlock(&rot_lock);
+	if (!e) return E_INVALIDARG;
+	release(e->object);
+	release(e->moniker);
+	free(e->name);
+	free(e);
+	return S_OK;
+}
+/* The object registered under a moniker of the same display name, AddRef'd, or NULL. */
+static Unknown *rot_find(Unknown *pmk)
+{
+	Entry *e;
+	Unknown *found = NULL;
+	WCHAR *name = display_name(pmk);
+	pthread_mutex_lock(&rot_lock);
+	for (e = entries; name && e && !found; e = e->next)
+		if (wequal(e->name, name)) found = add_ref(e->object);
+	pthread_mutex_unlock(&rot_lock);
+	free(name);
+	return found;
+}
+static HRESULT rot_isrunning(Unknown *self, Unknown *pmk)
+{
+	Unknown *found = rot_find(pmk);
+	if (!found) return S_FALSE;
+	release(found);
+	return S_OK;
+}
+static HRESULT rot_getobject(Unknown *self, Unknown *pmk, Unknown **out)
+{
+	if (!out) return E_POINTER;
+	*out = rot_find(pmk);
+	return *out ? S_OK : MK_E_UNAVAILABLE;
+}
+static HRESULT rot_notechangetime(Unknown *self, uint32_t cookie, void *filetime) { return E_NOTIMPL; }
 static HRESULT rot_gettimeoflastchange(Unknown *self, Unknown *pmk, void *filetime) { return MK_E_UNAVAILABLE; }
-static HRESULT rot_enumrunning(Unknown *self, Unknown **out) { if (!out) return E_POINTER; *out = &empty_enum; return S_OK; }
+static HRESULT rot_enumrunning(Unknown *self, Unknown **out)
+{
+	Entry *e;
+	uint32_t n = 0;
+	Unknown **monikers;
+	HRESULT hr = E_OUTOFMEMORY;
+	pthread_mutex_lock(&rot_lock);
+	for (e = entries; e; e = e->next) n++;
+	if ((monikers = malloc((n + 1) * sizeof(Unknown *)))) {
+		for (n = 0, e = entries; e; e = e->next) monikers[n++] = e->moniker;
+		hr = new_enum(monikers, n, 0, out);
+	}
+	pthread_mutex_unlock(&rot_lock);
+	free(monikers);
+	return hr;
+}
 static const struct { UnknownVtbl u; void *m[7]; } rot_vtbl = {
 	{ rot_qi, static_addref, static_release },
 	{ (void *)rot_register, (void *)rot_revoke, (void *)rot_isrunning, (void *)rot_getobject,
@@ -131,22 +321,7 @@ HRESULT GetRunningObjectTable(uint32_t reserved, Unknown **out)
 }
 
 /* IBindCtx: keeps its bind options; binds nothing and holds no objects */
-typedef struct { Unknown base; uint32_t refs; BIND_OPTS opts; } BindCtx;
-static HRESULT bc_qi(Unknown *self, const GUID *iid, void **out)
-{
-	if (!out) return E_POINTER;
-	*out = (is_iid(iid, IID_IUnknown) || is_iid(iid, IID_IBindCtx)) ? self : NULL;
-	if (!*out) return E_NOINTERFACE;
-	((BindCtx *)self)->refs++;
-	return S_OK;
-}
-static uint32_t bc_addref(Unknown *self) { return ++((BindCtx *)self)->refs; }
-static uint32_t bc_release(Unknown *self)
-{
-	uint32_t refs = --((BindCtx *)self)->refs;
-	if (refs == 0) free(self);
-	return refs;
-}
+typedef struct { Object o; BIND_OPTS opts; } BindCtx;
 static HRESULT bc_bound(Unknown *self, Unknown *punk) { return S_OK; }
 static HRESULT bc_releasebound(Unknown *self) { return S_OK; }
 static HRESULT bc_setopts(Unknown *self, const BIND_OPTS *o)
@@ -168,7 +343,7 @@ static HRESULT bc_getparam(Unknown *self, const void *key, Unknown **out) { if (
 static HRESULT bc_enumparam(Unknown *self, Unknown **out) { if (out) *out = NULL; return E_NOTIMPL; }
 static HRESULT bc_revokeparam(Unknown *self, const void *key) { return S_FALSE; }
 static const struct { UnknownVtbl u; void *m[10]; } bc_vtbl = {
-	{ bc_qi, bc_addref, bc_release },
+	{ obj_qi, obj_addref, obj_release },
 	{ (void *)bc_bound, (void *)bc_bound, (void *)bc_releasebound, (void *)bc_setopts, (void *)bc_getopts,
 	  (void *)bc_getrot, (void *)bc_regparam, (void *)bc_getparam, (void *)bc_enumparam, (void *)bc_revokeparam }
 };
@@ -179,11 +354,9 @@ HRESULT CreateBindCtx(uint32_t reserved, Unknown **out)
 	if (!out) return E_POINTER;
 	*out = NULL;
 	if (reserved != 0) return E_INVALIDARG;
-	if (!(bc = calloc(1, sizeof(BindCtx)))) return E_OUTOFMEMORY;
-	bc->base.vtbl = &bc_vtbl;
-	bc->refs = 1;
+	if (!(bc = obj_new(sizeof(BindCtx), &bc_vtbl, IID_IBindCtx, NULL))) return E_OUTOFMEMORY;
 	bc->opts.cbStruct = sizeof(BIND_OPTS);
 	bc->opts.grfMode = 2; /* STGM_READWRITE */
-	*out = &bc->base;
+	*out = &bc->o.base;
 	return S_OK;
 }

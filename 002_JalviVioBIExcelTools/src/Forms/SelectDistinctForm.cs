@@ -602,7 +602,7 @@ namespace JalviVio.BIExcelTools.Forms
 				//
 				System.Threading.Thread thread = null;
 				JalviVio.BEL.Forms.ShowStatusDialogThreadFunction threadFunction = null;
-				JalviVio.BEL.Forms.StatusDialog statusForm = new JalviVio.BEL.Forms.StatusDialog(StatusDialogType.ElementCount);
+				JalviVio.BEL.Forms.StatusDialog statusForm = new JalviVio.BEL.Forms.StatusDialog(JalviVio.BEL.Forms.StatusDialogType.ElementCount);
 				try
 				{
 					statusForm.Owner = this;
