@@ -24,6 +24,7 @@ namespace Microsoft.Office.Interop.Excel
 		internal Workbook Active;
 		internal readonly Dictionary<string, int> Counters = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
 		internal HostWindow Window;
+		internal int RotCookie;
 
 		internal Application()
 		{
@@ -115,6 +116,7 @@ namespace Microsoft.Office.Interop.Excel
 			}
 			while (_workbooks.Items.Count > 0)
 				_workbooks.Items[0].Close();
+			RunningObjects.Revoke(ref RotCookie);
 			_visible = false;
 			if (Window != null && !Window.IsDisposed)
 				Window.Dispose();
@@ -219,6 +221,7 @@ namespace Microsoft.Office.Interop.Excel
 		private Workbook Attach(Workbook workbook)
 		{
 			Items.Add(workbook);
+			workbook.RotCookie = RunningObjects.Register(workbook);
 			workbook.Activate();
 			return workbook;
 		}
@@ -233,6 +236,7 @@ namespace Microsoft.Office.Interop.Excel
 		private readonly PivotCaches _pivotCaches = new PivotCaches();
 		private readonly Vbe.Interop.VBProject _project = new Vbe.Interop.VBProject();
 		internal Worksheet ActiveWorksheet;
+		internal int RotCookie;
 
 		internal Workbook(Application application, string name, string fullName)
 		{
@@ -261,6 +265,7 @@ namespace Microsoft.Office.Interop.Excel
 		public void Close([Optional] object SaveChanges, [Optional] object Filename, [Optional] object RouteWorkbook)
 		{
 			_application.Workbooks.Items.Remove(this);
+			RunningObjects.Revoke(ref RotCookie);
 			if (_application.Active == this)
 				_application.Active = _application.Workbooks.Items.Count > 0 ? _application.Workbooks.Items[_application.Workbooks.Items.Count - 1] : null;
 			Changes.Touch();

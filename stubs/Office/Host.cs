@@ -2,7 +2,8 @@
 // starts a host: it finds each registered add-in class by its ProgId (among the loaded assemblies,
 // else in "<first part of the ProgId>.dll" beside this assembly or the add-in's own), creates it,
 // calls OnConnection (the add-in sets COMAddIn.Object) and then OnStartupComplete; Quit() shuts
-// them down. Making the application Visible shows its window: the menu bar and the visible
+// them down. Like Excel, it registers itself and its open workbooks in the running-object table
+// (RunningObjects.cs). Making the application Visible shows its window: the menu bar and the visible
 // toolbars (clicking a button raises its Click) above the active sheet's cells.
 // "mono Office.exe [workbook files]" runs the host on its own.
 using System;
@@ -25,6 +26,7 @@ namespace Microsoft.Office.Interop.Excel
 
 		public ApplicationClass()
 		{
+			RotCookie = RunningObjects.Register(this);
 			foreach (string progId in RegisteredAddIns)
 			{
 				Type type = FindAddIn(progId);

@@ -1,4 +1,4 @@
-/* Stands in for the Windows user32 and ole32 functions that the program P/Invokes
+/* Stands in for the Windows user32 and ole32 functions that the program and the Excel stand-in P/Invoke
    (MessageBox, SetForegroundWindow, GetForegroundWindow, ShowWindow, FindWindow, SendMessage,
    GetWindowPlacement; GetRunningObjectTable, CreateBindCtx, CreateItemMoniker, CreateFileMoniker).
    Mono maps "user32.dll" and "ole32.dll" onto this library with <dllmap> entries in each
@@ -7,7 +7,9 @@
    and text to standard error and answers its default button. The running object table is a COM
    object (a C vtable) of this process: it keeps what is registered under a moniker (AddRef'd until
    revoked), finds it again by the moniker's display name, and enumerates the registered monikers.
-   Item and file monikers are small C objects whose display name is "<delimiter><item>" / the path. */
+   Item and file monikers are small C objects whose display name is "<delimiter><item>" / the path.
+   SetEnumMonikerWrapper (not a Windows function) lets a managed library wrap the table's
+   enumerators, see there. */
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
@@ -219,6 +221,12 @@ static HRESULT new_enum(Unknown **monikers, uint32_t count, uint32_t pos, Unknow
 }
 static HRESULT enum_clone(Unknown *self, Unknown **out) { Enum *en = (Enum *)self; return new_enum(en->monikers, en->count, en->pos, out); }
 
+/* Mono copies no [Out] array of interfaces back to managed code, so IEnumMoniker::Next of a C
+   enumerator cannot hand a managed caller its monikers: a managed library installs a function that
+   wraps each new enumerator in a managed one (whose Next takes the monikers one at a time). */
+static Unknown *(*enum_wrapper)(Unknown *);
+void SetEnumMonikerWrapper(Unknown *(*wrap)(Unknown *)) { enum_wrapper = wrap; }
+
 /* IRunningObjectTable: the registrations of this process, oldest first */
 typedef struct Entry { struct Entry *next; uint32_t cookie; Unknown *object, *moniker; WCHAR *name; } Entry;
 static Entry *entries;
@@ -304,6 +312,11 @@ static HRESULT rot_enumrunning(Unknown *self, Unknown **out)
 	}
 	pthread_mutex_unlock(&rot_lock);
 	free(monikers);
+	if (hr == S_OK && enum_wrapper) {
+		Unknown *native = *out;
+		*out = enum_wrapper(native);
+		release(native);
+	}
 	return hr;
 }
 static const struct { UnknownVtbl u; void *m[7]; } rot_vtbl = {
