@@ -5,7 +5,7 @@
 // them down. Like Excel, it registers itself and its open workbooks in the running-object table
 // (RunningObjects.cs). Making the application Visible shows its window: the menu bar and the visible
 // toolbars (clicking a button raises its Click) above the active sheet's cells.
-// "mono Office.exe [workbook files]" runs the host on its own.
+// "mono Office.exe [workbook files] [button captions]" runs the host on its own (see Host).
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -103,20 +103,52 @@ namespace Microsoft.Office.Interop.Excel
 		}
 	}
 
-	/// <summary>Runs the host on its own: opens the workbook files named (or a new workbook) and shows the window.</summary>
+	/// <summary>
+	/// Runs the host on its own: opens the workbook files named (or a new workbook) and shows the
+	/// window. Arguments that name no file are captions of toolbar buttons: the host then clicks
+	/// them in turn, writes the active sheet's cells to standard output and shuts down.
+	/// </summary>
 	internal static class Host
 	{
 		[STAThread]
 		private static void Main(string[] args)
 		{
 			ApplicationClass application = new ApplicationClass();
-			foreach (string file in args)
-				application.Workbooks.Open(file);
-			if (args.Length == 0)
+			List<string> captions = new List<string>();
+			foreach (string arg in args)
+				if (File.Exists(arg))
+					application.Workbooks.Open(arg);
+				else
+					captions.Add(arg);
+			if (application.Workbooks.Count == 0)
 				application.Workbooks.Add();
-			application.Visible = true;
-			application.UserControl = true;
-			System.Windows.Forms.Application.Run(application.Window);
+			if (captions.Count == 0)
+			{
+				application.Visible = true;
+				application.UserControl = true;
+				System.Windows.Forms.Application.Run(application.Window);
+				return;
+			}
+			foreach (string caption in captions)
+				Click(application, caption);
+			List<KeyValuePair<long, Cell>> cells = application.ActiveWorkbook.ActiveWorksheet.Snapshot();
+			cells.Sort((a, b) => a.Key.CompareTo(b.Key));
+			foreach (KeyValuePair<long, Cell> cell in cells)
+				Console.WriteLine("{0}{1}\t{2}", Range.ColumnName((int)(cell.Key % 1024)), cell.Key / 1024, cell.Value.Value);
+			application.Quit();
+		}
+
+		/// <summary>Clicks the button with this caption on the first toolbar that has one.</summary>
+		private static void Click(Application application, string caption)
+		{
+			foreach (CommandBar bar in application.CommandBars)
+				foreach (CommandBarControl control in bar.Controls)
+					if (!bar.IsMenuBar && Changes.SameName(control.Caption, caption))
+					{
+						HostWindow.Execute(control);
+						return;
+					}
+			Console.Error.WriteLine("No toolbar has a button '{0}'.", caption);
 		}
 	}
 
@@ -285,7 +317,7 @@ namespace Microsoft.Office.Interop.Excel
 		}
 
 		/// <summary>A click runs the control; an error in an add-in's handler is reported, not raised.</summary>
-		private static void Execute(CommandBarControl control)
+		internal static void Execute(CommandBarControl control)
 		{
 			try
 			{
