@@ -72,36 +72,43 @@ namespace JalviVio.Tests
 			_watchdog = new System.Threading.Timer(_ =>
 			{
 				_failure = _failure ?? new TimeoutException("a window was left open");
-				foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+				foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
 					form.BeginInvoke(new Action(form.Close));
 			}, null, 60000, System.Threading.Timeout.Infinite);
 		}
 
+		/// <summary>
+		/// Each answer is posted, so the timer (which does not tick inside its own handler) goes on
+		/// ticking in the modal loops that a step opens.
+		/// </summary>
 		void Poll()
 		{
 			foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
 			{
 				if (!form.Visible || !form.Modal || !_seen.Add(form))
 					continue;
+				Form window = form;
 				FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
 				if (text != null)
 				{
 					Messages.Add((string)text.GetValue(form));
 					MessageBoxButtons buttons = (MessageBoxButtons)form.GetType().GetField("msgbox_buttons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-					form.DialogResult = buttons == MessageBoxButtons.YesNo || buttons == MessageBoxButtons.YesNoCancel ? DialogResult.Yes : DialogResult.OK;
+					form.BeginInvoke(new Action(() => window.DialogResult = buttons == MessageBoxButtons.YesNo || buttons == MessageBoxButtons.YesNoCancel ? DialogResult.Yes : DialogResult.OK));
 					continue;
 				}
-				try
+				Action<Form> step = _steps.Count == 0 ? (f => { throw new InvalidOperationException("Unexpected window " + f.GetType().Name); }) : _steps.Dequeue();
+				form.BeginInvoke(new Action(() =>
 				{
-					if (_steps.Count == 0)
-						throw new InvalidOperationException("Unexpected window " + form.GetType().Name);
-					_steps.Dequeue()(form);
-				}
-				catch (Exception e)
-				{
-					_failure = _failure ?? e;
-					form.DialogResult = DialogResult.Cancel;
-				}
+					try
+					{
+						step(window);
+					}
+					catch (Exception e)
+					{
+						_failure = _failure ?? e;
+						window.DialogResult = DialogResult.Cancel;
+					}
+				}));
 			}
 		}
 

@@ -64,7 +64,8 @@ namespace JalviVio.Tests
 				}
 				XmlDocument doc = new XmlDocument();
 				report.SaveToXml(doc, info);
-				doc.Save(Source.In(name));
+				using (XmlTextWriter writer = new XmlTextWriter(Source.In(name), null))
+					doc.Save(writer);
 				return Source.In(name);
 			}
 
@@ -98,19 +99,20 @@ namespace JalviVio.Tests
 			{
 				_steps = new Queue<Func<Form, Action>>(steps);
 				Application.Idle += OnIdle;
+				Thread thread = Thread.CurrentThread;
 				_watchdog = new System.Threading.Timer(_ =>
 				{
 					TimedOut = true;
 					foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
-						form.BeginInvoke(new Action(form.Close));
+						form.BeginInvoke(new Action(() => { if (Thread.CurrentThread == thread) form.Close(); }));
 				}, null, 60000, Timeout.Infinite);
 			}
 
 			void OnIdle(object sender, EventArgs e)
 			{
-				Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
-				File.AppendAllText("/tmp/trace.txt", string.Join(",", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + ":" + f.Visible)) + " steps=" + _steps.Count + "\n");
-				Action act = _steps.Count == 0 || top == null ? null : _steps.Peek()(top);
+				Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => !f.InvokeRequired);
+				Action act = _steps.Count == 0 || top == null || !top.Visible ? null : _steps.Peek()(top);
+				File.AppendAllText("/tmp/trace2.txt", string.Join(",", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + ":" + f.Visible + ":" + f.Modal+ ":" + f.InvokeRequired)) + " steps=" + _steps.Count + " act=" + (act != null) + "\n");
 				if (act == null)
 					return;
 				_steps.Dequeue();
@@ -277,8 +279,6 @@ namespace JalviVio.Tests
 					Dialogs.On<SelectDistinctForm>(form =>
 					{
 						((DataTable)Dialogs.Field(form, "_dataTable")).Rows[1][1] = true;
-						File.AppendAllText("/tmp/trace.txt", "rows=" + ((DataTable)Dialogs.Field(form, "_dataTable")).Rows.Count + " qf=" + (Dialogs.Field(form, "_queryFile") != null) + "\n");
-						MessageBox.Show("probe");
 						Dialogs.Click(form, "bCreateTable");
 					})))
 					Click(excel, "Select &Distinct...");
@@ -287,6 +287,109 @@ namespace JalviVio.Tests
 				Assert.Equal(new[] { "Mountain Tea", "Olive Oil", "Rye Crackers", "Smoked Salmon", "Alpine Cheese", "Dark Chocolate", "" },
 					Enumerable.Range(2, 7).Select(row => Cell(excel, "A" + row)));
 				Assert.Equal("Beverages", Cell(excel, "B2"));
+				excel.Quit();
+			}
+		}
+
+		[Fact]
+		public void EditSqlChangesTheQueryOfTheTableUnderTheCellAndRestoresAnInvalidOne()
+		{
+			using (AddInInstall install = new AddInInstall())
+			using (MessageBoxes messages = new MessageBoxes())
+			{
+				Excel.Application excel = new Excel.ApplicationClass();
+				excel.Workbooks.Add(Missing.Value);
+				Excel.QueryTable table = Export(excel, install.Source.Info, "SELECT CompanyName FROM Customers", "");
+				string shown = null;
+				using (new Dialogs(Dialogs.On<CreateExcelReportUsingQuery>(form =>
+				{
+					shown = form.SQLCommand;
+					form.SQLCommand = "SELECT CompanyName, City FROM Customers ORDER BY City";
+					Dialogs.Click(form, "bOK");
+				})))
+					Click(excel, "Edit &Sql Statement...");
+				Assert.Equal("SELECT CompanyName FROM Customers", shown);
+				Assert.Equal(new[] { "City", "Cork", "Innsbruck" }, new[] { "B1", "B2", "B3" }.Select(cell => Cell(excel, cell)));
+
+				using (new Dialogs(Dialogs.On<CreateExcelReportUsingQuery>(form =>
+				{
+					form.SQLCommand = "SELECT NoSuchColumn FROM Customers";
+					Dialogs.Click(form, "bOK");
+				})))
+					Click(excel, "Edit &Sql Statement...");
+				Assert.Contains("The SQL Query modifications were invalid.  Restoring previous SQL Query.", messages.Text);
+				Assert.Equal("SELECT CompanyName, City FROM Customers ORDER BY City", table.CommandText);
+				Assert.Equal("Cork", Cell(excel, "B2"));
+
+				((Excel.Worksheet)excel.ActiveSheet).get_Range("E20", Missing.Value).Select();
+				Click(excel, "Edit &Sql Statement...");
+				Assert.Contains("No Query or Pivot Table in current cell.", messages.Text);
+				excel.Quit();
+			}
+		}
+
+		[Fact]
+		public void CrossDatabaseMergePutsTheRowsOfTwoReportsOnTwoSourcesIntoTheSheet()
+		{
+			using (SampleSource branch = new SampleSource())
+			{
+				DataSourceInfo branchInfo = branch.NewInfo("Branch");
+				using (AddInInstall install = new AddInInstall(branchInfo))
+				{
+					string products = install.SaveReport(install.Source, install.Source.Info, "products.dsf", "Products.ProductName as Name", "Products.Category");
+					string customers = install.SaveReport(branch, branchInfo, "customers.dsf", "Customers.CompanyName as Name", "Customers.Country");
+					Excel.Application excel = new Excel.ApplicationClass();
+					excel.Workbooks.Add(Missing.Value);
+					using (new Dialogs(
+						Dialogs.On<DatabaseMerge>(form => Dialogs.Click(form, "btnBrowseLeft")),
+						Dialogs.Opens(products),
+						Dialogs.On<DatabaseMerge>(form => Dialogs.Click(form, "btnBrowseRight")),
+						Dialogs.Opens(customers),
+						Dialogs.On<DatabaseMerge>(form => Dialogs.Click(form, "bMerge"))))
+						Click(excel, "Cross Database &Merge...");
+
+					Assert.Equal(new[] { "Name", "Category", "Country" }, new[] { "A1", "B1", "C1" }.Select(cell => Cell(excel, cell)));
+					Assert.Equal(new[] { "Mountain Tea", "Beverages", "" }, new[] { "A2", "B2", "C2" }.Select(cell => Cell(excel, cell)));
+					Assert.Equal(new[] { "Alpine Outfitters", "", "Austria" }, new[] { "A12", "B12", "C12" }.Select(cell => Cell(excel, cell)));
+					Assert.Equal(new[] { "Green Valley Co-op", "" }, new[] { "A19", "A20" }.Select(cell => Cell(excel, cell)));
+					excel.Quit();
+				}
+			}
+		}
+
+		[Fact]
+		public void LaunchDataLinksStartsTheProgramFromExcelForAnExportedTable()
+		{
+			using (AddInInstall install = new AddInInstall())
+			using (MessageBoxes messages = new MessageBoxes())
+			{
+				Excel.Application excel = new Excel.ApplicationClass();
+				excel.Workbooks.Add(Missing.Value);
+				Excel.QueryTable table = Export(excel, install.Source.Info, "SELECT CompanyName FROM Customers", install.Source.In("customers.dsf"));
+				Assert.Equal(install.Source.In("customers.dsf"), TableNameBuilder.GetFileName(table.Name));
+
+				Click(excel, "Launch Data&Links...");
+
+				Assert.Equal("startedfromexcel", File.ReadAllText(install.Source.In("arguments")).Trim());
+				Assert.DoesNotContain("Excel Add-In Error", messages.Text);
+				Assert.Equal(Excel.XlMousePointer.xlDefault, excel.Cursor);
+				excel.Quit();
+			}
+		}
+
+		[Fact]
+		public void UninstallMessageRemovesTheToolbar()
+		{
+			using (new AddInInstall())
+			{
+				Excel.Application excel = new Excel.ApplicationClass();
+				KeyValueTextMessage message = new KeyValueTextMessage();
+				message.CommandType = JalviVio.BIExcelTools.Commands.CommandType.Uninstall;
+				object progId = Connect.ADD_IN_NAME;
+				((IMessageHandler)excel.COMAddIns.Item(ref progId).Object).HandleMessage(message);
+
+				Assert.Throws<ArgumentException>(() => excel.CommandBars["SolmeTra"]);
+				Assert.NotNull(excel.CommandBars.ActiveMenuBar.Controls["Data&Links"]);
 				excel.Quit();
 			}
 		}

@@ -40,7 +40,7 @@ namespace JalviVio.DataNavigatorInterface.Forms
 			this.lblVersion.Location = new System.Drawing.Point(18, 56);
 			this.lblVersion.Name = "lblVersion";
 			this.lblVersion.Size = new System.Drawing.Size(262, 16);
-			this.lblVersion.Text = "Version " + Application.ProductVersion;
+			this.lblVersion.Text = "Version " + typeof(About).Assembly.GetName().Version;
 			// 
 			// btnOK
 			// 
