@@ -85,7 +85,7 @@ namespace JalviVio.Tests
 		{
 			foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
 			{
-				if (!form.Visible || !form.Modal || !_seen.Add(form))
+				if (form.InvokeRequired || !form.Visible || !form.Modal || !_seen.Add(form))
 					continue;
 				Form window = form;
 				FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -93,7 +93,7 @@ namespace JalviVio.Tests
 				{
 					Messages.Add((string)text.GetValue(form));
 					MessageBoxButtons buttons = (MessageBoxButtons)form.GetType().GetField("msgbox_buttons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-					form.BeginInvoke(new Action(() => window.DialogResult = buttons == MessageBoxButtons.YesNo || buttons == MessageBoxButtons.YesNoCancel ? DialogResult.Yes : DialogResult.OK));
+					form.BeginInvoke(new Action(() => window.DialogResult = buttons == MessageBoxButtons.YesNo ? DialogResult.Yes : DialogResult.OK));
 					continue;
 				}
 				Action<Form> step = _steps.Count == 0 ? (f => { throw new InvalidOperationException("Unexpected window " + f.GetType().Name); }) : _steps.Dequeue();
@@ -130,20 +130,19 @@ namespace JalviVio.Tests
 		/// <summary>Runs the handler a button of the form calls.</summary>
 		public static void Click(object form, string handler)
 		{
-			try
-			{
-				form.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
-			}
-			catch (TargetInvocationException e)
-			{
-				throw e.InnerException;
-			}
+			form.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
 		}
 	}
 
 	[Collection("Program folder")]
 	public class DataSourceTests
 	{
+		public DataSourceTests()
+		{
+			// Read before the add-in's tests load System.Web, which empties AppSettings under the test host.
+			Assert.NotNull(ConfigurationManager.Instance.MenuFile);
+		}
+
 		static DataNavigatorUserInterface Start()
 		{
 			return new DataNavigatorUserInterface(null, new string[0]);
@@ -247,7 +246,11 @@ namespace JalviVio.Tests
 					Assert.Equal(0, DialogUser.Get<Infragistics.Win.UltraWinTabControl.UltraTabControl>(wizard, "utcDataSourceInfo").ActiveTab.Index);
 					DialogUser.Click(wizard, "bCancel_Click");
 				}))
-					Menu(ui, "&DataSources", "&New DataSource...");
+				{
+					ToolBar bar = DialogUser.Get<ToolBar>(ui, "tbMain");
+					ToolBarButton button = bar.Buttons[(int)DataNavigatorUserInterface.ToolbarIndex.NewDataSource];
+					ui.GetType().GetMethod("tbMain_ButtonClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ui, new object[] { bar, new ToolBarButtonClickEventArgs(button) });
+				}
 				Assert.Equal(new[] { "Please enter a DataSource Name.", "The DataSource name entered is a duplicate of an existing DataSource name.  Please enter a unique DataSource name." }, user.Messages);
 				Assert.Single(ui.DataSourcesTreeView.Nodes.Cast<UltraTreeNode>().SelectMany(p => p.Nodes.Cast<UltraTreeNode>()));
 			}
@@ -293,7 +296,7 @@ namespace JalviVio.Tests
 					DataNavigatorUserInterface ui = Start();
 					using (new DialogUser(dialog =>
 					{
-						DialogUser.Get<NumericUpDown>(dialog, "nudConnetionTimeOut").Value = 42;
+						DialogUser.Get<NumericUpDown>(dialog, "nudConnetionTimeOut").Value = 17;
 						DialogUser.Get<CheckBox>(dialog, "chkLimitQuerySize").Checked = true;
 						DialogUser.Get<NumericUpDown>(dialog, "nudNoOfQueries").Value = 100;
 						foreach (string box in new[] { "chkShowSchemaErrors", "chkUseColumnDescriptions", "chkHoldConnectionsOpen", "chkUseANSI89", "chkImportRelatedTables" })
@@ -305,18 +308,18 @@ namespace JalviVio.Tests
 
 					DataNavigatorUserInterface restarted = Start();
 					UserPreferences preferences = restarted.UserPreferences;
-					Assert.Equal(42, preferences.ConnectionTimeOut);
+					Assert.Equal(17, preferences.ConnectionTimeOut);
 					Assert.Equal(100, preferences.MaxNumberOfRows);
 					Assert.True(preferences.ShowSchemaErrors && preferences.UseColumnDescriptions && preferences.HoldConnectionsOpen && preferences.UseANSI89 && preferences.ImportRelatedTables);
 					Assert.True(AdoUtility.PreserveConnection);
 
 					Node(restarted, "Sample").Selected = true;
-					Assert.Equal(42, restarted.DataSourceInfo.TimeOut);
+					Assert.Equal(17, restarted.DataSourceInfo.TimeOut);
 					foreach (string field in new[] { "Customers.CompanyName", "Orders.OrderDate" })
 						AddField(restarted, field);
 					string sql = restarted.BuildSqlStatement(false, false, false);
-					Assert.DoesNotContain("JOIN", sql.ToUpperInvariant());
-					Assert.Contains("100", sql);
+					Assert.StartsWith("SELECT Top 100 ", sql);
+					Assert.Contains("FROM [Customers], [Orders] \nWHERE [Customers].[CustomerID] = [Orders].[CustomerID]", sql.Replace("\r", ""));
 				}
 				finally
 				{

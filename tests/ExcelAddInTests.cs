@@ -92,6 +92,7 @@ namespace JalviVio.Tests
 		{
 			readonly Queue<Func<Form, Action>> _steps;
 			readonly System.Threading.Timer _watchdog;
+			readonly List<Form> _acting = new List<Form>();
 			public bool TimedOut;
 			Exception _error;
 
@@ -105,28 +106,29 @@ namespace JalviVio.Tests
 					TimedOut = true;
 					foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
 						form.BeginInvoke(new Action(() => { if (Thread.CurrentThread == thread) form.Close(); }));
-				}, null, 60000, Timeout.Infinite);
+				}, null, 60000, 10000);
 			}
 
 			void OnIdle(object sender, EventArgs e)
 			{
 				Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => !f.InvokeRequired);
-				Action act = _steps.Count == 0 || top == null || !top.Visible ? null : _steps.Peek()(top);
-				File.AppendAllText("/tmp/trace2.txt", string.Join(",", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + ":" + f.Visible + ":" + f.Modal+ ":" + f.InvokeRequired)) + " steps=" + _steps.Count + " act=" + (act != null) + "\n");
+				Action act = _steps.Count == 0 || top == null || !top.Visible || _acting.Contains(top) ? null : _steps.Peek()(top);
 				if (act == null)
 					return;
 				_steps.Dequeue();
-				top.BeginInvoke(new Action(() =>
+				_acting.Add(top);
+				try
 				{
-					try
-					{
-						act();
-					}
-					catch (Exception error)
-					{
-						_error = _error ?? error;
-					}
-				}));
+					act();
+				}
+				catch (Exception error)
+				{
+					_error = _error ?? error;
+				}
+				finally
+				{
+					_acting.Remove(top);
+				}
 			}
 
 			/// <summary>A step for a dialog of type T.</summary>
@@ -175,7 +177,7 @@ namespace JalviVio.Tests
 		}
 
 		/// <summary>Collects what the Win32 stand-in's message boxes write to standard error.</summary>
-		sealed class MessageBoxes : IDisposable
+		internal sealed class MessageBoxes : IDisposable
 		{
 			[DllImport("libc")] static extern int dup(int fd);
 			[DllImport("libc")] static extern int dup2(int fd, int fd2);

@@ -249,9 +249,13 @@ namespace JalviVio.DataNavigatorInterface
                 {
                     Commands.SaveReportCommand saveReport = new Commands.SaveReportCommand(form);
                     saveReport.Execute();
+                    sqlFilePath = saveReport.DsfXmlString;
                 }
                 // Make sure the query file name has been saved...
                 queryFileName = form.QueryFileName;
+                // An unchanged query is the text of its saved file.
+                if (sqlFilePath.Length == 0 && queryFileName.Length != 0)
+                    sqlFilePath = System.IO.File.ReadAllText(queryFileName);
 
                 // Set output data options
                 outputMode = ExcelUtility.ExcelReportDataType.EmbededData;

@@ -149,7 +149,7 @@ namespace JalviVio.DataNavigatorInterface.Controls
             ultraGrid.DisplayLayout.AutoFitColumns = true;
             ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Table, CultureInfo.InvariantCulture)].Style = ColumnStyle.Default;
             ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Field, CultureInfo.InvariantCulture)].Style = ColumnStyle.Edit;
-            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Table, CultureInfo.InvariantCulture)].Style = ColumnStyle.Default;
+            ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.Alias, CultureInfo.InvariantCulture)].Style = ColumnStyle.Default;
             ultraGrid.DisplayLayout.Bands[0].Columns[Convert.ToInt32(SelectionDataTableColumns.SortType, CultureInfo.InvariantCulture)].Style = ColumnStyle.DropDownList;
             // InitializeLayout can run more than once. The Exists check keeps a second list under
             // the same key from being added. The width is set only on that first pass.

@@ -448,7 +448,7 @@ namespace JalviVio.DataNavigatorInterface.Forms
 
             this.FillListBox();
 
-            _criteriaValue = _criteriaDataRow[Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.Criteria, CultureInfo.InvariantCulture)].ToString();
+            _criteriaValue = _criteriaDataRow[Convert.ToInt32(ReportEngine.CriteriaDataTableColumns.Value, CultureInfo.InvariantCulture)].ToString();
 
             switch (_criteria.CriteriaType)
             {

@@ -2795,7 +2795,7 @@ namespace JalviVio.DataNavigatorInterface.Forms
 					// node, it is made active so that selection and check state agree.
 					EnableButtons();
 
-					if ( e.TreeNode.FullPath != DataSourcesTreeView.ActiveNode.FullPath )
+					if ( DataSourcesTreeView.ActiveNode == null || e.TreeNode.FullPath != DataSourcesTreeView.ActiveNode.FullPath )
 					{
 						if ( DataSourcesTreeView.SelectedNodes.Count > 0 )
 						{
