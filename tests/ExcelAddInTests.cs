@@ -93,7 +93,8 @@ namespace JalviVio.Tests
 			readonly Queue<Func<Form, Action>> _steps;
 			readonly System.Threading.Timer _watchdog;
 			readonly List<Form> _acting = new List<Form>();
-			public bool TimedOut;
+			bool _timedOut;
+			string _leftOpen = "";
 			Exception _error;
 
 			public Dialogs(params Func<Form, Action>[] steps)
@@ -103,9 +104,15 @@ namespace JalviVio.Tests
 				Thread thread = Thread.CurrentThread;
 				_watchdog = new System.Threading.Timer(_ =>
 				{
-					TimedOut = true;
+					_timedOut = true;
 					foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
-						form.BeginInvoke(new Action(() => { if (Thread.CurrentThread == thread) form.Close(); }));
+						form.BeginInvoke(new Action(() =>
+						{
+							if (Thread.CurrentThread != thread)
+								return;
+							_leftOpen += form.Text + ": " + string.Join(" ", Controls(form).Select(c => c.Text)) + "; ";
+							form.Close();
+						}));
 				}, null, 60000, 10000);
 			}
 
@@ -137,13 +144,16 @@ namespace JalviVio.Tests
 				return form => form is T ? () => act((T)form) : (Action)null;
 			}
 
-			/// <summary>The file dialog: types the path into the file name box and presses Open.</summary>
+			/// <summary>The file dialog: goes to the file's folder, then opens the file, by typing each into the file name box and pressing Open.</summary>
 			public static Func<Form, Action> Opens(string path)
 			{
 				return form => form.GetType().DeclaringType != typeof(CommonDialog) ? null : (Action)(() =>
 				{
-					Controls(form).OfType<ComboBox>().First(box => box.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
-					Controls(form).OfType<Button>().First(b => b.Text.Replace("&", "") == "Open").PerformClick();
+					foreach (string text in new[] { Path.GetDirectoryName(path), Path.GetFileName(path) })
+					{
+						Controls(form).OfType<ComboBox>().First(box => box.DropDownStyle == ComboBoxStyle.DropDown).Text = text;
+						Controls(form).OfType<Button>().First(b => b.Text.Replace("&", "") == "Open").PerformClick();
+					}
 				});
 			}
 
@@ -171,7 +181,7 @@ namespace JalviVio.Tests
 				_watchdog.Dispose();
 				if (_error != null)
 					throw new TargetInvocationException(_error);
-				Assert.False(TimedOut, "a dialog was left open");
+				Assert.False(_timedOut, "dialogs left open: " + _leftOpen);
 				Assert.Empty(_steps);
 			}
 		}

@@ -198,7 +198,8 @@ namespace JalviVio.Tests
 				Assert.Equal(new[] { "A datasource must be selected before query can execute.  Please select a datasource and try again." }, user.Messages);
 
 				ui.DataSourcesTreeView.Nodes.Cast<UltraTreeNode>().SelectMany(p => p.Nodes.Cast<UltraTreeNode>()).Single(n => n.Text == "Sample").Selected = true;
-				foreach (string sql in new[] { "SELECT City FROM Customers ORDER BY City", "SELECT NoSuchColumn FROM Customers" })
+				Action<string> exportSql = sql =>
+				{
 					using (new DialogUser(query =>
 					{
 						DialogUser.Get<TextBox>(query, "txtSQL").Text = sql;
@@ -206,12 +207,18 @@ namespace JalviVio.Tests
 						query.Close();
 					}, Choose(false, true, false, NewWorkbook)))
 						Export(ui, "Excel using S&QL...");
-
-				Excel.QueryTable table = hosts.Started.SelectMany(e => ((Excel.Worksheet)e.ActiveSheet).QueryTables.Cast<Excel.QueryTable>()).Single();
-				Assert.Equal(2, hosts.Started.Count);
+				};
+				exportSql("SELECT City FROM Customers ORDER BY City");
+				Excel.Worksheet sheet = (Excel.Worksheet)hosts.Started.Single().ActiveSheet;
+				Excel.QueryTable table = sheet.QueryTables.Item(1);
 				Assert.Equal("SELECT City FROM Customers ORDER BY City", table.CommandText);
 				Assert.Equal("ExternalData_1", table.Name);
-				Assert.Equal(new[] { "City", "Cork" }, new[] { "A1", "A2" }.Select(a => Text(table.Destination.Worksheet, a)));
+				Assert.Equal(new[] { "City", "Cork" }, new[] { "A1", "A2" }.Select(a => Text(sheet, a)));
+				// Its workbook has the same name as the next one (Book1): closed, as the running-object table finds only the first.
+				sheet.Application.Quit();
+
+				exportSql("SELECT NoSuchColumn FROM Customers");
+				Assert.Equal("", Text(hosts.Started.Single().ActiveSheet, "A1"));
 				Assert.Contains("An error has occurred creating the Query Table.", boxes.Text);
 				Assert.Contains("no such column: NoSuchColumn", boxes.Text);
 			}

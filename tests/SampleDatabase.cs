@@ -1,6 +1,10 @@
 using System;
 using System.IO;
 using JalviVio.BEL;
+using Xunit;
+
+// The windows under test share the program folder, the registry and one message loop: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace JalviVio.Tests
 {

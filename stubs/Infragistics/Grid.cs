@@ -342,7 +342,7 @@ namespace Infragistics.Win.UltraWinGrid
 			ColumnHeadersHeight = lines * (Font.Height + 2) + 6;
 			for (int i = 0; i < Columns.Count; i++) ApplyColumn(i);
 			// Columns fitted to the width leave nothing to scroll to: show them from the first.
-			if (_layout.AutoFitColumns && HorizontalScrollingOffset != 0) HorizontalScrollingOffset = 0;
+			if (_layout.AutoFitColumns && HorizontalScrollBar.Value != 0) { HorizontalScrollBar.Value = 0; OnResize(EventArgs.Empty); }
 		}
 
 		// ---- values ----

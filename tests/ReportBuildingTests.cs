@@ -1,0 +1,411 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Infragistics.Win;
+using Infragistics.Win.UltraWinGrid;
+using Infragistics.Win.UltraWinTree;
+using JalviVio.BEL;
+using JalviVio.DataNavigatorInterface;
+using JalviVio.DataNavigatorInterface.Controls;
+using JalviVio.DataNavigatorInterface.Forms;
+using JalviVio.ReportEngine;
+using JalviVio.ReportEngine.LegacyReportReader;
+using Xunit;
+
+namespace JalviVio.Tests
+{
+	/// <summary>
+	/// Building a report in the Data Navigator on the Sample source: the selection, criteria and
+	/// relationship grids, preview, SQL, report files, CSV/XML export and the ReadyReports columns.
+	/// </summary>
+	[Collection("Program folder")]
+	public class ReportBuildingTests
+	{
+		const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+		const int Select = 0, Criteria = 1;
+
+		static DataNavigatorUserInterface Start(params string[] args)
+		{
+			DataNavigatorUserInterface ui = new DataNavigatorUserInterface(null, args);
+			ui.DataSourcesTreeView.Nodes.Cast<UltraTreeNode>().SelectMany(p => p.Nodes.Cast<UltraTreeNode>()).Single(n => n.Text == "Sample").Selected = true;
+			return ui;
+		}
+
+		static void Menu(Form ui, string menu, string item, string sub = null)
+		{
+			MenuItem found = ui.Menu.MenuItems.Cast<MenuItem>().Single(m => m.Text == menu).MenuItems.Cast<MenuItem>().Single(m => m.Text == item);
+			(sub == null ? found : found.MenuItems.Cast<MenuItem>().Single(m => m.Text == sub)).PerformClick();
+		}
+
+		/// <summary>Selects a table ("Orders") or field ("Orders.OrderDate") node in the schema tree.</summary>
+		static UltraTreeNode Pick(DataNavigatorUserInterface ui, string path)
+		{
+			string[] parts = path.Split('.');
+			UltraTreeNode node = ui.SchemaTreeView.TreeView.Nodes[0].Nodes.Cast<UltraTreeNode>().Single(n => n.Text == "Tables").Nodes.Cast<UltraTreeNode>().Single(n => n.Text == parts[0]);
+			if (parts.Length > 1)
+			{
+				node.Expanded = true;
+				node = node.Nodes.Cast<UltraTreeNode>().Single(n => n.Text == parts[1]);
+			}
+			ui.SchemaTreeView.TreeView.SelectedNodes.Clear();
+			node.Selected = true;
+			return node;
+		}
+
+		/// <summary>The schema tree's context menu on the picked nodes: 0 Selection, 1 Criteria, 2 Relationship.</summary>
+		static void Add(DataNavigatorUserInterface ui, int grid, params string[] paths)
+		{
+			foreach (string path in paths)
+			{
+				Pick(ui, path);
+				ui.SchemaTreeViewContextMenu.MenuItems[grid].PerformClick();
+			}
+		}
+
+		static string[] Headers(UltraGrid grid)
+		{
+			return ((DataGridView)grid).Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).Select(c => c.HeaderText).ToArray();
+		}
+
+		static void Raise(Control control, string method, EventArgs e)
+		{
+			typeof(Control).GetMethod(method, Private).Invoke(control, new object[] { e });
+		}
+
+		/// <summary>Answers the file dialog: goes to the file's folder, types its name, presses Save/Open.</summary>
+		static Action<Form> FileChosen(string path)
+		{
+			return form =>
+			{
+				object dialog = form.GetType().GetField("owner", Private).GetValue(form);
+				object view = typeof(FileDialog).GetField("mwfFileView", Private).GetValue(dialog);
+				view.GetType().GetMethod("ChangeDirectory", new[] { typeof(object), typeof(string) }).Invoke(view, new object[] { null, Path.GetDirectoryName(path) });
+				((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Private).GetValue(dialog)).Text = Path.GetFileName(path);
+				((Button)typeof(FileDialog).GetField("openSaveButton", Private).GetValue(dialog)).PerformClick();
+			};
+		}
+
+		static Action<Form> Values(params string[] picked)
+		{
+			return dialog =>
+			{
+				ListBox values = DialogUser.Get<ListBox>(dialog, "lbValues");
+				foreach (string value in picked)
+					values.SetSelected(values.Items.IndexOf(value), true);
+				DialogUser.Click(dialog, "cmdOk_Click");
+			};
+		}
+
+		static DataRow Row(DataTable table, int index) { return table.Rows[index]; }
+
+		[Fact]
+		public void SelectionTakesTablesAndFieldsAndItsRowsMoveAndCarryAliasSortAndVisible()
+		{
+			using (new ProgramFolder())
+			{
+				DataNavigatorUserInterface ui = Start();
+				UltraTree tree = ui.SchemaTreeView.TreeView;
+				Pick(ui, "Customers");
+				// The tree's drag hands its selected nodes to the grid's drop.
+				Raise(ui.SelectionGrid, "OnDragDrop", new DragEventArgs(new DataObject(tree.SelectedNodes), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
+				Add(ui, Select, "Orders.OrderDate");
+				SelectionDataTable selection = ui.ReportDataSet.SelectionDataTable;
+				Assert.Equal(7, selection.Rows.Count);
+				Assert.Equal(new[] { "Field", "Alias", "Table", "Sort Type", "Visible" }, Headers(ui.SelectionGrid));
+				Assert.Equal("Customers.CustomerID", Row(ui.ReportDataSet.RelationshipDataTable, 0)[(int)RelationshipDataTableColumns.PrimaryColumn]);
+
+				ContextMenu menu = ui.SelectionGrid.ContextMenu;
+				ui.SelectionGrid.ActiveRow = ui.SelectionGrid.Rows[6];
+				menu.MenuItems[0].PerformClick();
+				Assert.Equal("OrderDate", Row(selection, 5)[(int)SelectionDataTableColumns.Field]);
+				menu.MenuItems[1].PerformClick();
+				Assert.Equal("OrderDate", Row(selection, 6)[(int)SelectionDataTableColumns.Field]);
+				ui.SelectionGrid.ActiveRow = ui.SelectionGrid.Rows[0];
+				menu.MenuItems[2].PerformClick();
+				Assert.Equal("CompanyName", Row(selection, 0)[(int)SelectionDataTableColumns.Field]);
+
+				ValueList sorts = (ValueList)ui.SelectionGrid.DisplayLayout.Bands[0].Columns[(int)SelectionDataTableColumns.SortType].ValueList;
+				Row(selection, 0)[(int)SelectionDataTableColumns.Alias] = "Company";
+				Row(selection, 0)[(int)SelectionDataTableColumns.SortType] = sorts.ValueListItems.Cast<ValueListItem>().Single(i => i.DisplayText == "Descending").DataValue;
+				Row(selection, 4)[(int)SelectionDataTableColumns.Visible] = false;
+				string sql = ui.BuildSqlStatement(false, false, false);
+				Assert.StartsWith("SELECT [Customers].[CompanyName] AS [Company], ", sql);
+				Assert.DoesNotContain("[Phone]", sql);
+				Assert.EndsWith("ORDER BY [Customers].[CompanyName] DESC", sql.Trim());
+			}
+		}
+
+		[Fact]
+		public void CriteriaTakeDatabaseValuesAndAreGroupedWithParenthesesAndOr()
+		{
+			using (new ProgramFolder())
+			{
+				DataNavigatorUserInterface ui = Start();
+				Add(ui, Select, "Customers");
+				Add(ui, Criteria, "Customers.Country");
+				CriteriaDataTable criteria = ui.ReportDataSet.CriteriaDataTable;
+				using (new DialogUser(Values("Germany"), again =>
+				{
+					Assert.Equal("Germany", DialogUser.Get<ListBox>(again, "lbValues").SelectedItem);
+					again.Close();
+				}))
+				{
+					CriteriaUltraGrid.LaunchCriteriaValueDialog(ui.CriteriaGrid, ui, 0);
+					CriteriaUltraGrid.LaunchCriteriaValueDialog(ui.CriteriaGrid, ui, 0);
+				}
+				Add(ui, Criteria, "Customers.City");
+				Assert.Equal("AND", Row(criteria, 0)[(int)CriteriaDataTableColumns.AndOr]);
+				ValueList operators = (ValueList)ui.CriteriaGrid.DisplayLayout.Bands[0].Columns[(int)CriteriaDataTableColumns.Criteria].ValueList;
+				Row(criteria, 1)[(int)CriteriaDataTableColumns.Criteria] = operators.ValueListItems.Cast<ValueListItem>().Single(i => i.DisplayText == "is one of").DataValue;
+				using (new DialogUser(Values("Kiel", "Lyon")))
+					CriteriaUltraGrid.LaunchCriteriaValueDialog(ui.CriteriaGrid, ui, 1);
+				Assert.Equal(new[] { "Field", "Criteria", "Value", "AND/OR" }, Headers(ui.CriteriaGrid));
+
+				string preview = null;
+				using (new DialogUser(grouping =>
+				{
+					Row(criteria, 0)[(int)CriteriaDataTableColumns.LeftParenthesis] = "(";
+					Row(criteria, 0)[(int)CriteriaDataTableColumns.AndOr] = "OR";
+					Row(criteria, 1)[(int)CriteriaDataTableColumns.RightParenthesis] = ")";
+					DialogUser.Click(grouping, "_criteriaGrid_AfterExitEditMode");
+					preview = DialogUser.Get<RichTextBox>(grouping, "criteriaPreview").Text;
+					DialogUser.Click(grouping, "cmdOk_Click");
+				}))
+					ui.CriteriaGrid.ContextMenu.MenuItems[0].PerformClick();
+				Assert.Equal("( [Customers].[Country] = 'Germany' OR\n[Customers].[City] IN ('Kiel','Lyon') )", preview.Trim());
+				Assert.Contains("WHERE ( [Customers].[Country] = 'Germany' OR [Customers].[City] IN ('Kiel','Lyon') )", ui.BuildSqlStatement(false, false, false));
+			}
+		}
+
+		[Fact]
+		public void ValidationNamesTheCriteriaRowThatLacksAValueOrAndOrAndUnbalancedParentheses()
+		{
+			using (new ProgramFolder())
+			{
+				DataNavigatorUserInterface ui = Start();
+				Assert.Contains("until a query has been created", Assert.Throws<ValidateReportException>(() => ValidateReport.Validate(ui)).Message);
+				Add(ui, Select, "Customers.City");
+				Add(ui, Criteria, "Customers.Country");
+				DataRow country = Row(ui.ReportDataSet.CriteriaDataTable, 0);
+				Assert.Equal("Action cannot be performed until all Criteria rows have a value in the 'Value' column. Add a value to row 1 - 'Country' prior to using this action.", Assert.Throws<ValidateReportException>(() => ValidateReport.Validate(ui)).Message);
+				country[(int)CriteriaDataTableColumns.Criteria] = "IS NULL";
+				ValidateReport.Validate(ui);
+				Add(ui, Criteria, "Customers.City");
+				country[(int)CriteriaDataTableColumns.AndOr] = "";
+				Row(ui.ReportDataSet.CriteriaDataTable, 1)[(int)CriteriaDataTableColumns.Value] = "Kiel";
+				Assert.Contains("Add a condition to row 1 - 'Country'", Assert.Throws<ValidateReportException>(() => ValidateReport.Validate(ui)).Message);
+				country[(int)CriteriaDataTableColumns.AndOr] = "AND";
+				country[(int)CriteriaDataTableColumns.LeftParenthesis] = "((";
+				Assert.Contains("mismatched number of parenthesis", Assert.Throws<ValidateReportException>(() => ValidateReport.Validate(ui)).Message);
+				Row(ui.ReportDataSet.SelectionDataTable, 0)[(int)SelectionDataTableColumns.Visible] = false;
+				Assert.Contains("at least one row in Selection", Assert.Throws<ValidateReportException>(() => ValidateReport.Validate(ui)).Message);
+			}
+		}
+
+		[Fact]
+		public void RelationshipsAreAddedEditedRemovedAndImportedFromForeignKeys()
+		{
+			using (new ProgramFolder())
+			{
+				DataNavigatorUserInterface ui = Start();
+				Add(ui, Select, "Customers.CompanyName", "OrderDetails.Quantity");
+				RelationshipDataTable relationships = ui.ReportDataSet.RelationshipDataTable;
+				Assert.Equal(0, relationships.Rows.Count);
+				ContextMenu menu = ui.RelationshipGrid.ContextMenu;
+				DialogUser user;
+				using (user = new DialogUser(properties =>
+				{
+					DialogUser.Get<ComboBox>(properties, "cbLeftTable").SelectedItem = "Customers";
+					DialogUser.Get<ComboBox>(properties, "cbRightTable").SelectedItem = "Orders";
+					DialogUser.Get<ComboBox>(properties, "cbRightField").SelectedItem = "CustomerID";
+					DialogUser.Click(properties, "cmdPropertyOk_Click");
+				}, declarative =>
+				{
+					UltraGrid found = DialogUser.Get<UltraGrid>(declarative, "declarativeRelationships");
+					Assert.Equal(3, found.Rows.Count);
+					DataTable listed = (DataTable)found.DataSource;
+					found.Rows[listed.Rows.IndexOf(listed.Select("[Left Side Column] = 'Orders.OrderID'").Single())].Selected = true;
+					DialogUser.Click(declarative, "cmdAdd_Click");
+					DialogUser.Click(declarative, "cmdExit_Click");
+				}))
+				{
+					menu.MenuItems[0].PerformClick();
+					menu.MenuItems[1].PerformClick();
+				}
+				Assert.Equal(new[] { "1 relationship(s) added." }, user.Messages);
+				Assert.Equal(new[] { "Left Side Column", "Operator", "Right Side Column" }, Headers(ui.RelationshipGrid));
+				Assert.Contains("INNER JOIN [OrderDetails] ON [Orders].[OrderID]=[OrderDetails].[OrderID]", ui.BuildSqlStatement(false, false, false));
+
+				ui.RelationshipGrid.ActiveRow = ui.RelationshipGrid.Rows[0];
+				using (new DialogUser(properties =>
+				{
+					Assert.Equal("CustomerID", DialogUser.Get<ComboBox>(properties, "cbRightField").SelectedItem);
+					DialogUser.Get<RadioButton>(properties, "rbLeftOuterJoin").Checked = true;
+					DialogUser.Click(properties, "cmdPropertyOk_Click");
+				}))
+					Raise(ui.RelationshipGrid, "OnDoubleClick", EventArgs.Empty);
+				Assert.Contains("[Customers] LEFT OUTER JOIN [Orders] ON [Customers].[CustomerID]=[Orders].[CustomerID]", ui.BuildSqlStatement(false, false, false));
+
+				ui.RelationshipGrid.ActiveRow = ui.RelationshipGrid.Rows[1];
+				menu.MenuItems[3].PerformClick();
+				Assert.Equal("Customers.CustomerID", Row(relationships, 0)[(int)RelationshipDataTableColumns.PrimaryColumn]);
+				Assert.Equal(1, relationships.Rows.Count);
+			}
+		}
+
+		[Fact]
+		public void PreviewShowsTheRowsUpToTheChosenLimitTheirXmlAndTheCount()
+		{
+			using (new ProgramFolder())
+			{
+				DataNavigatorUserInterface ui = Start();
+				Add(ui, Select, "Customers.CompanyName", "Products.ProductName");
+				DialogUser user;
+				using (user = new DialogUser())
+					Menu(ui, "&File", "&Preview");
+				Assert.StartsWith("There is no relation between tables", user.Messages.Single());
+				Assert.Equal(25, ui.PreviewGrid.Rows.Count);
+				Assert.Equal("25 of 80 row(s) in preview", ui.StatusBar.Panels["PreviewRowCount"].Text);
+				Assert.Contains("<CompanyName>Alpine Outfitters</CompanyName>", ui.XmlPreviewText);
+
+				DialogUser.Get<ContextMenu>(ui, "_previewLimitContextMenu").MenuItems[1].PerformClick();
+				Assert.True(ui.PreviewGrid.ContextMenu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Limit Preview to 100 Rows").Checked);
+				using (new DialogUser())
+					DialogUser.Click(ui, "cmdPreviewReport_Click");
+				Assert.Equal(80, ui.PreviewGrid.Rows.Count);
+				Assert.Equal("80 of 80 row(s) in preview", ui.StatusBar.Panels["PreviewRowCount"].Text);
+			}
+		}
+
+		[Fact]
+		public void ViewSqlShowsTheStatementTheReportRuns()
+		{
+			using (new ProgramFolder())
+			{
+				DataNavigatorUserInterface ui = Start();
+				Add(ui, Select, "Customers.CompanyName", "Orders.Freight");
+				string shown = null;
+				using (new DialogUser(view => { shown = DialogUser.Get<TextBox>(view, "txtSQL").Text; view.Close(); }))
+					Menu(ui, "&View", "View &SQL");
+				Assert.Equal(ui.BuildSqlStatement(false, false, false), shown);
+				Assert.Contains("FROM  ( [Customers] INNER JOIN [Orders] ON [Customers].[CustomerID]=[Orders].[CustomerID] )", shown);
+			}
+		}
+
+		[Fact]
+		public void ReportIsSavedAskedForOnNewAndOpenedAsDsfOrLegacyDrf()
+		{
+			using (ProgramFolder program = new ProgramFolder())
+			{
+				string first = Path.ChangeExtension(program.Database, ".first.dsf"), second = Path.ChangeExtension(program.Database, ".second.dsf"), legacy = Path.ChangeExtension(program.Database, ".drf");
+				DataNavigatorUserInterface ui = Start();
+				Add(ui, Select, "Customers.CompanyName");
+				Row(ui.ReportDataSet.SelectionDataTable, 0)[(int)SelectionDataTableColumns.Alias] = "Company";
+				DialogUser user;
+				using (user = new DialogUser(FileChosen(first)))
+					Menu(ui, "&File", "&Save...");
+				Assert.Equal("Query " + first + " was saved successfully.", user.Messages.Single());
+				Assert.EndsWith(Path.GetFileName(first), ui.Text);
+
+				Add(ui, Select, "Orders.Freight");
+				Assert.True(ui.Dirty);
+				ReportData old = new ReportData();
+				old.SetReportFieldsInfoFromReportFields(ui.ReportDataSet, DataSourceProvider.Access, "Sample");
+				new UiInfoSerializer().Serialize(old, legacy);
+				using (user = new DialogUser(FileChosen(second)))
+					Menu(ui, "&File", "&New");
+				Assert.StartsWith("The current query has been changed", user.Messages[0]);
+				Assert.True(File.Exists(second));
+				Assert.Equal(0, ui.ReportDataSet.SelectionDataTable.Rows.Count);
+
+				using (new DialogUser(FileChosen(first)))
+					Menu(ui, "&File", "&Open...");
+				Assert.Equal("Company", Row(ui.ReportDataSet.SelectionDataTable, 0)[(int)SelectionDataTableColumns.Alias]);
+
+				using (new DialogUser(FileChosen(legacy)))
+					Menu(ui, "&File", "&Open...");
+				Assert.Equal(new object[] { "CompanyName", "Freight" }, ui.ReportDataSet.SelectionDataTable.Rows.Cast<DataRow>().Select(r => r[(int)SelectionDataTableColumns.Field]));
+				Assert.Equal(1, ui.ReportDataSet.RelationshipDataTable.Rows.Count);
+			}
+		}
+
+		[Fact]
+		public void ReportNamedOnTheCommandLineOpensAndExitAsksToSaveItsChanges()
+		{
+			using (ProgramFolder program = new ProgramFolder())
+			{
+				DataNavigatorUserInterface first = Start();
+				Add(first, Select, "Customers.CompanyName", "Customers.City");
+				string file = Path.ChangeExtension(program.Database, ".dsf");
+				using (new DialogUser(FileChosen(file)))
+					Menu(first, "&File", "&Save...");
+
+				DataNavigatorUserInterface ui = new DataNavigatorUserInterface(null, new[] { "startedfromexcel", file });
+				ui.Show();
+				typeof(Form).GetMethod("OnActivated", Private).Invoke(ui, new object[] { EventArgs.Empty });
+				Assert.Equal(2, ui.ReportDataSet.SelectionDataTable.Rows.Count);
+				Assert.Equal(file, ui.QueryFileName);
+
+				Add(ui, Select, "Customers.Country");
+				File.Delete(file);
+				DialogUser user;
+				using (user = new DialogUser(FileChosen(file)))
+					Menu(ui, "&File", "E&xit");
+				Assert.StartsWith("The current query has been changed", user.Messages[0]);
+				Assert.True(ui.IsDisposed);
+				Assert.Contains("<Name>Country</Name>", File.ReadAllText(file));
+				foreach (Form guide in Application.OpenForms.OfType<QuickStart>().ToArray())
+					guide.Close();
+			}
+		}
+
+		[Fact]
+		public void CsvAndXmlExportsWriteTheQueryRows()
+		{
+			using (ProgramFolder program = new ProgramFolder())
+			{
+				DataNavigatorUserInterface ui = Start();
+				Add(ui, Select, "Customers.CompanyName", "Orders.Freight");
+				string csv = Path.ChangeExtension(program.Database, ".csv"), xml = Path.ChangeExtension(program.Database, ".xml");
+				using (new DialogUser(FileChosen(csv)))
+					Menu(ui, "&File", "&Export", "&CSV...");
+				using (new DialogUser(FileChosen(xml)))
+					Menu(ui, "&File", "&Export", "&XML...");
+				string[] lines = File.ReadAllLines(csv);
+				Assert.Equal("CompanyName,Freight", lines[0]);
+				Assert.Equal(13, lines.Length);
+				Assert.Equal(12, System.Xml.Linq.XDocument.Load(xml).Root.Elements().Count());
+			}
+		}
+
+		[Fact]
+		public void ReadyReportsToggleShowsAndHidesItsColumnsWhoseChoicesAreValidated()
+		{
+			using (new ProgramFolder())
+			{
+				DataNavigatorUserInterface ui = Start();
+				Add(ui, Select, "Orders.OrderDate", "Orders.Freight", "Orders.ShipCity");
+				ToolBar toolbar = DialogUser.Get<ToolBar>(ui, "tbMain");
+				ToolBarButtonClickEventArgs click = new ToolBarButtonClickEventArgs(toolbar.Buttons[(int)DataNavigatorUserInterface.ToolbarIndex.ReadyReports]);
+				MethodInfo onClick = typeof(ToolBar).GetMethod("OnButtonClick", Private);
+				onClick.Invoke(toolbar, new object[] { click });
+				Assert.Equal(new[] { "Field", "Alias", "Table", "Sort Type", "Visible", "Report\nBy", "RR\nOptions", "Quick\nSum", "Quick\nFind" }, Headers(ui.SelectionGrid));
+				Assert.True(ui.contextMenu_ExportToolbarOptions.MenuItems[0].Visible);
+
+				DataTable selection = ui.ReportDataSet.SelectionDataTable;
+				Assert.Contains("minimum required fields for ReadyReports", Assert.Throws<ValidateReportException>(() => ValidateReport.ValidateReadyReports(ui)).Message);
+				Row(selection, 2)[(int)SelectionDataTableColumns.ReportBy] = true;
+				Row(selection, 0)[(int)SelectionDataTableColumns.ReadyReportsOptions] = "Date";
+				Row(selection, 1)[(int)SelectionDataTableColumns.ReadyReportsOptions] = "Sum";
+				ValidateReport.ValidateReadyReports(ui);
+
+				onClick.Invoke(toolbar, new object[] { click });
+				Assert.Equal(new[] { "Field", "Alias", "Table", "Sort Type", "Visible" }, Headers(ui.SelectionGrid));
+				Assert.False(ui.contextMenu_ExportToolbarOptions.MenuItems[0].Visible);
+			}
+		}
+	}
+}
