@@ -101,6 +101,13 @@ namespace JalviVio.Tests
 
 		static DataRow Row(DataTable table, int index) { return table.Rows[index]; }
 
+		/// <summary>A click on a row: it alone is active and selected.</summary>
+		static void Activate(UltraGrid grid, int index)
+		{
+			grid.ActiveRow = grid.Rows[index];
+			((DataGridView)grid).ClearSelection();
+		}
+
 		[Fact]
 		public void SelectionTakesTablesAndFieldsAndItsRowsMoveAndCarryAliasSortAndVisible()
 		{
@@ -118,12 +125,12 @@ namespace JalviVio.Tests
 				Assert.Equal("Customers.CustomerID", Row(ui.ReportDataSet.RelationshipDataTable, 0)[(int)RelationshipDataTableColumns.PrimaryColumn]);
 
 				ContextMenu menu = ui.SelectionGrid.ContextMenu;
-				ui.SelectionGrid.ActiveRow = ui.SelectionGrid.Rows[6];
+				Activate(ui.SelectionGrid, 6);
 				menu.MenuItems[0].PerformClick();
 				Assert.Equal("OrderDate", Row(selection, 5)[(int)SelectionDataTableColumns.Field]);
 				menu.MenuItems[1].PerformClick();
 				Assert.Equal("OrderDate", Row(selection, 6)[(int)SelectionDataTableColumns.Field]);
-				ui.SelectionGrid.ActiveRow = ui.SelectionGrid.Rows[0];
+				Activate(ui.SelectionGrid, 0);
 				menu.MenuItems[2].PerformClick();
 				Assert.Equal("CompanyName", Row(selection, 0)[(int)SelectionDataTableColumns.Field]);
 
@@ -239,7 +246,7 @@ namespace JalviVio.Tests
 				Assert.Equal(new[] { "Left Side Column", "Operator", "Right Side Column" }, Headers(ui.RelationshipGrid));
 				Assert.Contains("INNER JOIN [OrderDetails] ON [Orders].[OrderID]=[OrderDetails].[OrderID]", ui.BuildSqlStatement(false, false, false));
 
-				ui.RelationshipGrid.ActiveRow = ui.RelationshipGrid.Rows[0];
+				Activate(ui.RelationshipGrid, 0);
 				using (new DialogUser(properties =>
 				{
 					Assert.Equal("CustomerID", DialogUser.Get<ComboBox>(properties, "cbRightField").SelectedItem);
@@ -249,7 +256,7 @@ namespace JalviVio.Tests
 					Raise(ui.RelationshipGrid, "OnDoubleClick", EventArgs.Empty);
 				Assert.Contains("[Customers] LEFT OUTER JOIN [Orders] ON [Customers].[CustomerID]=[Orders].[CustomerID]", ui.BuildSqlStatement(false, false, false));
 
-				ui.RelationshipGrid.ActiveRow = ui.RelationshipGrid.Rows[1];
+				Activate(ui.RelationshipGrid, 1);
 				menu.MenuItems[3].PerformClick();
 				Assert.Equal("Customers.CustomerID", Row(relationships, 0)[(int)RelationshipDataTableColumns.PrimaryColumn]);
 				Assert.Equal(1, relationships.Rows.Count);
