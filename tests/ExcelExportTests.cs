@@ -87,7 +87,12 @@ namespace JalviVio.Tests
 			MenuItem file = ui.Menu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "&File");
 			MenuItem export = file.MenuItems.Cast<MenuItem>().Single(m => m.Text == "&Export");
 			export.MenuItems.Cast<MenuItem>().Single(m => m.Text == item).PerformClick();
-			// The add-in does the command on a thread of its own.
+			WaitForAddIn();
+		}
+
+		/// <summary>The add-in does each command on a thread of its own.</summary>
+		static void WaitForAddIn()
+		{
 			SpinWait.SpinUntil(() => HandleMessageFunction.Running, 2000);
 			SpinWait.SpinUntil(() => !HandleMessageFunction.Running, 60000);
 		}
@@ -277,15 +282,14 @@ namespace JalviVio.Tests
 						DialogUser.Click(dialog, "btnExportSettings_Click");
 					}))
 						ui.contextMenu_ExportToolbarOptions.MenuItems[0].PerformClick();
-					SpinWait.SpinUntil(() => HandleMessageFunction.Running, 2000);
-					SpinWait.SpinUntil(() => !HandleMessageFunction.Running, 60000);
+					WaitForAddIn();
 
 					Excel.Workbook workbook = hosts.Started.Single().ActiveWorkbook;
 					Excel.Worksheet properties = (Excel.Worksheet)workbook.Worksheets["@Properties"];
 					Assert.Equal("ReadyReports1", workbook.Name);
 					Assert.Equal(new[] { report, "OLEDB;" + ui.DataSourceInfo.ConnectionString, ui.BuildFormClause(), ui.BuildWhereClause() },
 						new[] { "A1", "A2", "B1", "B2" }.Select(a => Text(properties, a)));
-					Assert.Contains("Austria", ui.BuildWhereClause());
+					Assert.Contains("Austria", Text(properties, "B2"));
 					Assert.True(properties.ProtectContents);
 				}
 				finally
