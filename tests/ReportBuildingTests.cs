@@ -101,6 +101,14 @@ namespace JalviVio.Tests
 
 		static DataRow Row(DataTable table, int index) { return table.Rows[index]; }
 
+		/// <summary>A right click on the grid, which sets up its menu, then the menu's item.</summary>
+		static void Context(UltraGrid grid, int item)
+		{
+			Raise(grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0));
+			Console.WriteLine("DEBUG " + item + " enabled " + grid.ContextMenu.MenuItems[item].Enabled + " active " + (grid.ActiveRow == null ? -1 : grid.ActiveRow.Index) + " sel " + grid.Selected.Rows.Count);
+			grid.ContextMenu.MenuItems[item].PerformClick();
+		}
+
 		/// <summary>A click on a row: it alone is active and selected.</summary>
 		static void Activate(UltraGrid grid, int index)
 		{
@@ -124,14 +132,18 @@ namespace JalviVio.Tests
 				Assert.Equal(new[] { "Field", "Alias", "Table", "Sort Type", "Visible" }, Headers(ui.SelectionGrid));
 				Assert.Equal("Customers.CustomerID", Row(ui.ReportDataSet.RelationshipDataTable, 0)[(int)RelationshipDataTableColumns.PrimaryColumn]);
 
-				ContextMenu menu = ui.SelectionGrid.ContextMenu;
-				Activate(ui.SelectionGrid, 6);
-				menu.MenuItems[0].PerformClick();
-				Assert.Equal("OrderDate", Row(selection, 5)[(int)SelectionDataTableColumns.Field]);
-				menu.MenuItems[1].PerformClick();
-				Assert.Equal("OrderDate", Row(selection, 6)[(int)SelectionDataTableColumns.Field]);
-				Activate(ui.SelectionGrid, 0);
-				menu.MenuItems[2].PerformClick();
+				DialogUser user;
+				using (user = new DialogUser())
+				{
+					Activate(ui.SelectionGrid, 6);
+					Context(ui.SelectionGrid, 0);
+					Assert.Equal("OrderDate", Row(selection, 5)[(int)SelectionDataTableColumns.Field]);
+					Context(ui.SelectionGrid, 1);
+					Assert.Equal("OrderDate", Row(selection, 6)[(int)SelectionDataTableColumns.Field]);
+					Activate(ui.SelectionGrid, 0);
+					Context(ui.SelectionGrid, 2);
+				}
+				Assert.Empty(user.Messages);
 				Assert.Equal("CompanyName", Row(selection, 0)[(int)SelectionDataTableColumns.Field]);
 
 				ValueList sorts = (ValueList)ui.SelectionGrid.DisplayLayout.Bands[0].Columns[(int)SelectionDataTableColumns.SortType].ValueList;
@@ -181,7 +193,7 @@ namespace JalviVio.Tests
 					preview = DialogUser.Get<RichTextBox>(grouping, "criteriaPreview").Text;
 					DialogUser.Click(grouping, "cmdOk_Click");
 				}))
-					ui.CriteriaGrid.ContextMenu.MenuItems[0].PerformClick();
+					Context(ui.CriteriaGrid, 0);
 				Assert.Equal("( [Customers].[Country] = 'Germany' OR\n[Customers].[City] IN ('Kiel','Lyon') )", preview.Trim());
 				Assert.Contains("WHERE ( [Customers].[Country] = 'Germany' OR [Customers].[City] IN ('Kiel','Lyon') )", ui.BuildSqlStatement(false, false, false));
 			}
@@ -221,7 +233,6 @@ namespace JalviVio.Tests
 				Add(ui, Select, "Customers.CompanyName", "OrderDetails.Quantity");
 				RelationshipDataTable relationships = ui.ReportDataSet.RelationshipDataTable;
 				Assert.Equal(0, relationships.Rows.Count);
-				ContextMenu menu = ui.RelationshipGrid.ContextMenu;
 				DialogUser user;
 				using (user = new DialogUser(properties =>
 				{
@@ -239,8 +250,8 @@ namespace JalviVio.Tests
 					DialogUser.Click(declarative, "cmdExit_Click");
 				}))
 				{
-					menu.MenuItems[0].PerformClick();
-					menu.MenuItems[1].PerformClick();
+					Context(ui.RelationshipGrid, 0);
+					Context(ui.RelationshipGrid, 1);
 				}
 				Assert.Equal(new[] { "1 relationship(s) added." }, user.Messages);
 				Assert.Equal(new[] { "Left Side Column", "Operator", "Right Side Column" }, Headers(ui.RelationshipGrid));
@@ -257,7 +268,7 @@ namespace JalviVio.Tests
 				Assert.Contains("[Customers] LEFT OUTER JOIN [Orders] ON [Customers].[CustomerID]=[Orders].[CustomerID]", ui.BuildSqlStatement(false, false, false));
 
 				Activate(ui.RelationshipGrid, 1);
-				menu.MenuItems[3].PerformClick();
+				Context(ui.RelationshipGrid, 3);
 				Assert.Equal("Customers.CustomerID", Row(relationships, 0)[(int)RelationshipDataTableColumns.PrimaryColumn]);
 				Assert.Equal(1, relationships.Rows.Count);
 			}

@@ -1,6 +1,3 @@
-using System;
-using System.Drawing;
-using System.Windows.Forms;
 using JalviVio.BEL;
 
 namespace JalviVio.DataNavigatorInterface.Forms
