@@ -60,6 +60,8 @@ namespace JalviVio.Tests
 		readonly HashSet<Form> _seen = new HashSet<Form>();
 		readonly Timer _timer = new Timer { Interval = 50 };
 		public readonly List<string> Messages = new List<string>();
+		/// <summary>The answer to a Yes/No/Cancel question, such as the save prompt.</summary>
+		public DialogResult YesNoCancel = DialogResult.OK;
 		readonly System.Threading.Timer _watchdog;
 		Exception _failure;
 
@@ -93,7 +95,7 @@ namespace JalviVio.Tests
 				{
 					Messages.Add((string)text.GetValue(form));
 					MessageBoxButtons buttons = (MessageBoxButtons)form.GetType().GetField("msgbox_buttons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-					form.BeginInvoke(new Action(() => window.DialogResult = buttons == MessageBoxButtons.YesNo ? DialogResult.Yes : DialogResult.OK));
+					form.BeginInvoke(new Action(() => window.DialogResult = buttons == MessageBoxButtons.YesNo ? DialogResult.Yes : buttons == MessageBoxButtons.YesNoCancel ? YesNoCancel : DialogResult.OK));
 					continue;
 				}
 				Action<Form> step = _steps.Count == 0 ? (f => { throw new InvalidOperationException("Unexpected window " + f.GetType().Name); }) : _steps.Dequeue();

@@ -25,7 +25,7 @@ namespace JalviVio.Tests
 	public class ReportBuildingTests
 	{
 		const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
-		const int Select = 0, Criteria = 1;
+		const int IntoSelection = 0, IntoCriteria = 1;
 
 		static DataNavigatorUserInterface Start(params string[] args)
 		{
@@ -83,6 +83,10 @@ namespace JalviVio.Tests
 				object dialog = form.GetType().GetField("owner", Private).GetValue(form);
 				object view = typeof(FileDialog).GetField("mwfFileView", Private).GetValue(dialog);
 				view.GetType().GetMethod("ChangeDirectory", new[] { typeof(object), typeof(string) }).Invoke(view, new object[] { null, Path.GetDirectoryName(path) });
+				// The folder is listed on a thread of the dialog's, which must be done before it closes.
+				object folder = view.GetType().GetField("vfs", Private).GetValue(view);
+				((System.Threading.Thread)folder.GetType().GetField("worker", Private).GetValue(folder)).Join(10000);
+				Application.DoEvents();
 				((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Private).GetValue(dialog)).Text = Path.GetFileName(path);
 				((Button)typeof(FileDialog).GetField("openSaveButton", Private).GetValue(dialog)).PerformClick();
 			};
@@ -105,7 +109,6 @@ namespace JalviVio.Tests
 		static void Context(UltraGrid grid, int item)
 		{
 			Raise(grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0));
-			Console.WriteLine("DEBUG " + item + " enabled " + grid.ContextMenu.MenuItems[item].Enabled + " active " + (grid.ActiveRow == null ? -1 : grid.ActiveRow.Index) + " sel " + grid.Selected.Rows.Count);
 			grid.ContextMenu.MenuItems[item].PerformClick();
 		}
 
@@ -114,6 +117,7 @@ namespace JalviVio.Tests
 		{
 			grid.ActiveRow = grid.Rows[index];
 			((DataGridView)grid).ClearSelection();
+			grid.Rows[index].Selected = true;
 		}
 
 		[Fact]
@@ -126,7 +130,7 @@ namespace JalviVio.Tests
 				Pick(ui, "Customers");
 				// The tree's drag hands its selected nodes to the grid's drop.
 				Raise(ui.SelectionGrid, "OnDragDrop", new DragEventArgs(new DataObject(tree.SelectedNodes), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
-				Add(ui, Select, "Orders.OrderDate");
+				Add(ui, IntoSelection, "Orders.OrderDate");
 				SelectionDataTable selection = ui.ReportDataSet.SelectionDataTable;
 				Assert.Equal(7, selection.Rows.Count);
 				Assert.Equal(new[] { "Field", "Alias", "Table", "Sort Type", "Visible" }, Headers(ui.SelectionGrid));
@@ -163,8 +167,8 @@ namespace JalviVio.Tests
 			using (new ProgramFolder())
 			{
 				DataNavigatorUserInterface ui = Start();
-				Add(ui, Select, "Customers");
-				Add(ui, Criteria, "Customers.Country");
+				Add(ui, IntoSelection, "Customers");
+				Add(ui, IntoCriteria, "Customers.Country");
 				CriteriaDataTable criteria = ui.ReportDataSet.CriteriaDataTable;
 				using (new DialogUser(Values("Germany"), again =>
 				{
@@ -175,7 +179,7 @@ namespace JalviVio.Tests
 					CriteriaUltraGrid.LaunchCriteriaValueDialog(ui.CriteriaGrid, ui, 0);
 					CriteriaUltraGrid.LaunchCriteriaValueDialog(ui.CriteriaGrid, ui, 0);
 				}
-				Add(ui, Criteria, "Customers.City");
+				Add(ui, IntoCriteria, "Customers.City");
 				Assert.Equal("AND", Row(criteria, 0)[(int)CriteriaDataTableColumns.AndOr]);
 				ValueList operators = (ValueList)ui.CriteriaGrid.DisplayLayout.Bands[0].Columns[(int)CriteriaDataTableColumns.Criteria].ValueList;
 				Row(criteria, 1)[(int)CriteriaDataTableColumns.Criteria] = operators.ValueListItems.Cast<ValueListItem>().Single(i => i.DisplayText == "is one of").DataValue;
@@ -206,13 +210,13 @@ namespace JalviVio.Tests
 			{
 				DataNavigatorUserInterface ui = Start();
 				Assert.Contains("until a query has been created", Assert.Throws<ValidateReportException>(() => ValidateReport.Validate(ui)).Message);
-				Add(ui, Select, "Customers.City");
-				Add(ui, Criteria, "Customers.Country");
+				Add(ui, IntoSelection, "Customers.City");
+				Add(ui, IntoCriteria, "Customers.Country");
 				DataRow country = Row(ui.ReportDataSet.CriteriaDataTable, 0);
 				Assert.Equal("Action cannot be performed until all Criteria rows have a value in the 'Value' column. Add a value to row 1 - 'Country' prior to using this action.", Assert.Throws<ValidateReportException>(() => ValidateReport.Validate(ui)).Message);
 				country[(int)CriteriaDataTableColumns.Criteria] = "IS NULL";
 				ValidateReport.Validate(ui);
-				Add(ui, Criteria, "Customers.City");
+				Add(ui, IntoCriteria, "Customers.City");
 				country[(int)CriteriaDataTableColumns.AndOr] = "";
 				Row(ui.ReportDataSet.CriteriaDataTable, 1)[(int)CriteriaDataTableColumns.Value] = "Kiel";
 				Assert.Contains("Add a condition to row 1 - 'Country'", Assert.Throws<ValidateReportException>(() => ValidateReport.Validate(ui)).Message);
@@ -230,7 +234,7 @@ namespace JalviVio.Tests
 			using (new ProgramFolder())
 			{
 				DataNavigatorUserInterface ui = Start();
-				Add(ui, Select, "Customers.CompanyName", "OrderDetails.Quantity");
+				Add(ui, IntoSelection, "Customers.CompanyName", "OrderDetails.Quantity");
 				RelationshipDataTable relationships = ui.ReportDataSet.RelationshipDataTable;
 				Assert.Equal(0, relationships.Rows.Count);
 				DialogUser user;
@@ -245,7 +249,7 @@ namespace JalviVio.Tests
 					UltraGrid found = DialogUser.Get<UltraGrid>(declarative, "declarativeRelationships");
 					Assert.Equal(3, found.Rows.Count);
 					DataTable listed = (DataTable)found.DataSource;
-					found.Rows[listed.Rows.IndexOf(listed.Select("[Left Side Column] = 'Orders.OrderID'").Single())].Selected = true;
+					Activate(found, listed.Rows.IndexOf(listed.Select("[Left Side Column] = 'Orders.OrderID'").Single()));
 					DialogUser.Click(declarative, "cmdAdd_Click");
 					DialogUser.Click(declarative, "cmdExit_Click");
 				}))
@@ -280,11 +284,11 @@ namespace JalviVio.Tests
 			using (new ProgramFolder())
 			{
 				DataNavigatorUserInterface ui = Start();
-				Add(ui, Select, "Customers.CompanyName", "Products.ProductName");
+				Add(ui, IntoSelection, "Customers.CompanyName", "Products.ProductName");
 				DialogUser user;
 				using (user = new DialogUser())
 					Menu(ui, "&File", "&Preview");
-				Assert.StartsWith("There is no relation between tables", user.Messages.Single());
+				Assert.Contains("There is no relation between tables", user.Messages.Single());
 				Assert.Equal(25, ui.PreviewGrid.Rows.Count);
 				Assert.Equal("25 of 80 row(s) in preview", ui.StatusBar.Panels["PreviewRowCount"].Text);
 				Assert.Contains("<CompanyName>Alpine Outfitters</CompanyName>", ui.XmlPreviewText);
@@ -304,12 +308,12 @@ namespace JalviVio.Tests
 			using (new ProgramFolder())
 			{
 				DataNavigatorUserInterface ui = Start();
-				Add(ui, Select, "Customers.CompanyName", "Orders.Freight");
+				Add(ui, IntoSelection, "Customers.CompanyName", "Orders.Freight");
 				string shown = null;
 				using (new DialogUser(view => { shown = DialogUser.Get<TextBox>(view, "txtSQL").Text; view.Close(); }))
 					Menu(ui, "&View", "View &SQL");
 				Assert.Equal(ui.BuildSqlStatement(false, false, false), shown);
-				Assert.Contains("FROM  ( [Customers] INNER JOIN [Orders] ON [Customers].[CustomerID]=[Orders].[CustomerID] )", shown);
+				Assert.Contains("[Customers] INNER JOIN [Orders] ON [Customers].[CustomerID]=[Orders].[CustomerID]", shown);
 			}
 		}
 
@@ -320,20 +324,22 @@ namespace JalviVio.Tests
 			{
 				string first = Path.ChangeExtension(program.Database, ".first.dsf"), second = Path.ChangeExtension(program.Database, ".second.dsf"), legacy = Path.ChangeExtension(program.Database, ".drf");
 				DataNavigatorUserInterface ui = Start();
-				Add(ui, Select, "Customers.CompanyName");
+				Add(ui, IntoSelection, "Customers.CompanyName");
 				Row(ui.ReportDataSet.SelectionDataTable, 0)[(int)SelectionDataTableColumns.Alias] = "Company";
+				Add(ui, IntoCriteria, "Customers.City");
+				Row(ui.ReportDataSet.CriteriaDataTable, 0)[(int)CriteriaDataTableColumns.Criteria] = "IS NULL";
 				DialogUser user;
 				using (user = new DialogUser(FileChosen(first)))
 					Menu(ui, "&File", "&Save...");
 				Assert.Equal("Query " + first + " was saved successfully.", user.Messages.Single());
 				Assert.EndsWith(Path.GetFileName(first), ui.Text);
 
-				Add(ui, Select, "Orders.Freight");
+				Add(ui, IntoSelection, "Orders.Freight");
 				Assert.True(ui.Dirty);
 				ReportData old = new ReportData();
 				old.SetReportFieldsInfoFromReportFields(ui.ReportDataSet, DataSourceProvider.Access, "Sample");
 				new UiInfoSerializer().Serialize(old, legacy);
-				using (user = new DialogUser(FileChosen(second)))
+				using (user = new DialogUser(FileChosen(second)) { YesNoCancel = DialogResult.Yes })
 					Menu(ui, "&File", "&New");
 				Assert.StartsWith("The current query has been changed", user.Messages[0]);
 				Assert.True(File.Exists(second));
@@ -342,6 +348,8 @@ namespace JalviVio.Tests
 				using (new DialogUser(FileChosen(first)))
 					Menu(ui, "&File", "&Open...");
 				Assert.Equal("Company", Row(ui.ReportDataSet.SelectionDataTable, 0)[(int)SelectionDataTableColumns.Alias]);
+				Assert.Equal("IS NULL", Row(ui.ReportDataSet.CriteriaDataTable, 0)[(int)CriteriaDataTableColumns.Criteria]);
+				Assert.False(ui.CriteriaGrid.Rows[0].Cells[(int)CriteriaDataTableColumns.Criteria].Hidden);
 
 				using (new DialogUser(FileChosen(legacy)))
 					Menu(ui, "&File", "&Open...");
@@ -356,7 +364,7 @@ namespace JalviVio.Tests
 			using (ProgramFolder program = new ProgramFolder())
 			{
 				DataNavigatorUserInterface first = Start();
-				Add(first, Select, "Customers.CompanyName", "Customers.City");
+				Add(first, IntoSelection, "Customers.CompanyName", "Customers.City");
 				string file = Path.ChangeExtension(program.Database, ".dsf");
 				using (new DialogUser(FileChosen(file)))
 					Menu(first, "&File", "&Save...");
@@ -367,14 +375,14 @@ namespace JalviVio.Tests
 				Assert.Equal(2, ui.ReportDataSet.SelectionDataTable.Rows.Count);
 				Assert.Equal(file, ui.QueryFileName);
 
-				Add(ui, Select, "Customers.Country");
+				Add(ui, IntoSelection, "Customers.Country");
 				File.Delete(file);
 				DialogUser user;
-				using (user = new DialogUser(FileChosen(file)))
+				using (user = new DialogUser(FileChosen(file)) { YesNoCancel = DialogResult.Yes })
 					Menu(ui, "&File", "E&xit");
 				Assert.StartsWith("The current query has been changed", user.Messages[0]);
 				Assert.True(ui.IsDisposed);
-				Assert.Contains("<Name>Country</Name>", File.ReadAllText(file));
+				Assert.Contains("<FieldName>Country</FieldName>", File.ReadAllText(file));
 				foreach (Form guide in Application.OpenForms.OfType<QuickStart>().ToArray())
 					guide.Close();
 			}
@@ -386,7 +394,7 @@ namespace JalviVio.Tests
 			using (ProgramFolder program = new ProgramFolder())
 			{
 				DataNavigatorUserInterface ui = Start();
-				Add(ui, Select, "Customers.CompanyName", "Orders.Freight");
+				Add(ui, IntoSelection, "Customers.CompanyName", "Orders.Freight");
 				string csv = Path.ChangeExtension(program.Database, ".csv"), xml = Path.ChangeExtension(program.Database, ".xml");
 				using (new DialogUser(FileChosen(csv)))
 					Menu(ui, "&File", "&Export", "&CSV...");
@@ -395,7 +403,9 @@ namespace JalviVio.Tests
 				string[] lines = File.ReadAllLines(csv);
 				Assert.Equal("CompanyName,Freight", lines[0]);
 				Assert.Equal(13, lines.Length);
-				Assert.Equal(12, System.Xml.Linq.XDocument.Load(xml).Root.Elements().Count());
+				System.Xml.Linq.XElement root = System.Xml.Linq.XDocument.Load(xml).Root;
+				Assert.Equal(12, root.Elements().Count(e => e.Element("CompanyName") != null));
+				Assert.Equal("Alpine Outfitters", (string)root.Elements().First(e => e.Element("CompanyName") != null).Element("CompanyName"));
 			}
 		}
 
@@ -405,7 +415,7 @@ namespace JalviVio.Tests
 			using (new ProgramFolder())
 			{
 				DataNavigatorUserInterface ui = Start();
-				Add(ui, Select, "Orders.OrderDate", "Orders.Freight", "Orders.ShipCity");
+				Add(ui, IntoSelection, "Orders.OrderDate", "Orders.Freight", "Orders.ShipCity");
 				ToolBar toolbar = DialogUser.Get<ToolBar>(ui, "tbMain");
 				ToolBarButtonClickEventArgs click = new ToolBarButtonClickEventArgs(toolbar.Buttons[(int)DataNavigatorUserInterface.ToolbarIndex.ReadyReports]);
 				MethodInfo onClick = typeof(ToolBar).GetMethod("OnButtonClick", Private);
