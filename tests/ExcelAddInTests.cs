@@ -384,6 +384,10 @@ namespace JalviVio.Tests
 
 				Assert.Equal("startedfromexcel", File.ReadAllText(install.Source.In("arguments")).Trim());
 				Assert.DoesNotContain("Excel Add-In Error", messages.Text);
+				KeyValueTextMessage sent = new KeyValueTextMessage();
+				sent.Message = messages.Text.Split('\n').Single(line => line.StartsWith("[WM_COPYDATA] ")).Substring(14);
+				Assert.Equal(JalviVio.BIExcelTools.Commands.CommandType.EditReport, sent.CommandType);
+				Assert.Equal(install.Source.In("customers.dsf"), sent.UserQueryFile);
 				Assert.Equal(Excel.XlMousePointer.xlDefault, excel.Cursor);
 				excel.Quit();
 			}

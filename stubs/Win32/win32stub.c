@@ -3,8 +3,8 @@
    GetWindowPlacement; GetRunningObjectTable, CreateBindCtx, CreateItemMoniker, CreateFileMoniker).
    Mono maps "user32.dll" and "ole32.dll" onto this library with <dllmap> entries in each
    assembly's .config.
-   There are no native windows here: window calls do nothing, and a message box writes its caption
-   and text to standard error and answers its default button. The running object table is a COM
+   There are no native windows here: window calls do nothing, a WM_COPYDATA message and a message
+   box write their text to standard error (the box answers its default button). The running object table is a COM
    object (a C vtable) of this process: it keeps what is registered under a moniker (AddRef'd until
    revoked), finds it again by the moniker's display name, and enumerates the registered monikers.
    Item and file monikers are small C objects whose display name is "<delimiter><item>" / the path.
@@ -63,8 +63,18 @@ void *FindWindow(const char *className, const char *windowName) { return NULL; }
 void *FindWindowA(const char *className, const char *windowName) { return NULL; }
 /* No window exists, so the placement is left as the caller filled it and FALSE is returned. */
 int GetWindowPlacement(void *hWnd, void *placement) { return 0; }
-intptr_t SendMessage(void *hWnd, uint32_t msg, intptr_t wParam, void *lParam) { return 0; }
-intptr_t SendMessageA(void *hWnd, uint32_t msg, intptr_t wParam, void *lParam) { return 0; }
+/* No window receives a message here; the text of a WM_COPYDATA (laid out as the add-in's
+   COPYDATASTRUCT: two 32-bit fields, then the pointer) is written to standard error instead. */
+intptr_t SendMessage(void *hWnd, uint32_t msg, intptr_t wParam, void *lParam)
+{
+	const struct { int32_t data, size; const char *text; } *copyData = lParam;
+	if (msg == 0x4A && copyData && copyData->text) {
+		fprintf(stderr, "[WM_COPYDATA] %.*s\n", (int)copyData->size, copyData->text);
+		fflush(stderr);
+	}
+	return 0;
+}
+intptr_t SendMessageA(void *hWnd, uint32_t msg, intptr_t wParam, void *lParam) { return SendMessage(hWnd, msg, wParam, lParam); }
 
 /* ---------- ole32: COM objects as C vtables ---------- */
 
