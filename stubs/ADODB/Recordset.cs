@@ -14,6 +14,11 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using Mono.Data.Sqlite;
 
+// The OleDb stand-in (stubs/OleDb), compiled into these assemblies, shares the type map.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("JalviVio.ReportEngine")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("BIExcelTools")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("JalviVio.DataNavigatorInterface")]
+
 namespace ADODB
 {
 	public interface _Recordset

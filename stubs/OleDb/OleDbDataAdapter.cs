@@ -31,7 +31,7 @@ namespace System.Data.OleDb
 				string unique = name;
 				for (int n = 1; dataTable.Columns.Contains(unique); n++)
 					unique = name + n;
-				columns[i] = dataTable.Columns.Add(unique, ClrType(field.Type));
+				columns[i] = dataTable.Columns.Add(unique, TypeMap.ClrType(field.Type));
 			}
 			int count = 0;
 			dataTable.BeginLoadData();
@@ -46,38 +46,6 @@ namespace System.Data.OleDb
 			}
 			dataTable.EndLoadData();
 			return count;
-		}
-
-		private static Type ClrType(DataTypeEnum type)
-		{
-			switch (type)
-			{
-				case DataTypeEnum.adSmallInt: return typeof(short);
-				case DataTypeEnum.adInteger: return typeof(int);
-				case DataTypeEnum.adBigInt: return typeof(long);
-				case DataTypeEnum.adTinyInt: return typeof(sbyte);
-				case DataTypeEnum.adUnsignedTinyInt: return typeof(byte);
-				case DataTypeEnum.adUnsignedSmallInt: return typeof(ushort);
-				case DataTypeEnum.adUnsignedInt: return typeof(uint);
-				case DataTypeEnum.adUnsignedBigInt: return typeof(ulong);
-				case DataTypeEnum.adSingle: return typeof(float);
-				case DataTypeEnum.adDouble: return typeof(double);
-				case DataTypeEnum.adCurrency:
-				case DataTypeEnum.adDecimal:
-				case DataTypeEnum.adNumeric:
-				case DataTypeEnum.adVarNumeric: return typeof(decimal);
-				case DataTypeEnum.adBoolean: return typeof(bool);
-				case DataTypeEnum.adDate:
-				case DataTypeEnum.adDBDate:
-				case DataTypeEnum.adDBTime:
-				case DataTypeEnum.adDBTimeStamp: return typeof(DateTime);
-				case DataTypeEnum.adGUID: return typeof(Guid);
-				case DataTypeEnum.adBinary:
-				case DataTypeEnum.adVarBinary:
-				case DataTypeEnum.adLongVarBinary: return typeof(byte[]);
-				case DataTypeEnum.adVariant: return typeof(object);
-			}
-			return typeof(string);
 		}
 	}
 }
