@@ -73,11 +73,43 @@ namespace Microsoft.Office.Interop.Excel
 		}
 	}
 
-	public class QueryTables : IEnumerable
+	/// <summary>What query and pivot tables share: a name and the cells they start at and span.</summary>
+	public abstract class SheetTable
+	{
+		internal int Top, Left, Columns = 1;
+		public string Name { get; set; }
+	}
+
+	/// <summary>A sheet's query tables or pivot tables.</summary>
+	public abstract class SheetTables<T> : IEnumerable where T : SheetTable
+	{
+		internal readonly List<T> Items = new List<T>();
+
+		/// <summary>A table by name or 1-based index.</summary>
+		public T Item(object Index)
+		{
+			T table = Index is int ? ((int)Index >= 1 && (int)Index <= Items.Count ? Items[(int)Index - 1] : null)
+				: Items.Find(t => ExternalData.Named(t.Name, Index));
+			if (table == null)
+				throw Sheets.BadIndex();
+			return table;
+		}
+
+		/// <summary>Moves the tables below a row that gained or lost rows between two columns.</summary>
+		internal void Shift(int at, int count, int left, int right)
+		{
+			foreach (T table in Items)
+				if (table.Top >= at && table.Left >= left && table.Left + table.Columns - 1 <= right)
+					table.Top += count;
+		}
+
+		public IEnumerator GetEnumerator() { return Items.ToArray().GetEnumerator(); }
+	}
+
+	public class QueryTables : SheetTables<QueryTable>
 	{
 		private readonly Worksheet _sheet;
 		private int _created;
-		internal readonly List<QueryTable> Items = new List<QueryTable>();
 
 		internal QueryTables(Worksheet sheet) { _sheet = sheet; }
 
@@ -101,33 +133,14 @@ namespace Microsoft.Office.Interop.Excel
 			Changes.Touch();
 			return table;
 		}
-
-		/// <summary>A query table by name or 1-based index.</summary>
-		public QueryTable Item(object Index)
-		{
-			QueryTable table = Index is int ? ((int)Index >= 1 && (int)Index <= Items.Count ? Items[(int)Index - 1] : null)
-				: Items.Find(t => ExternalData.Named(t.Name, Index));
-			if (table == null)
-				throw Sheets.BadIndex();
-			return table;
-		}
-
-		internal void Shift(int at, int count, int left, int right)
-		{
-			foreach (QueryTable table in Items)
-				if (table.Top >= at && table.Left >= left && table.Left + table.Columns - 1 <= right)
-					table.Top += count;
-		}
-
-		public IEnumerator GetEnumerator() { return Items.ToArray().GetEnumerator(); }
 	}
 
-	public class QueryTable
+	public class QueryTable : SheetTable
 	{
 		private readonly Worksheet _sheet;
 		private readonly Parameters _parameters = new Parameters();
 		private object _connection, _commandText, _recordset;
-		internal int Top, Left, Rows = 1, Columns = 1;
+		internal int Rows = 1;
 
 		internal QueryTable(Worksheet sheet, string name, int top, int left)
 		{
@@ -140,7 +153,6 @@ namespace Microsoft.Office.Interop.Excel
 			FieldNames = true;
 		}
 
-		public string Name { get; set; }
 		public XlCmdType CommandType { get; set; }
 		public XlCellInsertionMode RefreshStyle { get; set; }
 		public bool SavePassword { get; set; }
@@ -345,11 +357,10 @@ namespace Microsoft.Office.Interop.Excel
 		}
 	}
 
-	public class PivotTables : IEnumerable
+	public class PivotTables : SheetTables<PivotTable>
 	{
 		private readonly Worksheet _sheet;
 		private int _created;
-		internal readonly List<PivotTable> Items = new List<PivotTable>();
 
 		internal PivotTables(Worksheet sheet) { _sheet = sheet; }
 
@@ -379,32 +390,12 @@ namespace Microsoft.Office.Interop.Excel
 			table.Draw();
 			return table;
 		}
-
-		/// <summary>A pivot table by name or 1-based index.</summary>
-		public PivotTable Item(object Index)
-		{
-			PivotTable table = Index is int ? ((int)Index >= 1 && (int)Index <= Items.Count ? Items[(int)Index - 1] : null)
-				: Items.Find(t => ExternalData.Named(t.Name, Index));
-			if (table == null)
-				throw Sheets.BadIndex();
-			return table;
-		}
-
-		internal void Shift(int at, int count, int left, int right)
-		{
-			foreach (PivotTable table in Items)
-				if (table.Top >= at && table.Left >= left && table.Left + table.Columns - 1 <= right)
-					table.Top += count;
-		}
-
-		public IEnumerator GetEnumerator() { return Items.ToArray().GetEnumerator(); }
 	}
 
-	public class PivotTable
+	public class PivotTable : SheetTable
 	{
 		private readonly Worksheet _sheet;
 		private readonly PivotCache _cache;
-		internal int Top, Left, Columns;
 
 		internal PivotTable(Worksheet sheet, PivotCache cache, string name, int top, int left)
 		{
@@ -416,7 +407,6 @@ namespace Microsoft.Office.Interop.Excel
 			Columns = cache.Names == null ? 1 : Math.Max(1, cache.Names.Length);
 		}
 
-		public string Name { get; set; }
 		public PivotCache PivotCache() { return _cache; }
 		public Range TableRange1 { get { return new Range(_sheet, Top, Left, Top, Left + Columns - 1); } }
 		internal bool Contains(int row, int column) { return row == Top && column >= Left && column < Left + Columns; }
