@@ -31,6 +31,24 @@ namespace Microsoft.Office.Core
 			return string.Equals((a ?? "").Replace("&", ""), (b ?? "").Replace("&", ""), StringComparison.OrdinalIgnoreCase);
 		}
 
+		/// <summary>An item by name (see SameName) or 1-based index; NotFound when there is none.</summary>
+		internal static T Find<T>(List<T> items, object index, Func<T, string> name)
+		{
+			if (index is int)
+			{
+				int i = (int)index;
+				if (i >= 1 && i <= items.Count)
+					return items[i - 1];
+			}
+			else
+			{
+				foreach (T item in items)
+					if (SameName(name(item), Convert.ToString(index)))
+						return item;
+			}
+			throw NotFound(index);
+		}
+
 		internal static bool IsMissing(object value)
 		{
 			return value == null || value is System.Reflection.Missing;
@@ -46,22 +64,7 @@ namespace Microsoft.Office.Core
 		/// <summary>A bar by name or 1-based index; ArgumentException when there is none.</summary>
 		public CommandBar this[object Index]
 		{
-			get
-			{
-				if (Index is int)
-				{
-					int i = (int)Index;
-					if (i >= 1 && i <= Items.Count)
-						return Items[i - 1];
-				}
-				else
-				{
-					foreach (CommandBar bar in Items)
-						if (Changes.SameName(bar.Name, Convert.ToString(Index)))
-							return bar;
-				}
-				throw Changes.NotFound(Index);
-			}
+			get { return Changes.Find(Items, Index, bar => bar.Name); }
 		}
 
 		/// <summary>The menu bar shown at the top of the host window.</summary>
@@ -126,22 +129,7 @@ namespace Microsoft.Office.Core
 		/// <summary>A control by caption or 1-based index; ArgumentException when there is none.</summary>
 		public CommandBarControl this[object Index]
 		{
-			get
-			{
-				if (Index is int)
-				{
-					int i = (int)Index;
-					if (i >= 1 && i <= Items.Count)
-						return Items[i - 1];
-				}
-				else
-				{
-					foreach (CommandBarControl control in Items)
-						if (Changes.SameName(control.Caption, Convert.ToString(Index)))
-							return control;
-				}
-				throw Changes.NotFound(Index);
-			}
+			get { return Changes.Find(Items, Index, control => control.Caption); }
 		}
 
 		/// <summary>Adds a button (the default) or a popup, before the 1-based index Before or at the end.</summary>
