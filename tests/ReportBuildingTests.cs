@@ -13,6 +13,7 @@ using JalviVio.DataNavigatorInterface.Controls;
 using JalviVio.DataNavigatorInterface.Forms;
 using JalviVio.ReportEngine;
 using JalviVio.ReportEngine.LegacyReportReader;
+using Mono.Data.Sqlite;
 using Xunit;
 
 namespace JalviVio.Tests
@@ -105,6 +106,21 @@ namespace JalviVio.Tests
 
 		static DataRow Row(DataTable table, int index) { return table.Rows[index]; }
 
+		static object[] PreviewColumn(DataNavigatorUserInterface ui)
+		{
+			return Enumerable.Range(0, ui.PreviewGrid.Rows.Count).Select(i => ((DataGridView)ui.PreviewGrid)[0, i].Value).ToArray();
+		}
+
+		/// <summary>A drag of the payload over the grid, which its drag-over handler must accept
+		/// with an effect the source allows (Copy, as the tree and the grids start it), then the drop.</summary>
+		static void Drop(UltraGrid grid, object payload)
+		{
+			DragEventArgs drag = new DragEventArgs(new DataObject(payload), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None);
+			Raise(grid, "OnDragEnter", drag);
+			Assert.Equal(DragDropEffects.Copy, drag.Effect);
+			Raise(grid, "OnDragDrop", drag);
+		}
+
 		/// <summary>A right click on the grid, which sets up its menu, then the menu's item.</summary>
 		static void Context(UltraGrid grid, int item)
 		{
@@ -123,13 +139,13 @@ namespace JalviVio.Tests
 		[Fact]
 		public void SelectionTakesTablesAndFieldsAndItsRowsMoveAndCarryAliasSortAndVisible()
 		{
-			using (new ProgramFolder())
+			using (ProgramFolder program = new ProgramFolder())
 			{
 				DataNavigatorUserInterface ui = Start();
 				UltraTree tree = ui.SchemaTreeView.TreeView;
 				Pick(ui, "Customers");
 				// The tree's drag hands its selected nodes to the grid's drop.
-				Raise(ui.SelectionGrid, "OnDragDrop", new DragEventArgs(new DataObject(tree.SelectedNodes), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
+				Drop(ui.SelectionGrid, tree.SelectedNodes);
 				Add(ui, IntoSelection, "Orders.OrderDate");
 				SelectionDataTable selection = ui.ReportDataSet.SelectionDataTable;
 				Assert.Equal(7, selection.Rows.Count);
@@ -158,6 +174,19 @@ namespace JalviVio.Tests
 				Assert.StartsWith("SELECT [Customers].[CompanyName] AS [Company], ", sql);
 				Assert.DoesNotContain("[Phone]", sql);
 				Assert.EndsWith("ORDER BY [Customers].[CompanyName] DESC", sql.Trim());
+
+				// After a save the rows can still be removed one by one, down to none.
+				using (new DialogUser(FileChosen(Path.ChangeExtension(program.Database, ".dsf"))))
+					Menu(ui, "&File", "&Save...");
+				using (user = new DialogUser())
+					for (int left = selection.Rows.Count; left > 0; left--)
+					{
+						Activate(ui.SelectionGrid, left - 1);
+						Context(ui.SelectionGrid, 2);
+						Assert.Equal(left - 1, ((DataGridView)ui.SelectionGrid).RowCount);
+					}
+				Assert.Empty(user.Messages);
+				Assert.Null(ui.SelectionGrid.ActiveRow);
 			}
 		}
 
@@ -168,7 +197,8 @@ namespace JalviVio.Tests
 			{
 				DataNavigatorUserInterface ui = Start();
 				Add(ui, IntoSelection, "Customers");
-				Add(ui, IntoCriteria, "Customers.Country");
+				Pick(ui, "Customers.Country");
+				Drop(ui.CriteriaGrid, ui.SchemaTreeView.TreeView.SelectedNodes);
 				CriteriaDataTable criteria = ui.ReportDataSet.CriteriaDataTable;
 				using (new DialogUser(Values("Germany"), again =>
 				{
@@ -200,6 +230,38 @@ namespace JalviVio.Tests
 					Context(ui.CriteriaGrid, 0);
 				Assert.Equal("( [Customers].[Country] = 'Germany' OR\n[Customers].[City] IN ('Kiel','Lyon') )", preview.Trim());
 				Assert.Contains("WHERE ( [Customers].[Country] = 'Germany' OR [Customers].[City] IN ('Kiel','Lyon') )", ui.BuildSqlStatement(false, false, false));
+			}
+		}
+
+		[Fact]
+		public void PickedValuesWithAQuotePreviewTheirRows()
+		{
+			using (ProgramFolder program = new ProgramFolder())
+			{
+				using (SqliteConnection database = new SqliteConnection("Data Source=" + program.Database))
+				{
+					database.Open();
+					using (SqliteCommand rename = new SqliteCommand("UPDATE Customers SET CompanyName = 'O''Brien Tools' WHERE CustomerID = 2", database))
+						rename.ExecuteNonQuery();
+				}
+				DataNavigatorUserInterface ui = Start();
+				Add(ui, IntoSelection, "Customers.CompanyName");
+				Add(ui, IntoCriteria, "Customers.CompanyName");
+				using (new DialogUser(Values("O'Brien Tools")))
+					CriteriaUltraGrid.LaunchCriteriaValueDialog(ui.CriteriaGrid, ui, 0);
+				using (new DialogUser())
+					Menu(ui, "&File", "&Preview");
+				Assert.Equal(new object[] { "O'Brien Tools" }, PreviewColumn(ui));
+
+				DataRow criterion = Row(ui.ReportDataSet.CriteriaDataTable, 0);
+				ValueList operators = (ValueList)ui.CriteriaGrid.DisplayLayout.Bands[0].Columns[(int)CriteriaDataTableColumns.Criteria].ValueList;
+				criterion[(int)CriteriaDataTableColumns.Criteria] = operators.ValueListItems.Cast<ValueListItem>().Single(i => i.DisplayText == "is one of").DataValue;
+				criterion[(int)CriteriaDataTableColumns.Value] = "";
+				using (new DialogUser(Values("O'Brien Tools", "Sol y Mar")))
+					CriteriaUltraGrid.LaunchCriteriaValueDialog(ui.CriteriaGrid, ui, 0);
+				using (new DialogUser())
+					Menu(ui, "&File", "&Preview");
+				Assert.Equal(new object[] { "O'Brien Tools", "Sol y Mar" }, PreviewColumn(ui).OrderBy(v => v));
 			}
 		}
 

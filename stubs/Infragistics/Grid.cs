@@ -245,7 +245,7 @@ namespace Infragistics.Win.UltraWinGrid
 
 		void Table_RowChanged(object sender, DataRowChangeEventArgs e)
 		{
-			if (e.Action == DataRowAction.Add || e.Action == DataRowAction.Rollback) RefreshRows();
+			if (e.Action == DataRowAction.Add || e.Action == DataRowAction.Rollback || e.Action == DataRowAction.Commit) RefreshRows();
 			else if (_updateDepth == 0) Invalidate();
 			else _refreshPending = true;
 		}

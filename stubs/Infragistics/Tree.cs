@@ -205,7 +205,9 @@ namespace Infragistics.Win.UltraWinTree
 			{
 				if (selected) _selectedNodes.AddItem(node); else _selectedNodes.RemoveItem(node);
 				node.BackColor = selected ? SystemColors.Highlight : Color.Empty;
-				node.ForeColor = selected ? SystemColors.HighlightText : node.Enabled ? Color.Empty : SystemColors.GrayText;
+				// The text keeps its colour: Mono paints the active node on the tree's own background
+				// while the tree has no focus.
+				node.ForeColor = node.Enabled ? Color.Empty : SystemColors.GrayText;
 				if (selected) _anchor = node;
 			}
 			if (raise && changed) RaiseAfterSelect();

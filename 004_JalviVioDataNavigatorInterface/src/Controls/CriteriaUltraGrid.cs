@@ -129,14 +129,14 @@ namespace JalviVio.DataNavigatorInterface.Controls
 				}
 				else
 				{
-					e.Effect = DragDropEffects.Move;
+					e.Effect = DragDropEffects.Copy;
 				}
 			}
 			else if (e.Data.GetDataPresent(typeof(SelectionFieldInfo)))
 			{
 				// SelectionFieldInfo is the payload dragged out of the Selection panel and is
 				// always accepted here.
-				e.Effect = DragDropEffects.Move;
+				e.Effect = DragDropEffects.Copy;
 			}
 			else
 			{
@@ -267,7 +267,7 @@ namespace JalviVio.DataNavigatorInterface.Controls
 				// UniqueFields is read at the row index, which assumes it stays in step with the
 				// criteria rows. Only the first selected row is dragged.
 				CriteriaFieldInfo criteriaFieldInfo = new CriteriaFieldInfo((BEL.DataBaseModel.FieldInfo)criteriaDataTable.UniqueFields[ultraGridRow.Index]);
-				grid.DoDragDrop(criteriaFieldInfo, DragDropEffects.Move);
+				grid.DoDragDrop(criteriaFieldInfo, DragDropEffects.Copy);
 			}
 		}
 

@@ -544,23 +544,21 @@ namespace JalviVio.DataNavigatorInterface.Forms
                 switch (_criteria.CriteriaType)
                 {
                     case ReportEngine.CriteriaType.Comparison:
-                        // Single quotes are doubled so the value can sit inside a quoted SQL
-                        // literal, e.g. O'Neil becomes O''Neil.
-                        _criteriaValue = lbValues.SelectedItem.ToString().Replace("'", "''");
+                        _criteriaValue = lbValues.SelectedItem.ToString();
                         break;
                     case ReportEngine.CriteriaType.Between:
                         _criteriaValue = string.Format(
                             CultureInfo.InvariantCulture,
                             "{0} AND {1}",
-                            sqlBuilder.GetBetweenCriteriaString(_fieldInfo, lbValues.SelectedItems[0].ToString().Replace("'", "''")),
-                            sqlBuilder.GetBetweenCriteriaString(_fieldInfo, lbValues.SelectedItems[1].ToString().Replace("'", "''")));
+                            sqlBuilder.GetBetweenCriteriaString(_fieldInfo, lbValues.SelectedItems[0].ToString()),
+                            sqlBuilder.GetBetweenCriteriaString(_fieldInfo, lbValues.SelectedItems[1].ToString()));
                         break;
                     case ReportEngine.CriteriaType.In:
                         for (int i = 0; i < lbValues.SelectedItems.Count; i++)
                         {
                             // Each IN value goes through the same formatting as a Between end, and
                             // values are joined by commas with none after the last.
-                            _criteriaValue += sqlBuilder.GetBetweenCriteriaString(_fieldInfo, lbValues.SelectedItems[i].ToString().Replace("'", "''"));
+                            _criteriaValue += sqlBuilder.GetBetweenCriteriaString(_fieldInfo, lbValues.SelectedItems[i].ToString());
                             if (i != lbValues.SelectedItems.Count - 1)
                             {
                                 _criteriaValue += ",";
