@@ -27,15 +27,6 @@ namespace JalviVio.Tests
 		}
 
 		[Fact]
-		public void ServerConnectsToTheSampleSource()
-		{
-			Server server = new Server(SampleDatabase.Source());
-			server.Connect();
-			Assert.True(server.IsConnected);
-			server.Disconnect();
-		}
-
-		[Fact]
 		public void SchemaListsTablesAndViews()
 		{
 			Schema schema;

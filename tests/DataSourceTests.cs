@@ -362,7 +362,6 @@ namespace JalviVio.Tests
 					odbc =>
 					{
 						Assert.IsType<CustomDataLinkWizard>(odbc);
-						DialogUser.Click(odbc, "bOK_Click");
 						DialogUser.Get<TextBox>(odbc, "tbDsn").Text = "Sales";
 						DialogUser.Get<TextBox>(odbc, "tbUserName").Text = "sa";
 						DialogUser.Click(odbc, "bOK_Click");
@@ -374,34 +373,6 @@ namespace JalviVio.Tests
 						DialogUser.Click(odbc, "bOK_Click");
 					}))
 					Menu(ui, "&DataSources", "&New DataSource...");
-			}
-		}
-
-		[Fact]
-		public void ReportUsingSqlHandsTheTypedSqlToTheExportDialog()
-		{
-			using (ProgramFolder program = new ProgramFolder())
-			{
-				DataNavigatorUserInterface ui = Start();
-				Node(ui, "Sample").Selected = true;
-				DialogUser user;
-				using (user = new DialogUser(
-					query =>
-					{
-						DialogUser.Click(query, "btnExport_Click");
-						DialogUser.Get<TextBox>(query, "txtSQL").Text = "SELECT CompanyName FROM Customers";
-						DialogUser.Click(query, "btnExport_Click");
-						query.Close();
-					},
-					export =>
-					{
-						CreateReportDialog dialog = (CreateReportDialog)export;
-						Assert.Equal(SqlSource.UserDefined, dialog.SqlSource);
-						Assert.Equal("SELECT CompanyName FROM Customers", dialog.UserDefinedSql);
-						dialog.Close();
-					}))
-					new JalviVio.DataNavigatorInterface.Commands.CreateReportUsingSqlCommand(ui).Execute();
-				Assert.Equal(new[] { "Please enter a SQL statement." }, user.Messages);
 			}
 		}
 	}

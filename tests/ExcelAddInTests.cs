@@ -62,11 +62,7 @@ namespace JalviVio.Tests
 					if (parts.Length > 2)
 						row[(int)SelectionDataTableColumns.Alias] = parts[3];
 				}
-				XmlDocument doc = new XmlDocument();
-				report.SaveToXml(doc, info);
-				using (XmlTextWriter writer = new XmlTextWriter(Source.In(name), null))
-					doc.Save(writer);
-				return Source.In(name);
+				return SampleSource.SaveReport(report, info, Source.In(name));
 			}
 
 			public void Dispose()

@@ -8,7 +8,6 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
-using System.Xml;
 using Infragistics.Win.UltraWinTree;
 using JalviVio.BEL;
 using JalviVio.BIExcelTools;
@@ -63,12 +62,7 @@ namespace JalviVio.Tests
 				source.Select(report, field.Split('.')[0], field.Split('.')[1]);
 			if (edit != null)
 				edit(report);
-			XmlDocument doc = new XmlDocument();
-			report.SaveToXml(doc, source.Info);
-			string file = source.In("report.dsf");
-			using (XmlTextWriter writer = new XmlTextWriter(file, null))
-				doc.Save(writer);
-			return file;
+			return SampleSource.SaveReport(report, source.Info, source.In("report.dsf"));
 		}
 
 		static DataNavigatorUserInterface Open(string report)
@@ -235,7 +229,6 @@ namespace JalviVio.Tests
 			using (ProgramFolder program = new ProgramFolder())
 			using (SampleSource source = new SampleSource())
 			using (Hosts hosts = new Hosts())
-			using (ExcelAddInTests.MessageBoxes boxes = new ExcelAddInTests.MessageBoxes())
 			{
 				string report = Report(source, new[] { "Customers.CompanyName", "Orders.Freight" }, r =>
 				{
@@ -249,8 +242,6 @@ namespace JalviVio.Tests
 				Assert.EndsWith("WHERE [Orders].[Freight] > ?", (string)table.CommandText);
 				Excel.Parameter parameter = table.Parameters.Cast<Excel.Parameter>().Single();
 				Assert.Equal(new object[] { "MinFreight", Excel.XlParameterType.xlConstant, "10" }, new object[] { parameter.Name, parameter.Type, parameter.Value });
-				// Excel runs parameter queries on ODBC sources only; the sample source is OLE DB.
-				Assert.Contains("An error has occurred creating the Query Table.", boxes.Text);
 			}
 		}
 

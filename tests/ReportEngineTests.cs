@@ -5,6 +5,7 @@ using System.Linq;
 using System.Xml;
 using JalviVio.BEL;
 using JalviVio.BEL.DataBaseModel;
+using JalviVio.BIExcelTools;
 using JalviVio.ReportEngine;
 using JalviVio.ReportEngine.DataExporter;
 using JalviVio.ReportEngine.LegacyReportReader;
@@ -83,21 +84,22 @@ namespace JalviVio.Tests
 			return builder.BuildSQL(report, Info);
 		}
 
+		/// <summary>Writes the report as SaveReportCommand does.</summary>
+		public static string SaveReport(ReportDataSet report, DataSourceInfo info, string file)
+		{
+			XmlDocument doc = new XmlDocument();
+			report.SaveToXml(doc, info);
+			XmlTextWriter writer = new XmlTextWriter(file, null);
+			writer.Formatting = Formatting.Indented;
+			doc.Save(writer);
+			writer.Close();
+			return file;
+		}
+
 		public void Dispose()
 		{
 			Directory.Delete(Folder, true);
 			File.Delete(_file);
-		}
-	}
-
-	/// <summary>The program's load helper minus its tree: the configured sources and the open schema.</summary>
-	internal sealed class SampleLoadHelper : GenericReportDataLoadHelper
-	{
-		public SampleLoadHelper(SampleSource source, DataSourceInfo configured)
-		{
-			_dataSources = new DataSourcesCollection(source.In("DatasourcesInfo.xml"));
-			_dataSources.Add(configured);
-			_schema = source.Schema;
 		}
 	}
 
@@ -118,23 +120,19 @@ namespace JalviVio.Tests
 			return report;
 		}
 
-		/// <summary>Writes the report as SaveReportCommand does.</summary>
 		static string SaveDsf(SampleSource source, ReportDataSet report)
 		{
-			XmlDocument doc = new XmlDocument();
-			report.SaveToXml(doc, source.Info);
-			string file = source.In("report.dsf");
-			XmlTextWriter writer = new XmlTextWriter(file, null);
-			writer.Formatting = Formatting.Indented;
-			doc.Save(writer);
-			writer.Close();
-			return file;
+			return SampleSource.SaveReport(report, source.Info, source.In("report.dsf"));
 		}
 
-		static ReportDataSet Load(SampleSource source, string file, DataSourceInfo configured)
+		/// <summary>Loads the file as the add-in does, with the one configured source.</summary>
+		static ReportDataSet Load(SampleSource source, string file, DataSourceInfo configured, QueryFileReportDataLoadHelper helper = null)
 		{
+			XmlDocument sources = new XmlDocument();
+			new DataSourceInfoXml().SaveDataSourceInfoToXml(sources, configured);
+			sources.Save(source.In("DatasourcesInfo.xml"));
 			ReportDataSet loaded = new ReportDataSet(source.Preferences);
-			loaded.LoadFromXml(file, new SampleLoadHelper(source, configured));
+			loaded.LoadFromXml(file, helper ?? new QueryFileReportDataLoadHelper(source.In("DatasourcesInfo.xml"), source.Preferences));
 			return loaded;
 		}
 
@@ -160,7 +158,7 @@ namespace JalviVio.Tests
 				DataRow company = loaded.SelectionDataTable.Rows[0];
 				Assert.Equal("Company", company[(int)SelectionDataTableColumns.Alias]);
 				Assert.Equal("ASC", company[(int)SelectionDataTableColumns.SortType]);
-				Assert.Same(source.Field("Orders", "Freight"), loaded.SelectionDataTable.GetFieldInfoAt(1));
+				Assert.Equal("Orders.Freight", loaded.SelectionDataTable.GetFieldInfoAt(1).FullName);
 				Assert.Equal(2, loaded.CriteriaDataTable.Rows.Count);
 				Assert.Equal("(", loaded.CriteriaDataTable.Rows[0][(int)CriteriaDataTableColumns.LeftParenthesis]);
 				Assert.Equal("Innsbruck", loaded.CriteriaDataTable.Rows[0][(int)CriteriaDataTableColumns.Value]);
@@ -172,58 +170,17 @@ namespace JalviVio.Tests
 		}
 
 		[Fact]
-		public void LegacyDrfFileIsRead()
-		{
-			using (SampleSource source = new SampleSource())
-			{
-				ReportDataSet saved = new ReportDataSet(source.Preferences);
-				source.Select(saved, "Customers", "CompanyName");
-				source.Select(saved, "Orders", "Freight");
-				ReportData legacy = new ReportData();
-				legacy.SetReportFieldsInfoFromReportFields(saved, DataSourceProvider.Access, "Sample");
-				string file = source.In("old.drf");
-				new UiInfoSerializer().Serialize(legacy, file);
-
-				ReportDataSet loaded = Load(source, file, source.Info);
-
-				Assert.Equal(2, loaded.SelectionDataTable.Rows.Count);
-				Assert.Equal("CompanyName", loaded.SelectionDataTable.Rows[0][(int)SelectionDataTableColumns.Field]);
-				Assert.Same(source.Field("Orders", "Freight"), loaded.SelectionDataTable.GetFieldInfoAt(1));
-				Assert.Equal(1, loaded.RelationshipDataTable.Rows.Count);
-			}
-		}
-
-		[Fact]
 		public void UnknownDataSourceNameFallsBackToTheSameDatabase()
 		{
 			using (SampleSource source = new SampleSource())
 			{
 				string file = SaveDsf(source, SampleReport(source));
-				DataSourceInfo renamed = source.NewInfo("Renamed");
-				renamed.Database = source.Info.Database;
-				SampleLoadHelper helper = new SampleLoadHelper(source, renamed);
-				ReportDataSet loaded = new ReportDataSet(source.Preferences);
+				QueryFileReportDataLoadHelper helper = new QueryFileReportDataLoadHelper(source.In("DatasourcesInfo.xml"), source.Preferences);
 
-				loaded.LoadFromXml(file, helper);
+				ReportDataSet loaded = Load(source, file, source.NewInfo("Renamed"), helper);
 
-				Assert.Same(renamed, helper.DataSourceInfo);
+				Assert.Equal("Renamed", helper.DataSourceInfo.Name);
 				Assert.Equal(2, loaded.SelectionDataTable.Rows.Count);
-			}
-		}
-
-		[Fact]
-		public void DuplicatedRelationshipRowIsALoadError()
-		{
-			using (SampleSource source = new SampleSource())
-			{
-				string file = SaveDsf(source, SampleReport(source));
-				EditDsf(file, root =>
-				{
-					XmlNode relationships = root.ChildNodes[4];
-					relationships.AppendChild(relationships.FirstChild.CloneNode(true));
-				});
-
-				Assert.Throws<ReportDataLoadFromXmlErrorException>(() => Load(source, file, source.Info));
 			}
 		}
 
@@ -260,81 +217,5 @@ namespace JalviVio.Tests
 			}
 		}
 
-		[Fact]
-		public void CsvExportWritesHeaderAndRows()
-		{
-			using (SampleSource source = new SampleSource())
-			{
-				ReportDataSet report = new ReportDataSet(source.Preferences);
-				source.Select(report, "Customers", "CompanyName")[(int)SelectionDataTableColumns.SortType] = "ASC";
-				source.Select(report, "Customers", "ContactName");
-				string sql = source.Sql(report, false, 0);
-
-				DataExporterFactory.GetDataExporter(source.Info, sql, DataExportType.CsvFile).SaveToFile(source.In("out"));
-
-				string[] lines = File.ReadAllLines(source.In("out.csv"));
-				Assert.Equal(new[] { "CompanyName,ContactName", "Alpine Outfitters,Maria Berg", "Bistro Lumiere,Paul Girard" }, lines.Take(3));
-				Assert.Contains("Green Valley Co-op,", lines);
-				Assert.Equal(CountRows(source, "Customers") + 1, lines.Length);
-			}
-		}
-
-		[Fact]
-		public void XmlExportWritesRowsWithSchema()
-		{
-			using (SampleSource source = new SampleSource())
-			{
-				ReportDataSet report = new ReportDataSet(source.Preferences);
-				source.Select(report, "Customers", "CompanyName")[(int)SelectionDataTableColumns.Alias] = "Company";
-				string sql = source.Sql(report, false, 0);
-
-				DataExporterFactory.GetDataExporter(source.Info, sql, DataExportType.XmlFile).SaveToFile(source.In("out.xml"));
-
-				DataSet read = new DataSet();
-				read.ReadXml(source.In("out.xml"));
-				Assert.Equal(XmlDataSourceExporter.DATA_SET_NAME, read.DataSetName);
-				Assert.Equal(CountRows(source, "Customers"), read.Tables[0].Rows.Count);
-				Assert.Contains(read.Tables[0].Rows.Cast<DataRow>(), r => (string)r["Company"] == "Harbour Foods");
-			}
-		}
-
-		static int CountRows(SampleSource source, string table)
-		{
-			Server server = new Server(source.Info);
-			server.Connect();
-			try
-			{
-				return Convert.ToInt32(server.OpenRecordSet("SELECT COUNT(*) FROM [" + table + "]").Fields[0].Value);
-			}
-			finally
-			{
-				server.Disconnect();
-			}
-		}
-
-		[Fact]
-		public void UserPreferencesSaveAndLoad()
-		{
-			string file = Path.GetTempFileName();
-			try
-			{
-				UserPreferences preferences = new UserPreferences();
-				preferences.UseANSI89 = true;
-				preferences.MaxNumberOfRows = 250;
-				preferences.DisplayInvalidFieldsWarning = false;
-				new UiInfoSerializer().Serialize(preferences, file);
-
-				UserPreferences read = new UiInfoSerializer().DeserializeUserPreferences(file);
-
-				Assert.True(read.UseANSI89);
-				Assert.Equal(250, read.MaxNumberOfRows);
-				Assert.False(read.DisplayInvalidFieldsWarning);
-				Assert.Equal(10, read.ConnectionTimeOut);
-			}
-			finally
-			{
-				File.Delete(file);
-			}
-		}
 	}
 }

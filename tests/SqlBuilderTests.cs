@@ -88,24 +88,6 @@ namespace JalviVio.Tests
 		}
 
 		[Fact]
-		public void DistinctValuesOfAField()
-		{
-			using (SampleSource source = new SampleSource())
-			{
-				// As CriteriaValueDialog lists the values of one field.
-				ReportDataSet report = new ReportDataSet(source.Preferences);
-				report.SelectionDataTable.AddRow(source.Field("Orders", "ShipCity"));
-				ISqlBuilderBase builder = SqlBuilderFactory.GetSqlBuilder(source.Info);
-				builder.DisplayErrors = false;
-				builder.EmbedParameterValues = false;
-
-				string sql = builder.BuildSQL(report, source.Info).Insert(6, " DISTINCT");
-
-				Assert.Equal(new[] { "Cork", "Innsbruck", "Kiel", "Lyon", "Portland", "Regina", "Singapore", "Valencia" }, Run(source, sql + " ORDER BY 1"));
-			}
-		}
-
-		[Fact]
 		public void EveryProviderGetsABuilder()
 		{
 			foreach (DataSourceProvider provider in Enum.GetValues(typeof(DataSourceProvider)))

@@ -7,13 +7,9 @@ namespace JalviVio.BEL
 	/// <summary>
 	/// Helper for reading the Description attribute of enum values.
 	/// </summary>
-	public sealed class EnumUtility
+	public static class EnumUtility
 	{
-		private EnumUtility()
-		{
-		}
-
-		public static string GetDescription( Enum value )
+		public static string GetDescription( this Enum value )
 		{
 			string strDescription = value.ToString();
 

@@ -1,3 +1,5 @@
+using Infragistics.Win.UltraWinGrid;
+using Infragistics.Win.UltraWinTree;
 using System.Windows.Forms;
 
 using JalviVio.DataNavigatorInterface.Commands;

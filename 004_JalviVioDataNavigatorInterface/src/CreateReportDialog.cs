@@ -1,8 +1,10 @@
 using System;
 using System.Drawing;
+using System.Data.OleDb;
 using System.Collections;
 using System.Windows.Forms;
 using System.Reflection;
+using Infragistics.Win.UltraWinGrid;
 using JalviVio.BIExcelTools;
 using JalviVio.BEL;
 using JalviVio.DataNavigatorInterface.Forms;

@@ -77,7 +77,7 @@ namespace JalviVio.DataNavigatorInterface
 
 		/// <summary>
 		/// Commits pending grid edits first so the data tables hold what the user sees, then
-		/// requires at least one selection row with GroupBy set.
+		/// requires at least one selection row with Visible set.
 		/// </summary>
 		public static void Validate(DataNavigatorUserInterface mainForm)
 		{
@@ -106,7 +106,7 @@ namespace JalviVio.DataNavigatorInterface
 			}
 			else if (mainForm.ReportDataSet.SelectionDataTable.Rows.Count > 0)
 			{
-				// Selection rows exist, but none of them has GroupBy set.
+				// Selection rows exist, but none of them has Visible set.
 				throw new ValidateReportException("Action cannot be performed until at least one row in Selection list box has been selected. Select a row in the Selection list box prior to using this action." );
 			}
 			else

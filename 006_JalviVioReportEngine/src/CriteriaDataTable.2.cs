@@ -25,6 +25,7 @@ namespace JalviVio.ReportEngine
 		NullComparison,
 		Like,
 		In,
-		Between
+		Between,
+		Calculation
 	}
 }

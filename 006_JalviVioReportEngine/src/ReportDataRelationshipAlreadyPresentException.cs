@@ -6,7 +6,7 @@ namespace JalviVio.ReportEngine {
 	/// ReportDataRelationshipAlreadyPresentException class
 	/// </summary>
 	[Serializable()]
-	public class ReportDataRelationshipAlreadyPresentException : ReportDataException {
+	public class ReportDataRelationshipAlreadyPresentException : ApplicationException {
 		/// <summary>
 		/// Default constructor.
 		/// </summary>

@@ -180,16 +180,16 @@ namespace JalviVio.ReportEngine
 			// 1 - Define selection column
 			column = new DataColumn(SelectionDataTableColumns.Field.ToString());
 			column.DataType = Type.GetType("System.String");
-			column.ColumnName = EnumUtility.GetDescription(SelectionDataTableColumns.Field);
-			column.Caption = EnumUtility.GetDescription(SelectionDataTableColumns.Field);
+			column.ColumnName = SelectionDataTableColumns.Field.GetDescription();
+			column.Caption = SelectionDataTableColumns.Field.GetDescription();
 			column.ReadOnly = true;
 			Columns.Add(column);
 
 			// 2 - Define alias column
 			column = new DataColumn(SelectionDataTableColumns.Alias.ToString());
 			column.DataType = Type.GetType("System.String");
-			column.ColumnName = EnumUtility.GetDescription(SelectionDataTableColumns.Alias);
-			column.Caption = EnumUtility.GetDescription(SelectionDataTableColumns.Alias);
+			column.ColumnName = SelectionDataTableColumns.Alias.GetDescription();
+			column.Caption = SelectionDataTableColumns.Alias.GetDescription();
 			column.MaxLength = 128;
 
 			// In Ltd configuration aliases cannot be edited.
@@ -201,24 +201,24 @@ namespace JalviVio.ReportEngine
 			// 3 - Define table column
 			column = new DataColumn(SelectionDataTableColumns.Table.ToString());
 			column.DataType = Type.GetType("System.String");
-			column.ColumnName = EnumUtility.GetDescription(SelectionDataTableColumns.Table);
-			column.Caption = EnumUtility.GetDescription(SelectionDataTableColumns.Table);
+			column.ColumnName = SelectionDataTableColumns.Table.GetDescription();
+			column.Caption = SelectionDataTableColumns.Table.GetDescription();
 			column.ReadOnly = true;
 			Columns.Add(column);
 
 			// 4 - Define sort column
 			column = new DataColumn(SelectionDataTableColumns.SortType.ToString());
 			column.DataType = Type.GetType("System.String");
-			column.ColumnName = EnumUtility.GetDescription(SelectionDataTableColumns.SortType);
-			column.Caption = EnumUtility.GetDescription(SelectionDataTableColumns.SortType);
+			column.ColumnName = SelectionDataTableColumns.SortType.GetDescription();
+			column.Caption = SelectionDataTableColumns.SortType.GetDescription();
 			column.ReadOnly = false;
 			Columns.Add(column);
 
 			// 5 - Define visible column
 			column = new DataColumn(SelectionDataTableColumns.Visible.ToString());
 			column.DataType = typeof (bool);
-			column.ColumnName = EnumUtility.GetDescription(SelectionDataTableColumns.Visible);
-			column.Caption = EnumUtility.GetDescription(SelectionDataTableColumns.Visible);
+			column.ColumnName = SelectionDataTableColumns.Visible.GetDescription();
+			column.Caption = SelectionDataTableColumns.Visible.GetDescription();
 			// Visible and Distinct default to true, ReportBy, QuickSum and QuickFind to false;
 			// rows from AddRow get these defaults.
 			column.DefaultValue = true;
@@ -227,40 +227,40 @@ namespace JalviVio.ReportEngine
 			// 6 - Define distinct column
 			column = new DataColumn(SelectionDataTableColumns.Distinct.ToString());
 			column.DataType = typeof (bool);
-			column.ColumnName = EnumUtility.GetDescription(SelectionDataTableColumns.Distinct);
-			column.Caption = EnumUtility.GetDescription(SelectionDataTableColumns.Distinct);
+			column.ColumnName = SelectionDataTableColumns.Distinct.GetDescription();
+			column.Caption = SelectionDataTableColumns.Distinct.GetDescription();
 			column.DefaultValue = true;
 			Columns.Add(column);
 
 			// 7 - Define report by column
 			column = new DataColumn(SelectionDataTableColumns.ReportBy.ToString());
 			column.DataType = typeof (bool);
-			column.ColumnName = EnumUtility.GetDescription(SelectionDataTableColumns.ReportBy);
-			column.Caption = EnumUtility.GetDescription(SelectionDataTableColumns.ReportBy);
+			column.ColumnName = SelectionDataTableColumns.ReportBy.GetDescription();
+			column.Caption = SelectionDataTableColumns.ReportBy.GetDescription();
 			column.DefaultValue = false;
 			Columns.Add(column);
 
 			// 8 - Define Ready Reports options column
 			column = new DataColumn(SelectionDataTableColumns.ReadyReportsOptions.ToString());
 			column.DataType = Type.GetType("System.String");
-			column.ColumnName = EnumUtility.GetDescription(SelectionDataTableColumns.ReadyReportsOptions);
-			column.Caption = EnumUtility.GetDescription(SelectionDataTableColumns.ReadyReportsOptions);
+			column.ColumnName = SelectionDataTableColumns.ReadyReportsOptions.GetDescription();
+			column.Caption = SelectionDataTableColumns.ReadyReportsOptions.GetDescription();
 			column.ReadOnly = false;
 			Columns.Add(column);
 
 			// 9 - Define quick sum column
 			column = new DataColumn(SelectionDataTableColumns.QuickSum.ToString());
 			column.DataType = typeof (bool);
-			column.ColumnName = EnumUtility.GetDescription(SelectionDataTableColumns.QuickSum);
-			column.Caption = EnumUtility.GetDescription(SelectionDataTableColumns.QuickSum);
+			column.ColumnName = SelectionDataTableColumns.QuickSum.GetDescription();
+			column.Caption = SelectionDataTableColumns.QuickSum.GetDescription();
 			column.DefaultValue = false;
 			Columns.Add(column);
 
 			// 10 - Define quick find column
 			column = new DataColumn(SelectionDataTableColumns.QuickFind.ToString());
 			column.DataType = typeof (bool);
-			column.ColumnName = EnumUtility.GetDescription(SelectionDataTableColumns.QuickFind);
-			column.Caption = EnumUtility.GetDescription(SelectionDataTableColumns.QuickFind);
+			column.ColumnName = SelectionDataTableColumns.QuickFind.GetDescription();
+			column.Caption = SelectionDataTableColumns.QuickFind.GetDescription();
 			column.DefaultValue = false;
 			Columns.Add(column);
 		}

@@ -1129,8 +1129,8 @@ namespace JalviVio.SchemaBuilder
 					// Get the Constraints 
 					try
 					{
-						// Constraints are read only for the Access and SQLServer providers, so
-						// SQLServer and AS400 tables get none. An OleDbException is passed on,
+						// Constraints are read only for the Access and SQLServer providers; the
+						// tables of other providers get none. An OleDbException is passed on,
 						// while any other failure is written to the console and skipped.
 						switch ( _dataSourceInfo.Provider )
 						{

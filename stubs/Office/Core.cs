@@ -171,7 +171,6 @@ namespace Microsoft.Office.Core
 		public string TooltipText { get; set; }
 		public string Tag { get; set; }
 		public string Parameter { get; set; }
-		public string OnAction { get; set; }
 		public bool BeginGroup { get; set; }
 		public bool Enabled { get; set; } = true;
 		public bool Visible { get { return _visible; } set { _visible = value; Changes.Touch(); } }
@@ -206,7 +205,6 @@ namespace Microsoft.Office.Core
 	{
 		private stdole.IPictureDisp _picture;
 		public MsoButtonStyle Style { get; set; }
-		public int FaceId { get; set; }
 		public stdole.IPictureDisp Picture { get { return _picture; } set { _picture = value; Changes.Touch(); } }
 		public stdole.IPictureDisp Mask { get; set; }
 		/// <summary>The face image pasted from the clipboard (shown by the host window).</summary>

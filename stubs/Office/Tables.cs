@@ -80,6 +80,38 @@ namespace Microsoft.Office.Interop.Excel
 		public string Name { get; set; }
 	}
 
+	/// <summary>What query tables and pivot caches share: their source, a connection with SQL or an ADO recordset.</summary>
+	public abstract class ExternalSource : SheetTable
+	{
+		protected object _connection, _commandText, _recordset;
+
+		/// <summary>The connection string; setting it replaces a recordset source.</summary>
+		public object Connection
+		{
+			get { return _connection; }
+			set { _connection = value; _recordset = null; }
+		}
+
+		/// <summary>The SQL; a source without SQL (one filled from a recordset) fails to give it.</summary>
+		public object CommandText
+		{
+			get
+			{
+				if (_commandText == null)
+					throw ExternalData.Error("Unable to get the CommandText property of the " + GetType().Name + " class");
+				return _commandText;
+			}
+			set { _commandText = value; }
+		}
+
+		/// <summary>The ADO recordset source; setting it replaces a connection source.</summary>
+		public object Recordset
+		{
+			get { return _recordset; }
+			set { _recordset = value; _connection = null; _commandText = null; }
+		}
+	}
+
 	/// <summary>A sheet's query tables or pivot tables.</summary>
 	public abstract class SheetTables<T> : IEnumerable where T : SheetTable
 	{
@@ -135,11 +167,10 @@ namespace Microsoft.Office.Interop.Excel
 		}
 	}
 
-	public class QueryTable : SheetTable
+	public class QueryTable : ExternalSource
 	{
 		private readonly Worksheet _sheet;
 		private readonly Parameters _parameters = new Parameters();
-		private object _connection, _commandText, _recordset;
 		internal int Rows = 1;
 
 		internal QueryTable(Worksheet sheet, string name, int top, int left)
@@ -157,37 +188,9 @@ namespace Microsoft.Office.Interop.Excel
 		public XlCellInsertionMode RefreshStyle { get; set; }
 		public bool SavePassword { get; set; }
 		public bool FieldNames { get; set; }
-		public bool BackgroundQuery { get; set; }
 		public Parameters Parameters { get { return _parameters; } }
 		public Range Destination { get { return new Range(_sheet, Top, Left, Top, Left); } }
-		public Range ResultRange { get { return new Range(_sheet, Top, Left, Top + Rows - 1, Left + Columns - 1); } }
 		internal bool Contains(int row, int column) { return row >= Top && row < Top + Rows && column >= Left && column < Left + Columns; }
-
-		/// <summary>The connection string; setting it replaces a recordset source.</summary>
-		public object Connection
-		{
-			get { return _connection; }
-			set { _connection = value; _recordset = null; }
-		}
-
-		/// <summary>The SQL; a table without SQL (one filled from a recordset) fails to give it.</summary>
-		public object CommandText
-		{
-			get
-			{
-				if (_commandText == null)
-					throw ExternalData.Error("Unable to get the CommandText property of the QueryTable class");
-				return _commandText;
-			}
-			set { _commandText = value; }
-		}
-
-		/// <summary>The ADO recordset source; setting it replaces a connection source.</summary>
-		public object Recordset
-		{
-			get { return _recordset; }
-			set { _recordset = value; _connection = null; _commandText = null; }
-		}
 
 		/// <summary>Reads the data now (never in the background) and writes it at the destination.</summary>
 		public bool Refresh([Optional] object BackgroundQuery)
@@ -298,9 +301,8 @@ namespace Microsoft.Office.Interop.Excel
 		public IEnumerator GetEnumerator() { return Items.ToArray().GetEnumerator(); }
 	}
 
-	public class PivotCache
+	public class PivotCache : ExternalSource
 	{
-		private object _connection, _commandText, _recordset;
 		internal string[] Names;
 		internal List<object[]> Rows;
 		internal readonly List<PivotTable> Tables = new List<PivotTable>();
@@ -310,29 +312,6 @@ namespace Microsoft.Office.Interop.Excel
 		public XlPivotTableSourceType SourceType { get { return XlPivotTableSourceType.xlExternal; } }
 		public XlCmdType CommandType { get; set; }
 		public int RecordCount { get { return Rows == null ? 0 : Rows.Count; } }
-
-		public object Connection
-		{
-			get { return _connection; }
-			set { _connection = value; _recordset = null; }
-		}
-
-		public object CommandText
-		{
-			get
-			{
-				if (_commandText == null)
-					throw ExternalData.Error("Unable to get the CommandText property of the PivotCache class");
-				return _commandText;
-			}
-			set { _commandText = value; }
-		}
-
-		public object Recordset
-		{
-			get { return _recordset; }
-			set { _recordset = value; _connection = null; _commandText = null; }
-		}
 
 		/// <summary>Reads the data again and redraws the pivot tables that use this cache.</summary>
 		public void Refresh()

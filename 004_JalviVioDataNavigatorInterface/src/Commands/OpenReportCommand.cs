@@ -131,7 +131,7 @@ namespace JalviVio.DataNavigatorInterface.Commands
 
 								// if criteria is calculation we need to hide the calculation combo box
 								//  else show the calculation combo box and restore its normal color. 
-								if(criteria.CriteriaType.ToString() == "Calculation")
+								if(criteria.CriteriaType == CriteriaType.Calculation)
 								{
 									GridRow.Cells[Convert.ToInt32(CriteriaDataTableColumns.Criteria, CultureInfo.InvariantCulture)].Hidden = true;
 								}

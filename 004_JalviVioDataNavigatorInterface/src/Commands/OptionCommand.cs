@@ -1,8 +1,11 @@
 using System.Windows.Forms;
+using Infragistics.Win.UltraWinGrid;
 using JalviVio.ReportEngine;
 using JalviVio.DataNavigatorInterface.Forms;
 using JalviVio.SchemaBuilder;
+using System.Data.OleDb;
 using ADODB;
+using Infragistics.Win.UltraWinStatusBar;
 using JalviVio.ReportEngine.DataExporter;
 
 namespace JalviVio.DataNavigatorInterface.Commands

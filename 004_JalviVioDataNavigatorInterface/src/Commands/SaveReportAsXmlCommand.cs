@@ -1,6 +1,9 @@
 using System;
+using System.Data.OleDb;
 using System.Windows.Forms;
 using ADODB;
+using Infragistics.Win.UltraWinStatusBar;
+using Infragistics.Win.UltraWinGrid;
 using JalviVio.DataNavigatorInterface.Forms;
 using JalviVio.ReportEngine;
 using JalviVio.ReportEngine.DataExporter;

@@ -7,6 +7,7 @@ using JalviVio.ReportEngine;
 using JalviVio.BEL;
 using JalviVio.BEL.DataBaseModel;
 using Infragistics.Win.UltraWinGrid;
+using Infragistics.Shared;
 using Schema = JalviVio.SchemaBuilder.Schema;
 
 

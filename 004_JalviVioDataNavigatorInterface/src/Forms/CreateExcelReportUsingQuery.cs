@@ -31,8 +31,15 @@ namespace JalviVio.DataNavigatorInterface.Forms
 			this.btnExport = new Button();
 			this.btnClose = new Button();
 			this.SuspendLayout();
+			// 
+			// lblDataSource
+			// 
 			this.lblDataSource.Location = new Point(8, 8);
+			this.lblDataSource.Name = "lblDataSource";
 			this.lblDataSource.Size = new Size(496, 18);
+			// 
+			// txtSQL
+			// 
 			this.txtSQL.AcceptsReturn = true;
 			this.txtSQL.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 			this.txtSQL.Location = new Point(8, 30);
@@ -41,6 +48,9 @@ namespace JalviVio.DataNavigatorInterface.Forms
 			this.txtSQL.ScrollBars = ScrollBars.Both;
 			this.txtSQL.Size = new Size(496, 195);
 			this.txtSQL.TabIndex = 0;
+			// 
+			// btnExport
+			// 
 			this.btnExport.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
 			this.btnExport.Location = new Point(257, 233);
 			this.btnExport.Name = "btnExport";
@@ -48,6 +58,9 @@ namespace JalviVio.DataNavigatorInterface.Forms
 			this.btnExport.TabIndex = 1;
 			this.btnExport.Text = "&Export to Excel...";
 			this.btnExport.Click += new System.EventHandler(this.btnExport_Click);
+			// 
+			// btnClose
+			// 
 			this.btnClose.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
 			this.btnClose.DialogResult = DialogResult.Cancel;
 			this.btnClose.Location = new Point(384, 233);
@@ -55,6 +68,9 @@ namespace JalviVio.DataNavigatorInterface.Forms
 			this.btnClose.Size = new Size(120, 24);
 			this.btnClose.TabIndex = 2;
 			this.btnClose.Text = "&Close";
+			// 
+			// CreateExcelReportUsingQuery
+			// 
 			this.CancelButton = this.btnClose;
 			this.ClientSize = new Size(512, 262);
 			this.Controls.Add(this.lblDataSource);
@@ -72,12 +88,6 @@ namespace JalviVio.DataNavigatorInterface.Forms
 
 		private void btnExport_Click(object sender, EventArgs e)
 		{
-			if (this.txtSQL.Text.Trim().Length == 0)
-			{
-				MessageBox.Show(this, "Please enter a SQL statement.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-				return;
-			}
-
 			// The shared report dialog closes itself on load when the SQL is empty; the next
 			// generated-SQL report resets both properties.
 			CreateReportDialog createReportDialog = CreateReportCommand.theCreateReportDialog;

@@ -11,6 +11,11 @@ namespace JalviVio.DataNavigatorInterface.Forms
 	/// </summary>
 	public class CustomDataLinkWizard : System.Windows.Forms.Form
 	{
+		private System.Windows.Forms.Label lDriver;
+		private System.Windows.Forms.Label lDsn;
+		private System.Windows.Forms.Label lDatabase;
+		private System.Windows.Forms.Label lUserName;
+		private System.Windows.Forms.Label lPassword;
 		private System.Windows.Forms.TextBox tbDriver;
 		private System.Windows.Forms.TextBox tbDsn;
 		private System.Windows.Forms.TextBox tbDatabase;
@@ -32,7 +37,6 @@ namespace JalviVio.DataNavigatorInterface.Forms
 			if (dataSourceProvider == DataSourceProvider.CsvFiles)
 			{
 				_databaseKey = "DBQ";
-				this.tbDriver.Text = "Microsoft Text Driver (*.txt; *.csv)";
 			}
 
 			if (existingConnectionString != null)
@@ -46,11 +50,26 @@ namespace JalviVio.DataNavigatorInterface.Forms
 						string key = attribute.Substring(0, index).Trim().ToUpperInvariant();
 						string value = attribute.Substring(index + 1).Trim();
 
-						if (key == "DRIVER") this.tbDriver.Text = value.Trim('{', '}');
-						else if (key == "DSN") this.tbDsn.Text = value;
-						else if (key == "DBQ" || key == "DATABASE") this.tbDatabase.Text = value;
-						else if (key == "UID") this.tbUserName.Text = value;
-						else if (key == "PWD") this.tbPassword.Text = value;
+						if (key == "DRIVER")
+						{
+							this.tbDriver.Text = value.Trim('{', '}');
+						}
+						else if (key == "DSN")
+						{
+							this.tbDsn.Text = value;
+						}
+						else if (key == "DBQ" || key == "DATABASE")
+						{
+							this.tbDatabase.Text = value;
+						}
+						else if (key == "UID")
+						{
+							this.tbUserName.Text = value;
+						}
+						else if (key == "PWD")
+						{
+							this.tbPassword.Text = value;
+						}
 					}
 				}
 			}
@@ -58,43 +77,124 @@ namespace JalviVio.DataNavigatorInterface.Forms
 
 		private void InitializeComponent()
 		{
-			string[] captions = { "ODBC &Driver:", "Data Source &Name (DSN):", "Data&base / Folder:", "&User Name:", "&Password:" };
-			TextBox[] boxes = { tbDriver = new TextBox(), tbDsn = new TextBox(), tbDatabase = new TextBox(), tbUserName = new TextBox(), tbPassword = new TextBox() };
-
-			this.SuspendLayout();
-
-			for (int i = 0; i < boxes.Length; i++)
-			{
-				Label label = new Label();
-				label.Text = captions[i];
-				label.Location = new Point(12, 15 + i * 30);
-				label.Size = new Size(150, 20);
-				boxes[i].Location = new Point(165, 12 + i * 30);
-				boxes[i].Size = new Size(255, 20);
-				boxes[i].TabIndex = i;
-				this.Controls.Add(label);
-				this.Controls.Add(boxes[i]);
-			}
-
-			this.tbPassword.PasswordChar = '*';
-
+			this.lDriver = new Label();
+			this.tbDriver = new TextBox();
+			this.lDsn = new Label();
+			this.tbDsn = new TextBox();
+			this.lDatabase = new Label();
+			this.tbDatabase = new TextBox();
+			this.lUserName = new Label();
+			this.tbUserName = new TextBox();
+			this.lPassword = new Label();
+			this.tbPassword = new TextBox();
 			this.bOK = new Button();
-			this.bOK.Text = "OK";
-			this.bOK.Location = new Point(264, 170);
-			this.bOK.TabIndex = 5;
-			this.bOK.Click += new System.EventHandler(this.bOK_Click);
-
 			this.bCancel = new Button();
-			this.bCancel.Text = "&Cancel";
+			this.SuspendLayout();
+			// 
+			// lDriver
+			// 
+			this.lDriver.Location = new Point(12, 15);
+			this.lDriver.Name = "lDriver";
+			this.lDriver.Size = new Size(150, 20);
+			this.lDriver.Text = "ODBC &Driver:";
+			// 
+			// tbDriver
+			// 
+			this.tbDriver.Location = new Point(165, 12);
+			this.tbDriver.Name = "tbDriver";
+			this.tbDriver.Size = new Size(255, 20);
+			this.tbDriver.TabIndex = 0;
+			// 
+			// lDsn
+			// 
+			this.lDsn.Location = new Point(12, 45);
+			this.lDsn.Name = "lDsn";
+			this.lDsn.Size = new Size(150, 20);
+			this.lDsn.Text = "Data Source &Name (DSN):";
+			// 
+			// tbDsn
+			// 
+			this.tbDsn.Location = new Point(165, 42);
+			this.tbDsn.Name = "tbDsn";
+			this.tbDsn.Size = new Size(255, 20);
+			this.tbDsn.TabIndex = 1;
+			// 
+			// lDatabase
+			// 
+			this.lDatabase.Location = new Point(12, 75);
+			this.lDatabase.Name = "lDatabase";
+			this.lDatabase.Size = new Size(150, 20);
+			this.lDatabase.Text = "Data&base / Folder:";
+			// 
+			// tbDatabase
+			// 
+			this.tbDatabase.Location = new Point(165, 72);
+			this.tbDatabase.Name = "tbDatabase";
+			this.tbDatabase.Size = new Size(255, 20);
+			this.tbDatabase.TabIndex = 2;
+			// 
+			// lUserName
+			// 
+			this.lUserName.Location = new Point(12, 105);
+			this.lUserName.Name = "lUserName";
+			this.lUserName.Size = new Size(150, 20);
+			this.lUserName.Text = "&User Name:";
+			// 
+			// tbUserName
+			// 
+			this.tbUserName.Location = new Point(165, 102);
+			this.tbUserName.Name = "tbUserName";
+			this.tbUserName.Size = new Size(255, 20);
+			this.tbUserName.TabIndex = 3;
+			// 
+			// lPassword
+			// 
+			this.lPassword.Location = new Point(12, 135);
+			this.lPassword.Name = "lPassword";
+			this.lPassword.Size = new Size(150, 20);
+			this.lPassword.Text = "&Password:";
+			// 
+			// tbPassword
+			// 
+			this.tbPassword.Location = new Point(165, 132);
+			this.tbPassword.Name = "tbPassword";
+			this.tbPassword.PasswordChar = '*';
+			this.tbPassword.Size = new Size(255, 20);
+			this.tbPassword.TabIndex = 4;
+			// 
+			// bOK
+			// 
+			this.bOK.Location = new Point(264, 170);
+			this.bOK.Name = "bOK";
+			this.bOK.TabIndex = 5;
+			this.bOK.Text = "OK";
+			this.bOK.Click += new System.EventHandler(this.bOK_Click);
+			// 
+			// bCancel
+			// 
 			this.bCancel.DialogResult = DialogResult.Cancel;
 			this.bCancel.Location = new Point(345, 170);
+			this.bCancel.Name = "bCancel";
 			this.bCancel.TabIndex = 6;
-
-			this.Controls.Add(this.bOK);
-			this.Controls.Add(this.bCancel);
+			this.bCancel.Text = "&Cancel";
+			// 
+			// CustomDataLinkWizard
+			// 
 			this.AcceptButton = this.bOK;
 			this.CancelButton = this.bCancel;
 			this.ClientSize = new Size(432, 205);
+			this.Controls.Add(this.lDriver);
+			this.Controls.Add(this.tbDriver);
+			this.Controls.Add(this.lDsn);
+			this.Controls.Add(this.tbDsn);
+			this.Controls.Add(this.lDatabase);
+			this.Controls.Add(this.tbDatabase);
+			this.Controls.Add(this.lUserName);
+			this.Controls.Add(this.tbUserName);
+			this.Controls.Add(this.lPassword);
+			this.Controls.Add(this.tbPassword);
+			this.Controls.Add(this.bOK);
+			this.Controls.Add(this.bCancel);
 			this.FormBorderStyle = FormBorderStyle.FixedDialog;
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
@@ -122,8 +222,14 @@ namespace JalviVio.DataNavigatorInterface.Forms
 					attributes.Add(connectionString.Substring(start, i - start));
 					start = i + 1;
 				}
-				else if (connectionString[i] == '{') depth++;
-				else if (connectionString[i] == '}' && depth > 0) depth--;
+				else if (connectionString[i] == '{')
+				{
+					depth++;
+				}
+				else if (connectionString[i] == '}' && depth > 0)
+				{
+					depth--;
+				}
 			}
 
 			return (string[])attributes.ToArray(typeof(string));
@@ -131,19 +237,28 @@ namespace JalviVio.DataNavigatorInterface.Forms
 
 		private void bOK_Click(object sender, System.EventArgs e)
 		{
-			if (this.tbDriver.Text.Trim().Length == 0 && this.tbDsn.Text.Trim().Length == 0)
-			{
-				MessageBox.Show("Please enter an ODBC Driver or a Data Source Name.", "ODBC Connection", MessageBoxButtons.OK, MessageBoxIcon.Error);
-				return;
-			}
-
 			string connectionString = string.Empty;
 
-			if (this.tbDsn.Text.Trim().Length != 0) connectionString += "DSN=" + this.tbDsn.Text.Trim() + ";";
-			if (this.tbDriver.Text.Trim().Length != 0) connectionString += "Driver={" + this.tbDriver.Text.Trim() + "};";
-			if (this.tbDatabase.Text.Trim().Length != 0) connectionString += _databaseKey + "=" + this.tbDatabase.Text.Trim() + ";";
-			if (this.tbUserName.Text.Length != 0) connectionString += "UID=" + this.tbUserName.Text + ";";
-			if (this.tbPassword.Text.Length != 0) connectionString += "PWD=" + this.tbPassword.Text + ";";
+			if (this.tbDsn.Text.Trim().Length != 0)
+			{
+				connectionString += "DSN=" + this.tbDsn.Text.Trim() + ";";
+			}
+			if (this.tbDriver.Text.Trim().Length != 0)
+			{
+				connectionString += "Driver={" + this.tbDriver.Text.Trim() + "};";
+			}
+			if (this.tbDatabase.Text.Trim().Length != 0)
+			{
+				connectionString += _databaseKey + "=" + this.tbDatabase.Text.Trim() + ";";
+			}
+			if (this.tbUserName.Text.Length != 0)
+			{
+				connectionString += "UID=" + this.tbUserName.Text + ";";
+			}
+			if (this.tbPassword.Text.Length != 0)
+			{
+				connectionString += "PWD=" + this.tbPassword.Text + ";";
+			}
 
 			_connectionString = connectionString.TrimEnd(';');
 			this.DialogResult = DialogResult.OK;

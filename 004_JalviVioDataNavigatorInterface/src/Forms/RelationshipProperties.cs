@@ -1,4 +1,5 @@
 using System;
+using System.Data.OleDb;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.Globalization;
