@@ -153,6 +153,13 @@ namespace JalviVio.BEL.Forms
 
 		public void IncrementProgressBar(int currentRow)
 		{
+			// The caller's thread is not the dialog's: the bar changes on the dialog's own thread.
+			if (InvokeRequired)
+			{
+				Invoke(new Action<int>(IncrementProgressBar), currentRow);
+				return;
+			}
+
 			if (_statusDialogType == StatusDialogType.Continuous)
 			{
 				// At either end the step flips sign, so the bar runs 0→100→0 repeatedly.
@@ -183,6 +190,12 @@ namespace JalviVio.BEL.Forms
 
 		public void SetStatusComplete()
 		{
+			if (InvokeRequired)
+			{
+				Invoke(new MethodInvoker(SetStatusComplete));
+				return;
+			}
+
 			// The bar is filled before closing so it never closes looking part-done.
 			progressBar.Value = progressBar.Maximum;
 			RefreshDisplay();
