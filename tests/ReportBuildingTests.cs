@@ -106,6 +106,13 @@ namespace JalviVio.Tests
 
 		static DataRow Row(DataTable table, int index) { return table.Rows[index]; }
 
+		/// <summary>The value behind the text a column's drop-down list shows.</summary>
+		static object Choice(UltraGrid grid, int column, string text)
+		{
+			ValueList list = (ValueList)grid.DisplayLayout.Bands[0].Columns[column].ValueList;
+			return list.ValueListItems.Cast<ValueListItem>().Single(i => i.DisplayText == text).DataValue;
+		}
+
 		static object[] PreviewColumn(DataNavigatorUserInterface ui)
 		{
 			return Enumerable.Range(0, ui.PreviewGrid.Rows.Count).Select(i => ((DataGridView)ui.PreviewGrid)[0, i].Value).ToArray();
@@ -166,9 +173,8 @@ namespace JalviVio.Tests
 				Assert.Empty(user.Messages);
 				Assert.Equal("CompanyName", Row(selection, 0)[(int)SelectionDataTableColumns.Field]);
 
-				ValueList sorts = (ValueList)ui.SelectionGrid.DisplayLayout.Bands[0].Columns[(int)SelectionDataTableColumns.SortType].ValueList;
 				Row(selection, 0)[(int)SelectionDataTableColumns.Alias] = "Company";
-				Row(selection, 0)[(int)SelectionDataTableColumns.SortType] = sorts.ValueListItems.Cast<ValueListItem>().Single(i => i.DisplayText == "Descending").DataValue;
+				Row(selection, 0)[(int)SelectionDataTableColumns.SortType] = Choice(ui.SelectionGrid, (int)SelectionDataTableColumns.SortType, "Descending");
 				Row(selection, 4)[(int)SelectionDataTableColumns.Visible] = false;
 				string sql = ui.BuildSqlStatement(false, false, false);
 				Assert.StartsWith("SELECT [Customers].[CompanyName] AS [Company], ", sql);
@@ -211,8 +217,7 @@ namespace JalviVio.Tests
 				}
 				Add(ui, IntoCriteria, "Customers.City");
 				Assert.Equal("AND", Row(criteria, 0)[(int)CriteriaDataTableColumns.AndOr]);
-				ValueList operators = (ValueList)ui.CriteriaGrid.DisplayLayout.Bands[0].Columns[(int)CriteriaDataTableColumns.Criteria].ValueList;
-				Row(criteria, 1)[(int)CriteriaDataTableColumns.Criteria] = operators.ValueListItems.Cast<ValueListItem>().Single(i => i.DisplayText == "is one of").DataValue;
+				Row(criteria, 1)[(int)CriteriaDataTableColumns.Criteria] = Choice(ui.CriteriaGrid, (int)CriteriaDataTableColumns.Criteria, "is one of");
 				using (new DialogUser(Values("Kiel", "Lyon")))
 					CriteriaUltraGrid.LaunchCriteriaValueDialog(ui.CriteriaGrid, ui, 1);
 				Assert.Equal(new[] { "Field", "Criteria", "Value", "AND/OR" }, Headers(ui.CriteriaGrid));
@@ -254,8 +259,7 @@ namespace JalviVio.Tests
 				Assert.Equal(new object[] { "O'Brien Tools" }, PreviewColumn(ui));
 
 				DataRow criterion = Row(ui.ReportDataSet.CriteriaDataTable, 0);
-				ValueList operators = (ValueList)ui.CriteriaGrid.DisplayLayout.Bands[0].Columns[(int)CriteriaDataTableColumns.Criteria].ValueList;
-				criterion[(int)CriteriaDataTableColumns.Criteria] = operators.ValueListItems.Cast<ValueListItem>().Single(i => i.DisplayText == "is one of").DataValue;
+				criterion[(int)CriteriaDataTableColumns.Criteria] = Choice(ui.CriteriaGrid, (int)CriteriaDataTableColumns.Criteria, "is one of");
 				criterion[(int)CriteriaDataTableColumns.Value] = "";
 				using (new DialogUser(Values("O'Brien Tools", "Sol y Mar")))
 					CriteriaUltraGrid.LaunchCriteriaValueDialog(ui.CriteriaGrid, ui, 0);

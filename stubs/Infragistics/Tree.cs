@@ -204,10 +204,9 @@ namespace Infragistics.Win.UltraWinTree
 			if (changed)
 			{
 				if (selected) _selectedNodes.AddItem(node); else _selectedNodes.RemoveItem(node);
+				// Only the background shows the selection; the text keeps its colour, as Mono paints
+				// the active node on the tree's own background while the tree has no focus.
 				node.BackColor = selected ? SystemColors.Highlight : Color.Empty;
-				// The text keeps its colour: Mono paints the active node on the tree's own background
-				// while the tree has no focus.
-				node.ForeColor = node.Enabled ? Color.Empty : SystemColors.GrayText;
 				if (selected) _anchor = node;
 			}
 			if (raise && changed) RaiseAfterSelect();
@@ -410,7 +409,7 @@ namespace Infragistics.Win.UltraWinTree
 		public bool Enabled
 		{
 			get { return _enabled; }
-			set { _enabled = value; if (!Selected) ForeColor = value ? Color.Empty : SystemColors.GrayText; }
+			set { _enabled = value; ForeColor = value ? Color.Empty : SystemColors.GrayText; }
 		}
 
 		/// <summary>Setting a new state raises BeforeCheck (which may cancel) and AfterCheck.</summary>

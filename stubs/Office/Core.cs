@@ -272,19 +272,7 @@ namespace Microsoft.Office.Core
 		/// <summary>An add-in by ProgId or 1-based index; ArgumentException when there is none.</summary>
 		public COMAddIn Item(ref object Index)
 		{
-			if (Index is int)
-			{
-				int i = (int)Index;
-				if (i >= 1 && i <= Items.Count)
-					return Items[i - 1];
-			}
-			else
-			{
-				foreach (COMAddIn addIn in Items)
-					if (string.Equals(addIn.ProgId, Convert.ToString(Index), StringComparison.OrdinalIgnoreCase))
-						return addIn;
-			}
-			throw Changes.NotFound(Index);
+			return Changes.Find(Items, Index, addIn => addIn.ProgId);
 		}
 
 		public void Update() { }
