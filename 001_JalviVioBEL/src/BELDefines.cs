@@ -10,7 +10,7 @@ namespace JalviVio.BEL
 		private AdoUtility()
 		{}
 		/// <summary>
-		/// Cache of open connections keyed by "server;catalog;user", used only while preservation
+		/// Cache of open connections keyed by "server;catalog;user;mode", used only while preservation
 		/// is on.
 		/// </summary>
 		static System.Collections.Hashtable _preservedConnections = new System.Collections.Hashtable();
@@ -43,15 +43,16 @@ namespace JalviVio.BEL
 
 			if (_preserveConnection)
 			{
-				// Key ignores the password and connect mode, so a later call with the same server,
-				// catalog and user gets the cached connection even if it asked for another mode or
+				// Key ignores the password and timeout, so a later call with the same server,
+				// catalog, user and mode gets the cached connection even if it asked for another
 				// timeout.
 				preservationKey = String.Format(
 					System.Globalization.CultureInfo.InvariantCulture,
-					"{0};{1};{2}",
+					"{0};{1};{2};{3}",
 					connectionStringParser.DataSource,
 					connectionStringParser.InitialCatalog,
-					connectionStringParser.UserName);
+					connectionStringParser.UserName,
+					Convert.ToInt32(mode));
 
 				// A cached hit returns the same object every caller shares; closing it through
 				// CloseConnection does nothing while preservation is on.
