@@ -39,7 +39,7 @@ namespace JalviVio.BEL.DataBaseModel
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return _name == null ? 0 : _name.GetHashCode();
         }
 
         public override bool Equals(object o)
