@@ -52,7 +52,7 @@ namespace JalviVio.BEL.DataBaseModel
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (_joinType.GetHashCode() * 397) ^ _operatorType.GetHashCode();
         }
 
         public override bool Equals(object o)
