@@ -49,7 +49,14 @@ namespace JalviVio.BEL.DataBaseModel
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int h = 17;
+                h = h * 31 + (_catalog == null ? 0 : _catalog.GetHashCode());
+                h = h * 31 + (_schema == null ? 0 : _schema.GetHashCode());
+                h = h * 31 + (_name == null ? 0 : _name.GetHashCode());
+                return h;
+            }
         }
 
         public override bool Equals(object o)
