@@ -80,10 +80,25 @@ namespace JalviVio.BEL
 			strReturnValue +=  "/" + CS_XML_ELEMENT_DATASOURCE;
 			if ( dataSourceName.Length != 0 )
 			{
-				strReturnValue +=  "[@" + CS_XML_ATTRIBUTE_NAME + "='" + dataSourceName + "']";
+				strReturnValue +=  "[@" + CS_XML_ATTRIBUTE_NAME + "=" + DataSourceInfoXml.ToXPathLiteral( dataSourceName ) + "]";
 			}
 
 			return strReturnValue;
+		}
+
+		// Summary:
+		//	Build an XPath string literal that matches the given value exactly.
+		private static string ToXPathLiteral( string value )
+		{
+			if ( value.IndexOf( '\'' ) < 0 )
+			{
+				return "'" + value + "'";
+			}
+			if ( value.IndexOf( '"' ) < 0 )
+			{
+				return "\"" + value + "\"";
+			}
+			return "concat('" + value.Replace( "'", "', \"'\", '" ) + "')";
 		}
 
 		// Summary:
