@@ -114,7 +114,7 @@ namespace JalviVio.BEL
 
 						// Update the outter index counter to point at the last char in this value.
 						// (When the for loop comes back around, it'll increment one more.)
-						i = iLastValueChar;
+						i = ( iLastValueChar == -1 ) ? keyValueString.Length : iLastValueChar;
 
 						// Reset the localKey variable to an empty string;
 						strKey = string.Empty;
