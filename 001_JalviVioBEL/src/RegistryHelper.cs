@@ -35,7 +35,7 @@ namespace JalviVio.BEL
 		{
 			string strInstallDirectory = String.Empty;
 
-			RegistryKey rkeySoftware = Registry.LocalMachine.OpenSubKey( SoftwareKey, true );
+			RegistryKey rkeySoftware = Registry.LocalMachine.OpenSubKey( SoftwareKey );
 			if ( rkeySoftware != null )
 			{
 				RegistryKey rkeyBI = rkeySoftware.OpenSubKey( JalviVioKey );
