@@ -210,9 +210,13 @@ namespace JalviVio.BEL {
 							//create the sql which will return the row count
 							RowCountQuery = string.Format(System.Globalization.CultureInfo.InvariantCulture, "SELECT COUNT({0}) {1}",  "*",  sql.Substring(nFromIndex, (nOrderByIndex - nFromIndex)));
 						}
+						//a distinct selection must be counted over the original statement
+						if (LowerCaseSql.IndexOf("select distinct") != -1) {
+							RowCountQuery = string.Format(System.Globalization.CultureInfo.InvariantCulture, "SELECT COUNT({0}) FROM ({1}) RowCountSource",  "*",  (nOrderByIndex == -1) ? sql : sql.Substring(0, nOrderByIndex));
+						}
 						//open a recordset using the passed in connection string along with our sql for counting
 						con = AdoUtility.OpenConnection(connectionString);
-						// The statement sent is "SELECT COUNT(*)" plus everything from "from"
+						// Without DISTINCT, the statement sent is "SELECT COUNT(*)" plus everything from "from"
 						// onward, so WHERE, JOIN and GROUP BY clauses are kept. With GROUP BY, the
 						// first field holds the count of only the first group.
 						recordset = AdoUtility.OpenRecordSet(con, RowCountQuery);
