@@ -304,7 +304,7 @@ namespace JalviVio.BIExcelTools
 
 		/// <summary>
 		/// Sends a query-table request; any failure, including a cancelled wizard or a missing
-		/// add-in, is swallowed here so the caller never sees it.
+		/// add-in, is passed to the caller.
 		/// </summary>
 		private static void CreateQueryTable(Excel.Application application, 
 			string connectionString, string sql, string userQueryFile, 
@@ -327,12 +327,13 @@ namespace JalviVio.BIExcelTools
 				}
 				catch
 				{
+					throw;
 				}
 		}
 
 		/// <summary>
-		/// Same as CreateQueryTable but requests a pivot table; failures are swallowed here as
-		/// well.
+		/// Same as CreateQueryTable but requests a pivot table; failures are passed to the caller
+		/// as well.
 		/// </summary>
 		private static void CreatePivotTable(Excel.Application application, 
 			string connectionString, string sql, string userQueryFile, ExcelReportDataType excelReportDataType, 
@@ -355,6 +356,7 @@ namespace JalviVio.BIExcelTools
 			}
 			catch
 			{
+				throw;
 			}
 		}
 
@@ -389,7 +391,7 @@ namespace JalviVio.BIExcelTools
 
 		/// <summary>
 		/// Sends the ready-reports request, with the query-file text carried in SQLCommand; the
-		/// wizard is never shown and the parameters are always empty. Failures are swallowed.
+		/// wizard is never shown and the parameters are always empty. Failures are passed to the caller.
 		/// </summary>
 		private static void CreateReadyReportsQuery(string connectionString, Excel.Application application, string dsfString, 
 			string userQueryFile, ExcelReportDataType excelReportDataType, string fromClause, string whereClause)
@@ -413,6 +415,7 @@ namespace JalviVio.BIExcelTools
 			}
 			catch
 			{
+				throw;
 			}
 		}
 
