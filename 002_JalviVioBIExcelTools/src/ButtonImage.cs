@@ -27,32 +27,32 @@ namespace JalviVio.BIExcelTools
         #region structures
 
         /// <summary>
-        /// These fields are declared as 64-bit long while the matching Win32 fields are mostly
-        /// 32-bit, so the managed layout does not match the native structure size.
+        /// These fields are declared with the widths of the matching Win32 fields, so the
+        /// managed layout matches the native structure size.
         /// </summary>
         private struct BITMAP
         {
-            public long bmType;
-            public long bmWidth;
-            public long bmHeight;
-            public long bmWidthBytes;
-            public int bmPlanes;
-            public int bmBitsPixel;
-            public long bmBits;
+            public int bmType;
+            public int bmWidth;
+            public int bmHeight;
+            public int bmWidthBytes;
+            public short bmPlanes;
+            public short bmBitsPixel;
+            public IntPtr bmBits;
         }
         private struct BITMAPINFOHEADER
         {
-            public long biSize;
-            public long biWidth;
-            public long biHeight;
-            public int biPlanes;
-            public int biBitCount;
-            public long biCompression;
-            public long biSizeImage;
-            public long biXPelsPerMeter;
-            public long biYPelsPerMeter;
-            public long biClrUsed;
-            public long biClrImportant;
+            public int biSize;
+            public int biWidth;
+            public int biHeight;
+            public short biPlanes;
+            public short biBitCount;
+            public int biCompression;
+            public int biSizeImage;
+            public int biXPelsPerMeter;
+            public int biYPelsPerMeter;
+            public int biClrUsed;
+            public int biClrImportant;
         }
 
         #endregion
@@ -188,6 +188,17 @@ namespace JalviVio.BIExcelTools
                            long wUsage
                            );
 
+        [DllImport("gdi32.dll")]
+        static extern long GetDIBits(
+                           long aHDC,
+                           long hBitmap,
+                           long nStartScan,
+                           long nNumScans,
+                           byte[] lpBits,
+                           ref BITMAPINFOHEADER lpBI,
+                           long wUsage
+                           );
+
         /// <summary>
         /// Count argument is the size in bytes of the buffer that receives the object description.
         /// </summary>
@@ -196,6 +207,13 @@ namespace JalviVio.BIExcelTools
                            long hObject,
                            long nCount,
                            object lpObject
+                           );
+
+        [DllImport("gdi32.dll", EntryPoint = "GetObjectA")]
+        static extern long GetObjectAPI(
+                           long hObject,
+                           long nCount,
+                           ref BITMAP lpObject
                            );
 
         // CLIPBOARD API'S
@@ -230,6 +248,27 @@ namespace JalviVio.BIExcelTools
         static extern long CopyMemory(
                            object pDest,
                            object pSource,
+                           long cbLength
+                           );
+
+        [DllImport("kernel32.dll", EntryPoint = "RtlMoveMemory")]
+        static extern long CopyMemory(
+                           long pDest,
+                           long pSource,
+                           long cbLength
+                           );
+
+        [DllImport("kernel32.dll", EntryPoint = "RtlMoveMemory")]
+        static extern long CopyMemory(
+                           long pDest,
+                           byte[] pSource,
+                           long cbLength
+                           );
+
+        [DllImport("kernel32.dll", EntryPoint = "RtlMoveMemory")]
+        static extern long CopyMemory(
+                           [Out] byte[] pDest,
+                           ref BITMAPINFOHEADER pSource,
                            long cbLength
                            );
 
@@ -273,7 +312,7 @@ namespace JalviVio.BIExcelTools
             )
         {
             // A working DC handle for the entire screen
-            long hdcDesktop;
+            long hdcDesktop = 0;
 
             // A palette used for the bitmap
             long hPal;
@@ -339,7 +378,7 @@ namespace JalviVio.BIExcelTools
                 // Copy the source bitmap to the
                 // clipboard.
                 //
-                Clipboard.SetDataObject(picSource);
+                Clipboard.SetImage(Image.FromHbitmap(new IntPtr(picSource.Handle)));
 
                 // This routine copies the bitmap and the original palette
                 // to the clipboard.
@@ -349,17 +388,20 @@ namespace JalviVio.BIExcelTools
                 // Do some cleanup of allocated items
                 ButtonImage.DeleteObject(hbmMask);
 
-                // The screen DC is released only when a palette was created, so with a
-                // picture-supplied palette the DC from GetDC is not released, and the created
-                // palette is never deleted.
+                // The screen DC is released in the finally block, and a palette created
+                // here is deleted.
                 if (blnCreatedPalette)
                 {
-                    ButtonImage.ReleaseDC(0, hdcDesktop);
+                    ButtonImage.DeleteObject(hPal);
                 }
             }
             catch (Exception exc)
             {
                 Errors.DisplayException(exc);
+            }
+            finally
+            {
+                ButtonImage.ReleaseDC(0, hdcDesktop);
             }
         }
         /// <summary>
@@ -446,12 +488,12 @@ namespace JalviVio.BIExcelTools
             bmBitmapProperties.bmWidthBytes = 0;
             bmBitmapProperties.bmPlanes = 0;
             bmBitmapProperties.bmBitsPixel = 0;
-            bmBitmapProperties.bmBits = 0;
+            bmBitmapProperties.bmBits = IntPtr.Zero;
 
             // Done - Bitmap Properties
             // Get the original bitmap's properties
             //
-            ButtonImage.GetObjectAPI(hbmSource, 24, bmBitmapProperties);
+            ButtonImage.GetObjectAPI(hbmSource, Marshal.SizeOf(typeof(BITMAP)), ref bmBitmapProperties);
 
             // A reduced amount of error
             // handling has been imposed since the bitmaps
@@ -612,10 +654,10 @@ namespace JalviVio.BIExcelTools
             lpBitmapInfoHeader.biClrImportant = 0;
 
             // Get the size of the bitmap to save
-            ButtonImage.GetDIBits(hdcTarget, hbmMask, 0, 0, null, lpBitmapInfoHeader, 0);
+            ButtonImage.GetDIBits(hdcTarget, hbmMask, 0, 0, null, ref lpBitmapInfoHeader, 0);
             // The 50-byte buffer keeps room for the 40-byte header plus the two-entry colour table
             // of a 1-bit bitmap, 8 bytes, which adds up to the 48 copied later.
-            ButtonImage.CopyMemory(lpBITMAPINFOHEADER[0], lpBitmapInfoHeader, 40);
+            ButtonImage.CopyMemory(lpBITMAPINFOHEADER, ref lpBitmapInfoHeader, 40);
 
             // Verify the Bitmap Information Headers
             // The bit count must be 1 bits per pixel.
