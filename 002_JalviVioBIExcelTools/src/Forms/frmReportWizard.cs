@@ -577,6 +577,9 @@ namespace JalviVio.BIExcelTools.Forms
                 _worksheetName = lbDestinationWorksheet.Items[lbDestinationWorksheet.SelectedIndex].ToString();
             }
 
+            if (_worksheetName.IndexOfAny(new char[] { ':', '\\', '/', '?', '*', '[', ']' }) >= 0)
+                throw new ReportWizardException("The Worksheet Name cannot contain any of these characters:  : \\ / ? * [ ]");
+
             try
             {
                 // ActiveWorkbook is null when no workbook is open, and then no names are checked.
@@ -592,7 +595,7 @@ namespace JalviVio.BIExcelTools.Forms
                     {
                         _comReferenceHelper.Add(worksheet);
 
-                        if (_worksheetName == worksheet.Name)
+                        if (string.Compare(_worksheetName, worksheet.Name, true, CultureInfo.InvariantCulture) == 0)
                         {
                             // A name that is already in use is accepted only when it belongs to
                             // the sheet selected in the list. That relies on the same rule: list
