@@ -63,11 +63,11 @@ void *FindWindow(const char *className, const char *windowName) { return NULL; }
 void *FindWindowA(const char *className, const char *windowName) { return NULL; }
 /* No window exists, so the placement is left as the caller filled it and FALSE is returned. */
 int GetWindowPlacement(void *hWnd, void *placement) { return 0; }
-/* No window receives a message here; the text of a WM_COPYDATA (laid out as the add-in's
-   COPYDATASTRUCT: two 32-bit fields, then the pointer) is written to standard error instead. */
+/* No window receives a message here; the text of a WM_COPYDATA (laid out as COPYDATASTRUCT:
+   a pointer-sized field, a 32-bit size, then the pointer) is written to standard error instead. */
 intptr_t SendMessage(void *hWnd, uint32_t msg, intptr_t wParam, void *lParam)
 {
-	const struct { int32_t data, size; const char *text; } *copyData = lParam;
+	const struct { intptr_t data; int32_t size; const char *text; } *copyData = lParam;
 	if (msg == 0x4A && copyData && copyData->text) {
 		fprintf(stderr, "[WM_COPYDATA] %.*s\n", (int)copyData->size, copyData->text);
 		fflush(stderr);

@@ -36,6 +36,7 @@ namespace JalviVio.BIExcelTools.Messages
             // SendMessage blocks until the target window has processed the message, and the
             // receiver may only read the data during that call.
             SendMessage(destForm, WindowsMessage.WM_COPYDATA, sourceForm, ref copyData);
+            Marshal.FreeHGlobal(copyData.lpData);
 
             // Always returns IntPtr.Zero; the result of SendMessage is thrown away.
             return returnResult;
@@ -50,8 +51,7 @@ namespace JalviVio.BIExcelTools.Messages
         public struct COPYDATASTRUCT
         {
             #region attributes
-            [MarshalAs(UnmanagedType.U4)]
-            private int dwDataInternal;
+            private IntPtr dwDataInternal;
             [MarshalAs(UnmanagedType.U4)]
             private int cbDataInternal;
             private IntPtr lpDataInternal;
@@ -62,11 +62,11 @@ namespace JalviVio.BIExcelTools.Messages
             {
                 set
                 {
-                    dwDataInternal = value;
+                    dwDataInternal = new IntPtr(value);
                 }
                 get
                 {
-                    return dwDataInternal;
+                    return dwDataInternal.ToInt32();
                 }
             }
             public int cbData
