@@ -37,9 +37,8 @@ namespace JalviVio.BIExcelTools
 				{
 					if (Registry.LocalMachine.OpenSubKey(SoftwareKey).OpenSubKey(JalviVioKey).OpenSubKey(ExcelAddInKey) != null)
 					{
-						// A missing ToolbarVisible value gives null, which Convert.ToBoolean turns
-						// into false, not the default true.
-						retVal = Convert.ToBoolean(Registry.LocalMachine.OpenSubKey(SoftwareKey).OpenSubKey(JalviVioKey).OpenSubKey(ExcelAddInKey).GetValue(ToolbarVisibleKey), CultureInfo.InvariantCulture);
+						// A missing ToolbarVisible value falls back to the default true.
+						retVal = Convert.ToBoolean(Registry.LocalMachine.OpenSubKey(SoftwareKey).OpenSubKey(JalviVioKey).OpenSubKey(ExcelAddInKey).GetValue(ToolbarVisibleKey, retVal), CultureInfo.InvariantCulture);
 					}
 				}
 			}
@@ -139,9 +138,9 @@ namespace JalviVio.BIExcelTools
 					{
 						// Remove all non alphabetic characters from string to create a registry key
 						string keyName = Regex.Replace(buttonName, @"[^A-Za-z ]", "");
-						// Unlike GetToolbarVisible, a missing button value reads as false, so a
-						// button without a stored value is hidden once the Excel AddIn key exists.
-						retVal = Convert.ToBoolean(Registry.LocalMachine.OpenSubKey(SoftwareKey).OpenSubKey(JalviVioKey).OpenSubKey(ExcelAddInKey).GetValue(keyName), CultureInfo.InvariantCulture);
+						// Like GetToolbarVisible, a missing button value falls back to the
+						// default true, so a button without a stored value stays visible.
+						retVal = Convert.ToBoolean(Registry.LocalMachine.OpenSubKey(SoftwareKey).OpenSubKey(JalviVioKey).OpenSubKey(ExcelAddInKey).GetValue(keyName, retVal), CultureInfo.InvariantCulture);
 					}
 				}
 			}
