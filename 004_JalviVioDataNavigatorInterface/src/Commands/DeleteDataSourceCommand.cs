@@ -73,8 +73,9 @@ namespace JalviVio.DataNavigatorInterface.Commands
                         foreach (Infragistics.Win.UltraWinTree.UltraTreeNode providerNode in _mainForm.DataSourcesTreeView.Nodes)
                         {
                             //check each datasource node of this provider
-                            foreach (Infragistics.Win.UltraWinTree.UltraTreeNode datasourceNode in providerNode.Nodes)
+                            for (int i = providerNode.Nodes.Count - 1; i >= 0; i--)
                             {
+                                Infragistics.Win.UltraWinTree.UltraTreeNode datasourceNode = providerNode.Nodes[i];
                                 //retrieve the node-specific datasourceinfo object
                                 JalviVio.DataNavigatorInterface.Controls.DataSourceNode dataSourceNode = (JalviVio.DataNavigatorInterface.Controls.DataSourceNode)datasourceNode.Tag;
                                 //compare the node-specific datasourceinfo object with the object that we wish to delete
