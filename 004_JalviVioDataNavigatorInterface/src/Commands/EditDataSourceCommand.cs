@@ -82,6 +82,9 @@ namespace JalviVio.DataNavigatorInterface.Commands
                             // retreive the provider information from the 'Tag' property of the current provider node
                             DataSourceProvider provider = (DataSourceProvider)providerNode.Tag;
 
+                            //node of this provider to remove once its Nodes collection is no longer being enumerated
+                            Infragistics.Win.UltraWinTree.UltraTreeNode nodeToRemove = null;
+
                             //check each datasource node of this provider
                             foreach (Infragistics.Win.UltraWinTree.UltraTreeNode datasourceNode in providerNode.Nodes)
                             {
@@ -117,9 +120,9 @@ namespace JalviVio.DataNavigatorInterface.Commands
                                         datasourceNode.CheckedState = CheckState.Unchecked;
                                         // Provider changed: the old node is removed, and the node
                                         // under the new provider is added by the block below.
-                                        // Removing a node while its parent's Nodes collection is
-                                        // being enumerated may disturb the loop.
-                                        datasourceNode.Remove();
+                                        // The node is removed after its parent's Nodes collection
+                                        // has been enumerated.
+                                        nodeToRemove = datasourceNode;
                                     }
                                 }
                                 else
@@ -127,6 +130,11 @@ namespace JalviVio.DataNavigatorInterface.Commands
                                     //add the rest of the nodes to the xml object, which will be used to save the updated info to the xml file to persist the changes
                                     dataSourceInfoXml.SaveDataSourceInfoToXml(xmlDataSourceInfoDoc, dataSourceNode.NodeDataSourceInfo);
                                 }
+                            }
+
+                            if (nodeToRemove != null)
+                            {
+                                nodeToRemove.Remove();
                             }
 
                             //compare the provider retrieved from the Tag property with the provider stored in the wizard's upatedDataSourceInfo object after the wizard completes
