@@ -74,11 +74,14 @@ namespace JalviVio.DataNavigatorInterface.Commands
 
 					// User pick a file to open, display file open dialogue
 					DialogResult result = openFileDialog.ShowDialog();
-					// A cancelled dialog leaves _fileToOpen as it was, so a FileToOpen value set
-					// beforehand is still opened.
+					// A cancelled dialog abandons the open and leaves the current query intact.
 					if (result == DialogResult.OK && openFileDialog.FileName.Length > 0)
 					{
 						_fileToOpen = openFileDialog.FileName;
+					}
+					else
+					{
+						return;
 					}
 				}
 
