@@ -58,14 +58,20 @@ namespace JalviVio.DataNavigatorInterface.Controls
 		{
 			if (selectedRows.Count > 0)
 			{
-				foreach (UltraGridRow ultraGridRow in selectedRows)
+				int[] rowIndexes = new int[selectedRows.Count];
+				for (int i = 0; i < rowIndexes.Length; i++)
+					rowIndexes[i] = selectedRows[i].Index;
+				Array.Sort(rowIndexes);
+				Array.Reverse(rowIndexes);
+
+				foreach (int rowIndex in rowIndexes)
 				{
 					try
 					{
 						// The grid row index is used directly as the data table row index. This
 						// only holds while the grid shows the criteria table unsorted and
 						// unfiltered, one band deep.
-						System.Data.DataRow d = criteriaDataTable.Rows[ultraGridRow.Index];
+						System.Data.DataRow d = criteriaDataTable.Rows[rowIndex];
 
 						int parameterId = Convert.ToInt32(d[(int)ReportEngine.CriteriaDataTableColumns.ParameterId], System.Globalization.CultureInfo.InvariantCulture);
 
@@ -74,10 +80,10 @@ namespace JalviVio.DataNavigatorInterface.Controls
 						if (parameterId != -1)
 							parameterDataTable.RemoveRow(parameterId);
 
-						// Rows are removed by index while the selection is being walked. Each
+						// Rows are removed by index, from the highest index down. Each
 						// removal can shift the indexes of the rows after it, so the order of
 						// removal matters if this loop is changed.
-						criteriaDataTable.RemoveRow(ultraGridRow.Index);
+						criteriaDataTable.RemoveRow(rowIndex);
 					}
 					catch (ReportEngine.ReportDataException re)
 					{
