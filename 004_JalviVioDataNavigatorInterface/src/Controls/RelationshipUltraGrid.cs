@@ -64,7 +64,15 @@ namespace JalviVio.DataNavigatorInterface.Controls
 			// An empty selection shows an error rather than silently doing nothing.
 			if ( selectedRows.Count > 0 )
 			{
-				foreach ( UltraGridRow row in selectedRows )
+				// Indices are taken first and removed from the highest down, so removing a bound
+				// row neither changes the collection being walked nor shifts the later indices.
+				int[] rowIndices = new int[selectedRows.Count];
+				for ( int i = 0; i < rowIndices.Length; i++ )
+				{
+					rowIndices[i] = selectedRows[i].Index;
+				}
+				Array.Sort( rowIndices );
+				for ( int i = rowIndices.Length - 1; i >= 0; i-- )
 				{
 					// Each row is removed on its own, so one failure shows its message and the
 					// rest are still attempted.
@@ -72,7 +80,7 @@ namespace JalviVio.DataNavigatorInterface.Controls
 					{
 						// Removal goes by the grid row's Index, so the grid rows must stay in the
 						// same order as the table rows.
-						relationshipDataTable.RemoveRow( row.Index );
+						relationshipDataTable.RemoveRow( rowIndices[i] );
 					}
 					catch ( ReportDataException ex )
 					{
@@ -504,8 +512,14 @@ namespace JalviVio.DataNavigatorInterface.Controls
 							JalviVio.BEL.DataBaseModel.OperatorType.Equals );
 
 						relationshipGrid.BeginUpdate();
-						relationshipDataTable.AddRow( addedRelationshipInfo );
-						relationshipGrid.EndUpdate();
+						try
+						{
+							relationshipDataTable.AddRow( addedRelationshipInfo );
+						}
+						finally
+						{
+							relationshipGrid.EndUpdate();
+						}
 
 						// Assumes AddRow appends, so the new row is the last one.
 						rowIndex = relationshipDataTable.Relations.Count - 1;
@@ -515,8 +529,14 @@ namespace JalviVio.DataNavigatorInterface.Controls
 						if ( result == DialogResult.OK )
 						{
 							relationshipGrid.BeginUpdate();
-							relationshipDataTable.EditRow( rowIndex, relationshipProperties.Relationship );
-							relationshipGrid.EndUpdate( );
+							try
+							{
+								relationshipDataTable.EditRow( rowIndex, relationshipProperties.Relationship );
+							}
+							finally
+							{
+								relationshipGrid.EndUpdate( );
+							}
 
 							mainForm.EnableButtons();
 						}
@@ -530,6 +550,10 @@ namespace JalviVio.DataNavigatorInterface.Controls
 					catch ( ReportDataRelationshipAlreadyPresentException )
 					{
 						DisplayRelationshipWarning( "Relationship has already been defined and will not be added a second time." );
+						if ( rowIndex >= 0 )
+						{
+							relationshipDataTable.RemoveRow( rowIndex );
+						}
 						retVal = false;
 					}
 					relationshipGrid.DataSource = relationshipDataTable;
