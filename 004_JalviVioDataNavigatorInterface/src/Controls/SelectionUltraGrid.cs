@@ -84,11 +84,18 @@ namespace JalviVio.DataNavigatorInterface.Controls
             UltraGrid relationshipGrid = mainForm.RelationshipGrid;
             if (selectedRows.Count > 0)
             {
+                List<Int32> rowIndices = new List<Int32>();
                 foreach (UltraGridRow currentRow in selectedRows)
+                {
+                    rowIndices.Add(currentRow.Index);
+                }
+                rowIndices.Sort();
+                rowIndices.Reverse();
+                foreach (Int32 rowIndex in rowIndices)
                 {
                     try
                     {
-                        selectionDataTable.RemoveRow(currentRow.Index);
+                        selectionDataTable.RemoveRow(rowIndex);
                     }
                     catch (ReportDataException reportDataException)
                     {
