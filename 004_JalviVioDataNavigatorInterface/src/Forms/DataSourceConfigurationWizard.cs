@@ -1203,6 +1203,7 @@ namespace JalviVio.DataNavigatorInterface.Forms
                 }
 
                 this.tbDataSourceName.Text = this._originalDataSourceInfo.Name;
+                _sqlDelimiters = this._originalDataSourceInfo.SqlDelimiters;
 
                 if (this._originalDataSourceInfo.ConfigType == JalviVio.BEL.ConfigurationType.DataLink)
                 {
@@ -1211,12 +1212,13 @@ namespace JalviVio.DataNavigatorInterface.Forms
                     // masked.
                     _dataLinkConnectionString = this._originalDataSourceInfo.StoredConnectionString;
                     DisplayBuiltConnectionString(_dataLinkConnectionString);
+                    chkPureODBC.Checked = _originalDataSourceInfo.PureODBC;
                 }
                 else
                 {
                     rbUserConnectionString.Checked = true;
                     this.tbConnectionString.Text = this._originalDataSourceInfo.StoredConnectionString;
-                    // PureODBC is restored only for manual configurations.
+                    // PureODBC is restored for both configuration types.
                     chkPureODBC.Checked = _originalDataSourceInfo.PureODBC;
                 }
 
