@@ -693,7 +693,10 @@ namespace JalviVio.DataNavigatorInterface.Forms
 				// Setting the index raises cbRightTable_SelectedIndexChanged, which loads the
 				// right fields. A left table change therefore cascades through the whole right
 				// side.
-				this.cbRightTable.SelectedIndex = 0;
+				if (this.cbRightTable.Items.Count > 0)
+				{
+					this.cbRightTable.SelectedIndex = 0;
+				}
 
 				this.UpdateJoinStrings();
 			}
