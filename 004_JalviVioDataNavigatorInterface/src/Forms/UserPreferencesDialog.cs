@@ -389,6 +389,14 @@ namespace JalviVio.DataNavigatorInterface.Forms
 
 				throw new OptionsException(msg);
 			}
+			catch(System.FormatException)
+			{
+				string msg = string.Format(CultureInfo.InvariantCulture
+					,"Invalid row limit.  Please enter a value between {0} and {1}."
+					,nudNoOfQueries.Minimum, nudNoOfQueries.Maximum);
+
+				throw new OptionsException(msg);
+			}
 
 			try
 			{
@@ -404,6 +412,13 @@ namespace JalviVio.DataNavigatorInterface.Forms
 				throw new OptionsException(msg);
 			}
 			catch(System.OverflowException)
+			{
+				string msg = string.Format(CultureInfo.InvariantCulture
+					,"Invalid connection timeout value.  Please enter a value between {0} and {1}."
+					,nudConnetionTimeOut.Minimum, nudConnetionTimeOut.Maximum);
+				throw new OptionsException(msg);
+			}
+			catch(System.FormatException)
 			{
 				string msg = string.Format(CultureInfo.InvariantCulture
 					,"Invalid connection timeout value.  Please enter a value between {0} and {1}."
