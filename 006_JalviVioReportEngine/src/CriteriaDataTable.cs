@@ -360,10 +360,14 @@ namespace JalviVio.ReportEngine
 			this.EndLoadData();
 
 			// uniqueFields must be in the same order as dataTable's rows so that index pairing
-			// holds; _fieldType is not restored here, so it stays NoFields after a load.
+			// holds; _fieldType is restored from the first loaded field.
 			foreach (FieldInfo fieldInfo in uniqueFields)
 			{
 				AddFieldInfo(fieldInfo);
+				if (_fieldType == DataTableFieldType.NoFields)
+				{
+					_fieldType = fieldInfo.IsViewField ? DataTableFieldType.Views : DataTableFieldType.Tables;
+				}
 			}
 		}
 
