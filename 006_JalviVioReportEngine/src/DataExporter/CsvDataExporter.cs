@@ -78,11 +78,11 @@ namespace JalviVio.ReportEngine.DataExporter
 						for (int i = 0; i < recset.Fields.Count; i++)
 						{
 							string fieldValue = recset.Fields[i].Value.ToString().Trim();
-							// Only values containing a comma are quoted; embedded quotes and line
-							// breaks are written unchanged.
-							if (fieldValue.IndexOf(',') != -1)
+							// Values containing a comma, quote or line break are quoted, with
+							// embedded quotes doubled.
+							if (fieldValue.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) != -1)
 							{
-								writer.Write("\"{0}\"", fieldValue);
+								writer.Write("\"{0}\"", fieldValue.Replace("\"", "\"\""));
 							}
 							else
 							{
