@@ -160,8 +160,8 @@ namespace JalviVio.ReportEngine.LegacyReportReader
 
 				_fields.Add(reportFieldInfo);
 
-				// Overwritten on each pass, so a mix of table and view fields is restored by the
-				// last field's kind only.
+				// Overwritten on each pass, so it holds the last field's kind only; each stored
+				// field keeps its own kind in IsView.
 				_viewExists = fieldInfo.IsViewField;
 			}
 		}
@@ -177,7 +177,7 @@ namespace JalviVio.ReportEngine.LegacyReportReader
 			foreach (ReportFieldInfo reportFieldInfo in _fields)
 			{
 				bool found = false; // Marker
-				if (!_viewExists)
+				if (!reportFieldInfo.IsView)
 				{
 					foreach (SchemaInfo schemaInfo in datasourceInfo.Database.Schemas)
 					{
@@ -203,12 +203,14 @@ namespace JalviVio.ReportEngine.LegacyReportReader
 								{
 									fields.Add(fi);
 									found = true; //used as marker to Throw otherwise
-									// Leaves only the table loop; the schema loop goes on, so a
-									// later match could add the field again.
+									// Leaves the table loop; the schema loop is then left too,
+									// so the field is added only once.
 									break;
 								}
 							}
 						}
+						if (found)
+							break;
 					}
 				}
 				else
