@@ -262,7 +262,7 @@ namespace JalviVio.ReportEngine
             // marking the table dirty.
             foreach (RelationshipInfo rel in uniqueRelationships)
             {
-                AddRelationship(rel);
+                _relationships.Add(rel);
             }
         }
 
