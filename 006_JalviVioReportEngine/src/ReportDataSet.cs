@@ -987,6 +987,7 @@ namespace JalviVio.ReportEngine
             SelectionDataTable.Clear();
             CriteriaDataTable.Clear();
             RelationshipDataTable.Clear();
+            ParameterDataTable.Clear();
 
             // The report element is taken as the document's second child node, because SaveToXml
             // appends it after whatever the caller already put in the document (usually the XML
