@@ -589,7 +589,7 @@ namespace JalviVio.ReportEngine
 		{
 			// Turning off notifications while the rows are loaded.
 			BeginLoadData();
-			// ClearTable also empties the unique lists and field type, and _fieldType is not set
+			// ClearTable also empties the unique lists and field type, and _fieldType is set
 			// again from the loaded fields.
 			ClearTable();
 			foreach (DataRow dr in dataTable.Rows)
@@ -599,7 +599,10 @@ namespace JalviVio.ReportEngine
 			// We cannot know what the order of these columns will
 			// be when we are loaded, so go back and update stuff
 			foreach (FieldInfo fi in uniqueFields)
+			{
 				AddFieldInfo(fi);
+				_fieldType = fi.IsViewField ? DataTableFieldType.Views : DataTableFieldType.Tables;
+			}
 		}
 
 		public void
