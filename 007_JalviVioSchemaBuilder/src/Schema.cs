@@ -207,9 +207,8 @@ namespace JalviVio.SchemaBuilder
 			{
 				if ( fields [ "DATA_TYPE" ].Value != DBNull.Value )
 				{
-					// This cast needs DATA_TYPE to arrive boxed as an int-compatible value. Any
-					// other boxed type throws and is ignored.
-					fieldInfo.DataType = ( DataTypeEnum ) fields [ "DATA_TYPE" ].Value ; 
+					// DATA_TYPE is converted to int first, so any boxed integer type is accepted.
+					fieldInfo.DataType = ( DataTypeEnum ) Convert.ToInt32 ( fields [ "DATA_TYPE" ].Value , CultureInfo.InvariantCulture ) ; 
 				}
 			}
 			catch
