@@ -56,7 +56,14 @@ namespace JalviVio.SQLBuilder
 			if(criteriaField.IsStringField || criteriaField.IsDateField)
 				return string.Format(CultureInfo.InvariantCulture, "'{0}'", Convert.ToString(objectValue, CultureInfo.InvariantCulture).Replace("'", "''"));
 			else
+			{
+				double number;
+				if(criteriaField.IsNumericField && !double.TryParse(Convert.ToString(objectValue, CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out number))
+				{
+					throw new ApplicationException("Value [" + objectValue + "] is not a valid number for field.");
+				}
 				return objectValue.ToString();
+			}
 		}
 
 		#endregion
@@ -260,7 +267,8 @@ namespace JalviVio.SQLBuilder
 				{
 					if(where.Length > 0)
 					{
-						where.AppendFormat(" AND{0}",seperator);
+						where.Insert(0, "(");
+						where.AppendFormat(") AND{0}",seperator);
 					}
 					where.Append(whereRelations);
 				}
@@ -821,7 +829,10 @@ namespace JalviVio.SQLBuilder
 			if(_sqlParts.Where.Length != 0)
 			{
 				sql.Append(Environment.NewLine);
-				sql.AppendFormat("WHERE {0}", _sqlParts.Where);
+				if(_sqlParts.MaxRows.Length != 0)
+					sql.AppendFormat("WHERE ({0})", _sqlParts.Where);
+				else
+					sql.AppendFormat("WHERE {0}", _sqlParts.Where);
 			}
 
 			if(_sqlParts.MaxRows.Length != 0)
