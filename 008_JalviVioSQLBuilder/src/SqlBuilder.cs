@@ -212,7 +212,7 @@ namespace JalviVio.SQLBuilder
             this.insertItemsNotConnectedToAnyConnectingLine();
             // More than one group left means tables without a joining path and hence a cross
             // product.
-            if (outerArrayList.Count > 1)
+            if (outerQueryList.Count > 1)
                 this._cartesianQuery = true;
         }
         //**********************
@@ -256,9 +256,9 @@ namespace JalviVio.SQLBuilder
             string query = (string)outerQueryList[outerArrayListIndex];
             // Append operator and new 'relation'
             string tempQuery = " AND ( "
-                + endTableName + "." + endTableFiled
+                + startTableName + "." + startTableFiled
                 + " " + op + " "
-                + startTableName + "." + startTableFiled + " )";
+                + endTableName + "." + endTableFiled + " )";
             // Append to buffered query
             query += tempQuery;
             // Set outerQueryList item to parameter 'outerArrayListIndex' to equal the buffered relation
@@ -278,7 +278,7 @@ namespace JalviVio.SQLBuilder
             for (int x = 0; x < sourceInnerArrayList.Count; x++)
                 destInnerArrayList.Add(sourceInnerArrayList[x]);
             // Generate condition relation
-            string relationString = this.generateRelation(destTableName, destTableField, sourceTableName, sourceTableField, operation);
+            string relationString = this.generateRelation(sourceTableName, sourceTableField, destTableName, destTableField, operation);
             // Merge Relation parts from source relation to destination relation
             this.mergeQueryPart(destinationIndex, sourceIndex, relationString, jt);
             // Clear inner source array
@@ -417,11 +417,11 @@ namespace JalviVio.SQLBuilder
         //******************
         private void mergeQueryPart(int destPartIndex, int srcPartIndex, string relation, string joinType)
         {
-            // Both sides are parenthesised, giving "( src ) jt ( dest ) ON ...".
+            // Both sides are parenthesised, giving "( dest ) jt ( src ) ON ...".
             string destPart = " ( " + outerQueryList[destPartIndex] + " ) ";
             string srcPart = " ( " + outerQueryList[srcPartIndex] + " ) ";
             // Merge both parts together with a relation
-            string newPart = srcPart + joinType + destPart + relation;
+            string newPart = destPart + joinType + srcPart + relation;
             outerQueryList[destPartIndex] = newPart;
             // Removal must come after writing the destination entry; if srcPartIndex is lower than
             // destPartIndex, the indices then shift down by one.
