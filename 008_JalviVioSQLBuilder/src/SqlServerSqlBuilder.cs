@@ -198,7 +198,7 @@ namespace JalviVio.SQLBuilder
             else if (criteriaField.IsDateField)
                 valString = string.Format(CultureInfo.InvariantCulture, "#{0}#", valueObject);
             else
-                valString = valueObject.ToString();
+                valString = base.GetValueString(criteriaField, valueObject);
 
             return valString;
         }
