@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using System.Xml;
 using JalviVio.BEL;
 using JalviVio.BEL.DataBaseModel;
@@ -74,6 +75,11 @@ namespace JalviVio.Tests
 			string connectionString = SampleDatabase.ConnectionString(SampleDatabase.CopyToTemp());
 			Assert.Equal(12, SqlUtility.CountRows(connectionString, "SELECT OrderID, OrderDate FROM Orders ORDER BY OrderDate"));
 			Assert.Equal(-1, SqlUtility.CountRows(connectionString, "SELECT Nothing FROM NoSuchTable"));
+			Assert.Equal(8, SqlUtility.CountRows(connectionString, "SELECT DISTINCT ShipCity FROM Orders"));
+			// A trailing key with nothing after its '=' ends the parse.
+			Task<int> emptyPassword = Task.Run(() => SqlUtility.CountRows(connectionString + "Password=", "SELECT OrderID FROM Orders"));
+			Assert.True(emptyPassword.Wait(10000));
+			Assert.Equal(12, emptyPassword.Result);
 		}
 
 		[Fact]

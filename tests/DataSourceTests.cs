@@ -199,7 +199,7 @@ namespace JalviVio.Tests
 				using (user = new DialogUser(
 					wizard =>
 					{
-						Properties(wizard, "Typed", "Access", false);
+						Properties(wizard, "O'Brien Typed", "Access", false);
 						TextBox typed = DialogUser.Get<TextBox>(wizard, "tbConnectionString");
 						typed.Text = SampleDatabase.ConnectionString(other + ".missing");
 						DialogUser.Click(wizard, "bTestConnection_Click");
@@ -217,12 +217,12 @@ namespace JalviVio.Tests
 
 				Assert.NotNull(Node(ui, "Linked"));
 				string saved = File.ReadAllText(ProgramFolder.In("DatasourcesInfo.xml"));
-				Assert.Contains("name=\"Typed\"", saved);
+				Assert.Contains("name=\"O'Brien Typed\"", saved);
 				Assert.DoesNotContain(other, saved);
 
 				DataNavigatorUserInterface restarted = Start();
 				DataSourceInfo linked = ((DataSourceNode)Node(restarted, "Linked").Tag).NodeDataSourceInfo;
-				DataSourceInfo typedInfo = ((DataSourceNode)Node(restarted, "Typed").Tag).NodeDataSourceInfo;
+				DataSourceInfo typedInfo = ((DataSourceNode)Node(restarted, "O'Brien Typed").Tag).NodeDataSourceInfo;
 				Assert.Equal("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + other, linked.StoredConnectionString);
 				Assert.Equal(ConfigurationType.DataLink, linked.ConfigType);
 				Assert.Equal(ConfigurationType.String, typedInfo.ConfigType);
@@ -296,16 +296,21 @@ namespace JalviVio.Tests
 				try
 				{
 					DataNavigatorUserInterface ui = Start();
-					using (new DialogUser(dialog =>
+					DialogUser user;
+					using (user = new DialogUser(dialog =>
 					{
 						DialogUser.Get<NumericUpDown>(dialog, "nudConnetionTimeOut").Value = 17;
 						DialogUser.Get<CheckBox>(dialog, "chkLimitQuerySize").Checked = true;
-						DialogUser.Get<NumericUpDown>(dialog, "nudNoOfQueries").Value = 100;
+						NumericUpDown rowLimit = DialogUser.Get<NumericUpDown>(dialog, "nudNoOfQueries");
+						rowLimit.Controls.OfType<TextBox>().Single().Text = "";
+						DialogUser.Click(dialog, "btnOk_Click");
+						rowLimit.Text = "100";
 						foreach (string box in new[] { "chkShowSchemaErrors", "chkUseColumnDescriptions", "chkHoldConnectionsOpen", "chkUseANSI89", "chkImportRelatedTables" })
 							DialogUser.Get<CheckBox>(dialog, box).Checked = true;
 						DialogUser.Click(dialog, "btnOk_Click");
 					}))
 						Menu(ui, "&Tools", "&Options...");
+					Assert.StartsWith("Invalid row limit.", user.Messages.Single());
 					Assert.True(File.Exists(ProgramFolder.In("UserPreferences.xml")));
 
 					DataNavigatorUserInterface restarted = Start();

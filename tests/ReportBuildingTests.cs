@@ -238,17 +238,26 @@ namespace JalviVio.Tests
 			}
 		}
 
+		static void RenameCustomer(ProgramFolder program, int customerId, string companyName)
+		{
+			using (SqliteConnection database = new SqliteConnection("Data Source=" + program.Database))
+			{
+				database.Open();
+				using (SqliteCommand rename = new SqliteCommand("UPDATE Customers SET CompanyName = @name WHERE CustomerID = @id", database))
+				{
+					rename.Parameters.AddWithValue("@name", companyName);
+					rename.Parameters.AddWithValue("@id", customerId);
+					rename.ExecuteNonQuery();
+				}
+			}
+		}
+
 		[Fact]
 		public void PickedValuesWithAQuotePreviewTheirRows()
 		{
 			using (ProgramFolder program = new ProgramFolder())
 			{
-				using (SqliteConnection database = new SqliteConnection("Data Source=" + program.Database))
-				{
-					database.Open();
-					using (SqliteCommand rename = new SqliteCommand("UPDATE Customers SET CompanyName = 'O''Brien Tools' WHERE CustomerID = 2", database))
-						rename.ExecuteNonQuery();
-				}
+				RenameCustomer(program, 2, "O'Brien Tools");
 				DataNavigatorUserInterface ui = Start();
 				Add(ui, IntoSelection, "Customers.CompanyName");
 				Add(ui, IntoCriteria, "Customers.CompanyName");
@@ -459,6 +468,7 @@ namespace JalviVio.Tests
 		{
 			using (ProgramFolder program = new ProgramFolder())
 			{
+				RenameCustomer(program, 2, "Harbour \"Fresh\", Foods");
 				DataNavigatorUserInterface ui = Start();
 				Add(ui, IntoSelection, "Customers.CompanyName", "Orders.Freight");
 				string csv = Path.ChangeExtension(program.Database, ".csv"), xml = Path.ChangeExtension(program.Database, ".xml");
@@ -469,6 +479,7 @@ namespace JalviVio.Tests
 				string[] lines = File.ReadAllLines(csv);
 				Assert.Equal("CompanyName,Freight", lines[0]);
 				Assert.Equal(13, lines.Length);
+				Assert.Contains(lines, line => line.StartsWith("\"Harbour \"\"Fresh\"\", Foods\","));
 				System.Xml.Linq.XElement root = System.Xml.Linq.XDocument.Load(xml).Root;
 				Assert.Equal(12, root.Elements().Count(e => e.Element("CompanyName") != null));
 				Assert.Equal("Alpine Outfitters", (string)root.Elements().First(e => e.Element("CompanyName") != null).Element("CompanyName"));

@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using JalviVio.BEL;
+using JalviVio.BEL.DataBaseModel;
 using JalviVio.ReportEngine;
 using JalviVio.SchemaBuilder;
 using JalviVio.SQLBuilder;
 using ADODB;
+using Mono.Data.Sqlite;
 using Xunit;
 
 namespace JalviVio.Tests
@@ -63,6 +65,36 @@ namespace JalviVio.Tests
 				Assert.EndsWith("ORDER BY [Customers].[CompanyName] DESC, [Orders].[Freight] ASC", sql);
 				Assert.Equal(!ansi89, sql.Contains("INNER JOIN"));
 				Assert.Equal(new[] { "Prairie Grocers|31.1", "Alpine Outfitters|6.75" }, Run(source, sql));
+			}
+		}
+
+		static RelationshipInfo Join(SampleSource source, string primary, string foreign, string column, JoinType joinType)
+		{
+			TableName primaryTable = source.Field(primary, column).ParentTable.TableName, foreignTable = source.Field(foreign, column).ParentTable.TableName;
+			return new RelationshipInfo(primary + foreign, primaryTable.Catalog, primaryTable.Schema, primary, column,
+				foreignTable.Catalog, foreignTable.Schema, foreign, column, RelationshipType.UserDefined, joinType, OperatorType.Equals);
+		}
+
+		[Fact]
+		public void OuterJoinBetweenTwoJoinedGroupsKeepsThePrimarySide()
+		{
+			using (SampleSource source = new SampleSource())
+			{
+				using (SqliteConnection database = new SqliteConnection("Data Source=" + new ConnectionStringParser(source.Info.ConnectionString).DataSource))
+				{
+					database.Open();
+					using (SqliteCommand order = new SqliteCommand("INSERT INTO Orders (OrderID, CustomerID, OrderDate) VALUES (99, 1, '2026-01-01')", database))
+						order.ExecuteNonQuery();
+				}
+				ReportDataSet report = new ReportDataSet(source.Preferences);
+				source.Select(report, "Orders", "OrderID");
+				source.Select(report, "Products", "ProductName");
+				report.RelationshipDataTable.AddRow(Join(source, "Customers", "Orders", "CustomerID", JoinType.InnerJoin));
+				report.RelationshipDataTable.AddRow(Join(source, "Products", "OrderDetails", "ProductID", JoinType.InnerJoin));
+				report.RelationshipDataTable.AddRow(Join(source, "Orders", "OrderDetails", "OrderID", JoinType.LeftOuterJoin));
+				source.Criterion(report, "Orders", "OrderID", "=", "99", "");
+
+				Assert.Equal(new[] { "99|" }, Run(source, source.Sql(report, false, 0)));
 			}
 		}
 
