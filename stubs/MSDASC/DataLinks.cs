@@ -1,6 +1,6 @@
-// Stands in for the OLE DB Data Link dialog (the MSDASC library; the code names its class
-// SolmeTraClass): a small dialog that asks for the provider and the data source file and gives
-// back an ADO connection with that connection string, or edits the string of the one passed in.
+// Stands in for the OLE DB Data Link dialog (the MSDASC library's DataLinksClass): a small
+// dialog that asks for the provider and the data source file and gives back an ADO connection
+// with that connection string, or edits the string of the one passed in.
 using System;
 using System.Data.Common;
 using System.Drawing;
@@ -11,7 +11,7 @@ using System.Windows.Forms;
 
 namespace MSDASC
 {
-	public class SolmeTraClass
+	public class DataLinksClass
 	{
 		/// <summary>The OLE DB providers installed here (those the ADODB stand-in serves).</summary>
 		internal static readonly string[] Providers = { "Microsoft.Jet.OLEDB.4.0" };
@@ -102,10 +102,10 @@ namespace MSDASC
 
 			Label providerLabel = new Label { Text = "&Provider:", Location = new Point(12, 15), AutoSize = true };
 			_provider.DropDownStyle = ComboBoxStyle.DropDownList;
-			_provider.Items.AddRange(SolmeTraClass.Providers);
+			_provider.Items.AddRange(DataLinksClass.Providers);
 			_provider.SetBounds(110, 12, 318, 21);
 			object value;
-			_provider.SelectedIndex = keys.TryGetValue("Provider", out value) ? Math.Max(0, Array.IndexOf(SolmeTraClass.Providers, Convert.ToString(value, CultureInfo.InvariantCulture).Trim())) : 0;
+			_provider.SelectedIndex = keys.TryGetValue("Provider", out value) ? Math.Max(0, Array.IndexOf(DataLinksClass.Providers, Convert.ToString(value, CultureInfo.InvariantCulture).Trim())) : 0;
 
 			Label dataSourceLabel = new Label { Text = "&Data source:", Location = new Point(12, 49), AutoSize = true };
 			_dataSource.SetBounds(110, 46, 230, 21);

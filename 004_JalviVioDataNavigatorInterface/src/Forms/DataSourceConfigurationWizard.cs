@@ -1092,7 +1092,7 @@ namespace JalviVio.DataNavigatorInterface.Forms
             }
             else
             {
-                SolmeTraClass dataLinkClass = new SolmeTraClass();
+                DataLinksClass dataLinkClass = new DataLinksClass();
                 Connection connectionDialogObject = new Connection();
                 object oConnection = null;
                 bool useDataLink = false;
