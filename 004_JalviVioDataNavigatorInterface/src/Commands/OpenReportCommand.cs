@@ -49,8 +49,6 @@ namespace JalviVio.DataNavigatorInterface.Commands
 				// ApplicationException.
 				try
 				{
-					// Bug-fix#1234906 : Added a procedure for save before action because the code was 
-					//									getting repeated at least 5 times
 					SaveReportCommand.SaveBeforeAction(ui);
 				}
 				catch (System.ApplicationException)

@@ -37,7 +37,7 @@ namespace JalviVio.DataNavigatorInterface.Commands
 				_mainUI.ReportDataSet.RelationshipDataTable.ClearTable();
 				_mainUI.ReportDataSet.CriteriaDataTable.ClearTable();
 
-				//Bug-Fix#1386892 : Restore the statusbar text
+				//Restore the statusbar text
 				_mainUI.StatusBar.Panels["Status"].Text = strStoredStatusBarText;
 			}
 		}

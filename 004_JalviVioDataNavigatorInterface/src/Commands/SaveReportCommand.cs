@@ -43,7 +43,7 @@ namespace JalviVio.DataNavigatorInterface.Commands
 			{
 				JalviVio.DataNavigatorInterface.Commands.SaveReportCommand saveReportCommand = new JalviVio.DataNavigatorInterface.Commands.SaveReportCommand(ui);
 
-				// Bug-Fix# 1254874 : Cancel the command while opening a file. if it was called by open report command 
+				// Cancel the command while opening a file. if it was called by open report command 
 				saveReportCommand.Execute();
 				// Validation failures and errors caught inside Execute leave SaveSuccessful false,
 				// so they also abort the caller.
@@ -82,7 +82,7 @@ namespace JalviVio.DataNavigatorInterface.Commands
 					// Create the save file dialogue and set it up
 					System.Windows.Forms.SaveFileDialog saveFileDialog = new SaveFileDialog();
 
-					// Bug-Fix# 1171507 : added a drop downlist to save the query as drf
+					// added a drop downlist to save the query as drf
 					saveFileDialog.Filter = JalviVio.BEL.ConfigurationManager.Instance.ReportFileExtension;
 					// The filter is ReportFileExtension alone, so it must be a complete
 					// "description|pattern" filter string.
@@ -102,7 +102,7 @@ namespace JalviVio.DataNavigatorInterface.Commands
 						// Create the XML document we will save
 						XmlDocument doc = new XmlDocument();
 
-						// Bug-Fix# 1171507 Remove the extension of the filename if drf_format is selected
+						// Remove the extension of the filename if drf_format is selected
 						string strFileName = saveFileDialog.FileName;
 
 						// Forces a .dsf extension. Example: "a.drf" becomes "a.dsf", and "a"
