@@ -13,7 +13,6 @@ using JalviVio.DataNavigatorInterface.Controls;
 using JalviVio.DataNavigatorInterface.Forms;
 using JalviVio.ReportEngine;
 using JalviVio.ReportEngine.LegacyReportReader;
-using Mono.Data.Sqlite;
 using Xunit;
 
 namespace JalviVio.Tests
@@ -240,16 +239,7 @@ namespace JalviVio.Tests
 
 		static void RenameCustomer(ProgramFolder program, int customerId, string companyName)
 		{
-			using (SqliteConnection database = new SqliteConnection("Data Source=" + program.Database))
-			{
-				database.Open();
-				using (SqliteCommand rename = new SqliteCommand("UPDATE Customers SET CompanyName = @name WHERE CustomerID = @id", database))
-				{
-					rename.Parameters.AddWithValue("@name", companyName);
-					rename.Parameters.AddWithValue("@id", customerId);
-					rename.ExecuteNonQuery();
-				}
-			}
+			SampleDatabase.Execute(program.Database, "UPDATE Customers SET CompanyName = @p0 WHERE CustomerID = @p1", companyName, customerId);
 		}
 
 		[Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using JalviVio.BEL;
+using Mono.Data.Sqlite;
 using Xunit;
 
 // The windows under test share the program folder, the registry and one message loop: one test at a time.
@@ -21,6 +22,21 @@ namespace JalviVio.Tests
 		public static string ConnectionString(string file)
 		{
 			return "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + file + ";Persist Security Info=False;";
+		}
+
+		/// <summary>Runs one statement on a copy straight through SQLite; values are bound as @p0, @p1, ...</summary>
+		public static void Execute(string file, string sql, params object[] values)
+		{
+			using (SqliteConnection database = new SqliteConnection("Data Source=" + file))
+			{
+				database.Open();
+				using (SqliteCommand command = new SqliteCommand(sql, database))
+				{
+					for (int i = 0; i < values.Length; i++)
+						command.Parameters.AddWithValue("@p" + i, values[i]);
+					command.ExecuteNonQuery();
+				}
+			}
 		}
 
 		public static DataSourceInfo Source()

@@ -7,7 +7,6 @@ using JalviVio.ReportEngine;
 using JalviVio.SchemaBuilder;
 using JalviVio.SQLBuilder;
 using ADODB;
-using Mono.Data.Sqlite;
 using Xunit;
 
 namespace JalviVio.Tests
@@ -80,12 +79,8 @@ namespace JalviVio.Tests
 		{
 			using (SampleSource source = new SampleSource())
 			{
-				using (SqliteConnection database = new SqliteConnection("Data Source=" + new ConnectionStringParser(source.Info.ConnectionString).DataSource))
-				{
-					database.Open();
-					using (SqliteCommand order = new SqliteCommand("INSERT INTO Orders (OrderID, CustomerID, OrderDate) VALUES (99, 1, '2026-01-01')", database))
-						order.ExecuteNonQuery();
-				}
+				SampleDatabase.Execute(new ConnectionStringParser(source.Info.ConnectionString).DataSource,
+					"INSERT INTO Orders (OrderID, CustomerID, OrderDate) VALUES (@p0, @p1, @p2)", 99, 1, "2026-01-01");
 				ReportDataSet report = new ReportDataSet(source.Preferences);
 				source.Select(report, "Orders", "OrderID");
 				source.Select(report, "Products", "ProductName");

@@ -311,24 +311,17 @@ namespace JalviVio.BIExcelTools
 			ExcelReportDataType excelReportDataType, bool runReportWizard, string parameters)
 		{
 				KeyValueTextMessage keyValueTextMessage = null;
-				try
-				{
-					keyValueTextMessage = new KeyValueTextMessage();
-					keyValueTextMessage.CommandType = CommandType.SetQueryTable;
-					keyValueTextMessage.ConnectionString = connectionString;
-					keyValueTextMessage.SQLCommand = sql;
-					keyValueTextMessage.UserQueryFile = userQueryFile;
-					keyValueTextMessage.ReportDataType = excelReportDataType;
-					keyValueTextMessage.EmbededDataSourceType = EmbededDataSourceType.Database;
-					keyValueTextMessage.RunReportWizard = runReportWizard;
-					keyValueTextMessage.Parameters = parameters;
+				keyValueTextMessage = new KeyValueTextMessage();
+				keyValueTextMessage.CommandType = CommandType.SetQueryTable;
+				keyValueTextMessage.ConnectionString = connectionString;
+				keyValueTextMessage.SQLCommand = sql;
+				keyValueTextMessage.UserQueryFile = userQueryFile;
+				keyValueTextMessage.ReportDataType = excelReportDataType;
+				keyValueTextMessage.EmbededDataSourceType = EmbededDataSourceType.Database;
+				keyValueTextMessage.RunReportWizard = runReportWizard;
+				keyValueTextMessage.Parameters = parameters;
 
-					SendMessage(application, keyValueTextMessage);
-				}
-				catch
-				{
-					throw;
-				}
+				SendMessage(application, keyValueTextMessage);
 		}
 
 		/// <summary>
@@ -340,24 +333,17 @@ namespace JalviVio.BIExcelTools
 			bool runReportWizard, string parameters)
 		{
 			KeyValueTextMessage keyValueTextMessage = null;
-			try
-			{
-				keyValueTextMessage = new KeyValueTextMessage();
-				keyValueTextMessage.CommandType = CommandType.SetPivotTable;
-				keyValueTextMessage.ConnectionString = connectionString;
-				keyValueTextMessage.SQLCommand = sql;
-				keyValueTextMessage.UserQueryFile = userQueryFile;
-				keyValueTextMessage.ReportDataType = excelReportDataType;
-				keyValueTextMessage.EmbededDataSourceType = EmbededDataSourceType.Database;
-				keyValueTextMessage.RunReportWizard = runReportWizard;
-				keyValueTextMessage.Parameters = parameters;
+			keyValueTextMessage = new KeyValueTextMessage();
+			keyValueTextMessage.CommandType = CommandType.SetPivotTable;
+			keyValueTextMessage.ConnectionString = connectionString;
+			keyValueTextMessage.SQLCommand = sql;
+			keyValueTextMessage.UserQueryFile = userQueryFile;
+			keyValueTextMessage.ReportDataType = excelReportDataType;
+			keyValueTextMessage.EmbededDataSourceType = EmbededDataSourceType.Database;
+			keyValueTextMessage.RunReportWizard = runReportWizard;
+			keyValueTextMessage.Parameters = parameters;
 
-				SendMessage(application, keyValueTextMessage);
-			}
-			catch
-			{
-				throw;
-			}
+			SendMessage(application, keyValueTextMessage);
 		}
 
 		/// <summary>
@@ -397,26 +383,19 @@ namespace JalviVio.BIExcelTools
 			string userQueryFile, ExcelReportDataType excelReportDataType, string fromClause, string whereClause)
 		{
 			KeyValueTextMessage keyValueTextMessage = null;
-			try
-			{
-				keyValueTextMessage = new KeyValueTextMessage();
-				keyValueTextMessage.CommandType = CommandType.SetReadyReports;
-				keyValueTextMessage.ConnectionString = connectionString;
-				keyValueTextMessage.SQLCommand = dsfString;
-				keyValueTextMessage.UserQueryFile = userQueryFile;
-				keyValueTextMessage.ReportDataType = excelReportDataType;
-				keyValueTextMessage.EmbededDataSourceType = EmbededDataSourceType.Database;
-				keyValueTextMessage.RunReportWizard = false;
-				keyValueTextMessage.Parameters = string.Empty;
-				keyValueTextMessage.FromClauseString = fromClause;
-				keyValueTextMessage.WhereClauseString = whereClause;
+			keyValueTextMessage = new KeyValueTextMessage();
+			keyValueTextMessage.CommandType = CommandType.SetReadyReports;
+			keyValueTextMessage.ConnectionString = connectionString;
+			keyValueTextMessage.SQLCommand = dsfString;
+			keyValueTextMessage.UserQueryFile = userQueryFile;
+			keyValueTextMessage.ReportDataType = excelReportDataType;
+			keyValueTextMessage.EmbededDataSourceType = EmbededDataSourceType.Database;
+			keyValueTextMessage.RunReportWizard = false;
+			keyValueTextMessage.Parameters = string.Empty;
+			keyValueTextMessage.FromClauseString = fromClause;
+			keyValueTextMessage.WhereClauseString = whereClause;
 
-				SendMessage(application, keyValueTextMessage);
-			}
-			catch
-			{
-				throw;
-			}
+			SendMessage(application, keyValueTextMessage);
 		}
 
 		/// <summary>

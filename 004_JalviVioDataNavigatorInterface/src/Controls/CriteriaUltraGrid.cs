@@ -58,13 +58,7 @@ namespace JalviVio.DataNavigatorInterface.Controls
 		{
 			if (selectedRows.Count > 0)
 			{
-				int[] rowIndexes = new int[selectedRows.Count];
-				for (int i = 0; i < rowIndexes.Length; i++)
-					rowIndexes[i] = selectedRows[i].Index;
-				Array.Sort(rowIndexes);
-				Array.Reverse(rowIndexes);
-
-				foreach (int rowIndex in rowIndexes)
+				foreach (int rowIndex in SelectionUltraGrid.SelectedIndexesFromLast(selectedRows))
 				{
 					try
 					{

@@ -66,13 +66,7 @@ namespace JalviVio.DataNavigatorInterface.Controls
 			{
 				// Indices are taken first and removed from the highest down, so removing a bound
 				// row neither changes the collection being walked nor shifts the later indices.
-				int[] rowIndices = new int[selectedRows.Count];
-				for ( int i = 0; i < rowIndices.Length; i++ )
-				{
-					rowIndices[i] = selectedRows[i].Index;
-				}
-				Array.Sort( rowIndices );
-				for ( int i = rowIndices.Length - 1; i >= 0; i-- )
+				foreach ( int rowIndex in SelectionUltraGrid.SelectedIndexesFromLast( selectedRows ) )
 				{
 					// Each row is removed on its own, so one failure shows its message and the
 					// rest are still attempted.
@@ -80,7 +74,7 @@ namespace JalviVio.DataNavigatorInterface.Controls
 					{
 						// Removal goes by the grid row's Index, so the grid rows must stay in the
 						// same order as the table rows.
-						relationshipDataTable.RemoveRow( rowIndices[i] );
+						relationshipDataTable.RemoveRow( rowIndex );
 					}
 					catch ( ReportDataException ex )
 					{

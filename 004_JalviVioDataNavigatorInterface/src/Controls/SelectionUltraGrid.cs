@@ -75,6 +75,20 @@ namespace JalviVio.DataNavigatorInterface.Controls
             relationshipGrid.DataSource = relationshipDataTable;
         }
 
+        /// <summary>
+        /// The grid indexes of the selected rows, highest first, so that removing rows by index in
+        /// this order leaves the indexes still to be removed unchanged.
+        /// </summary>
+        internal static int[] SelectedIndexesFromLast(SelectedRowsCollection selectedRows)
+        {
+            int[] rowIndexes = new int[selectedRows.Count];
+            for (int i = 0; i < rowIndexes.Length; i++)
+                rowIndexes[i] = selectedRows[i].Index;
+            Array.Sort(rowIndexes);
+            Array.Reverse(rowIndexes);
+            return rowIndexes;
+        }
+
         private static void DeleteRows(DataNavigatorUserInterface mainForm, SelectedRowsCollection selectedRows)
         {
             ReportDataSet reportDataSet = mainForm.ReportDataSet;
@@ -84,14 +98,7 @@ namespace JalviVio.DataNavigatorInterface.Controls
             UltraGrid relationshipGrid = mainForm.RelationshipGrid;
             if (selectedRows.Count > 0)
             {
-                List<Int32> rowIndices = new List<Int32>();
-                foreach (UltraGridRow currentRow in selectedRows)
-                {
-                    rowIndices.Add(currentRow.Index);
-                }
-                rowIndices.Sort();
-                rowIndices.Reverse();
-                foreach (Int32 rowIndex in rowIndices)
+                foreach (int rowIndex in SelectedIndexesFromLast(selectedRows))
                 {
                     try
                     {

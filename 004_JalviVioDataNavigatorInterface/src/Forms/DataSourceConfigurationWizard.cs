@@ -1204,6 +1204,7 @@ namespace JalviVio.DataNavigatorInterface.Forms
 
                 this.tbDataSourceName.Text = this._originalDataSourceInfo.Name;
                 _sqlDelimiters = this._originalDataSourceInfo.SqlDelimiters;
+                chkPureODBC.Checked = _originalDataSourceInfo.PureODBC;
 
                 if (this._originalDataSourceInfo.ConfigType == JalviVio.BEL.ConfigurationType.DataLink)
                 {
@@ -1212,14 +1213,11 @@ namespace JalviVio.DataNavigatorInterface.Forms
                     // masked.
                     _dataLinkConnectionString = this._originalDataSourceInfo.StoredConnectionString;
                     DisplayBuiltConnectionString(_dataLinkConnectionString);
-                    chkPureODBC.Checked = _originalDataSourceInfo.PureODBC;
                 }
                 else
                 {
                     rbUserConnectionString.Checked = true;
                     this.tbConnectionString.Text = this._originalDataSourceInfo.StoredConnectionString;
-                    // PureODBC is restored for both configuration types.
-                    chkPureODBC.Checked = _originalDataSourceInfo.PureODBC;
                 }
 
                 this.utcDataSourceInfo.PerformAction(UltraTabControlAction.SelectLastTab);

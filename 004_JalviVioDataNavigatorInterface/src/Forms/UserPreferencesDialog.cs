@@ -381,15 +381,7 @@ namespace JalviVio.DataNavigatorInterface.Forms
 
 				throw new OptionsException(msg);
 			}
-			catch(System.OverflowException)
-			{
-				string msg = string.Format(CultureInfo.InvariantCulture
-					,"Invalid row limit.  Please enter a value between {0} and {1}."
-					,nudNoOfQueries.Minimum, nudNoOfQueries.Maximum);
-
-				throw new OptionsException(msg);
-			}
-			catch(System.FormatException)
+			catch(System.Exception e) when (e is System.OverflowException || e is System.FormatException)
 			{
 				string msg = string.Format(CultureInfo.InvariantCulture
 					,"Invalid row limit.  Please enter a value between {0} and {1}."
@@ -411,14 +403,7 @@ namespace JalviVio.DataNavigatorInterface.Forms
 					,nudConnetionTimeOut.Minimum, nudConnetionTimeOut.Maximum);
 				throw new OptionsException(msg);
 			}
-			catch(System.OverflowException)
-			{
-				string msg = string.Format(CultureInfo.InvariantCulture
-					,"Invalid connection timeout value.  Please enter a value between {0} and {1}."
-					,nudConnetionTimeOut.Minimum, nudConnetionTimeOut.Maximum);
-				throw new OptionsException(msg);
-			}
-			catch(System.FormatException)
+			catch(System.Exception e) when (e is System.OverflowException || e is System.FormatException)
 			{
 				string msg = string.Format(CultureInfo.InvariantCulture
 					,"Invalid connection timeout value.  Please enter a value between {0} and {1}."
