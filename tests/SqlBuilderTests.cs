@@ -115,6 +115,22 @@ namespace JalviVio.Tests
 		}
 
 		[Fact]
+		public void LikeAndInParameterValuesWithAQuoteFindTheirRows()
+		{
+			using (SampleSource source = new SampleSource())
+			{
+				SampleDatabase.Execute(new ConnectionStringParser(source.Info.ConnectionString).DataSource,
+					"UPDATE Customers SET CompanyName = @p0 WHERE CustomerID = @p1", "O'Hara Foods", 2);
+				ReportDataSet report = new ReportDataSet(source.Preferences);
+				source.Select(report, "Customers", "CompanyName");
+				source.Criterion(report, "Customers", "CompanyName", "LIKE '{0}%'", "x", "AND")[(int)CriteriaDataTableColumns.ParameterId] = report.ParameterDataTable.AddRow("Start", "O'H");
+				source.Criterion(report, "Customers", "CompanyName", "IN ({0})", "x", "")[(int)CriteriaDataTableColumns.ParameterId] = report.ParameterDataTable.AddRow("Name", "O'Hara Foods");
+
+				Assert.Equal(new[] { "O'Hara Foods" }, Run(source, source.Sql(report, false, 0)));
+			}
+		}
+
+		[Fact]
 		public void EveryProviderGetsABuilder()
 		{
 			foreach (DataSourceProvider provider in Enum.GetValues(typeof(DataSourceProvider)))

@@ -241,8 +241,12 @@ namespace JalviVio.SQLBuilder
 							}
 							break;
 						case CriteriaType.Like:
+							// The value stands inside the template's quotes, so its own quotes are doubled.
+							where.AppendFormat(criteriaItem, objectItem.Replace("'", "''"));
+							break;
 						case CriteriaType.In:
-							where.AppendFormat(criteriaItem, objectItem);
+							// A list from the values dialog comes formatted; an embedded parameter is one raw value.
+							where.AppendFormat(criteriaItem, parameterId != -1 && EmbedParameterValues ? GetValueString(fieldInfo, objectItem) : objectItem);
 							break;
 					}
 
