@@ -453,6 +453,20 @@ namespace JalviVio.Tests
 			}
 		}
 
+		[System.Runtime.InteropServices.DllImport("libc")]
+		static extern int readlink(string path, byte[] buffer, int size);
+
+		/// <summary>How many of this process's open files are the given file, as /proc lists them.</summary>
+		static int OpenHandles(string file)
+		{
+			byte[] target = new byte[4096];
+			return Directory.GetFiles("/proc/self/fd").Count(fd =>
+			{
+				int length = readlink(fd, target, target.Length);
+				return length > 0 && System.Text.Encoding.UTF8.GetString(target, 0, length) == Path.GetFullPath(file);
+			});
+		}
+
 		[Fact]
 		public void CsvAndXmlExportsWriteTheQueryRows()
 		{
@@ -462,8 +476,10 @@ namespace JalviVio.Tests
 				DataNavigatorUserInterface ui = Start();
 				Add(ui, IntoSelection, "Customers.CompanyName", "Orders.Freight");
 				string csv = Path.ChangeExtension(program.Database, ".csv"), xml = Path.ChangeExtension(program.Database, ".xml");
+				int handles = OpenHandles(program.Database);
 				using (new DialogUser(FileChosen(csv)))
 					Menu(ui, "&File", "&Export", "&CSV...");
+				Assert.Equal(handles, OpenHandles(program.Database));
 				using (new DialogUser(FileChosen(xml)))
 					Menu(ui, "&File", "&Export", "&XML...");
 				string[] lines = File.ReadAllLines(csv);

@@ -115,6 +115,7 @@ namespace JalviVio.ReportEngine.DataExporter
 				{
 					writer.Close();
 				}
+				server.Disconnect();
 			}
 		}
 
