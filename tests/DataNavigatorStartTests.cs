@@ -59,7 +59,7 @@ namespace JalviVio.Tests
 		[Fact]
 		public void SampleSourceFillsTheSchemaTreeWhoseTablesExpandAndRefresh()
 		{
-			using (new ProgramFolder())
+			using (ProgramFolder program = new ProgramFolder())
 			{
 				DataNavigatorUserInterface ui = Start();
 				Assert.Equal(new[] { "Access" }, ui.DataSourcesTreeView.Nodes.Cast<UltraTreeNode>().Where(n => n.Enabled).Select(n => n.Text));
@@ -78,6 +78,17 @@ namespace JalviVio.Tests
 				using (user = new DialogUser())
 					Menu(ui, "&View", "&Refresh Schema");
 				Assert.StartsWith("Refreshing the database schema view", user.Messages.Single());
+				Assert.True(Child(schema.Nodes[0].Nodes[0], "OrderDetails").Expanded);
+
+				// A refresh that cannot reach the source keeps the tree, and a later one works.
+				File.Move(program.Database, program.Database + ".away");
+				using (user = new DialogUser())
+					Menu(ui, "&View", "&Refresh Schema");
+				Assert.StartsWith("Could not find file", user.Messages[1]);
+				Assert.True(Child(schema.Nodes[0].Nodes[0], "OrderDetails").Expanded);
+				File.Move(program.Database + ".away", program.Database);
+				using (new DialogUser())
+					Menu(ui, "&View", "&Refresh Schema");
 				Assert.True(Child(schema.Nodes[0].Nodes[0], "OrderDetails").Expanded);
 			}
 		}

@@ -637,13 +637,15 @@ namespace JalviVio.DataNavigatorInterface.Controls
                         _mainForm.CursorState( Cursors.WaitCursor );
                         // Collect the currently Expanded Nodes...
                         GetExpandedNodes(  _treeView.Nodes[0], expandedNodes );
+                        // Read the new schema first, so a server error leaves the tree and the old schema in place...
+                        DatabaseInfo databaseInfo = _schema.GetTablesAndViews();
                         // Remove Treeview Data...
                         ClearTreeView( );
                         // Clear old schema info...
                         _dataSourceInfo.Database.Schemas.Clear();
                         _dataSourceInfo.Database = null;
                         // Repopulate Schema and related DataSourceInfo...
-                        _dataSourceInfo.Database = _schema.GetTablesAndViews();
+                        _dataSourceInfo.Database = databaseInfo;
                         PopulateTreeView( _dataSourceInfo, _schema );
                         foreach( string key in expandedNodes )
                         {
