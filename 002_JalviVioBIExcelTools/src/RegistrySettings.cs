@@ -51,9 +51,9 @@ namespace JalviVio.BIExcelTools
 		/// <param name="toolbarVisible"></param>
 		public static void SetToolbarVisible(bool toolbarVisible)
 		{
-			// The SOFTWARE and JalviVio keys are never created here; if either is
-			// missing the setting is silently dropped.
-			if (Registry.LocalMachine.OpenSubKey(SoftwareKey, true) != null)
+			// The SOFTWARE and JalviVio keys are never created here; if either is missing, or
+			// the user may not write to the machine hive, the setting is silently dropped.
+			if (OpenSoftwareKeyForWriting() != null)
 			{
 				if (Registry.LocalMachine.OpenSubKey(SoftwareKey, true).OpenSubKey(JalviVioKey, true) != null)
 				{
@@ -105,7 +105,7 @@ namespace JalviVio.BIExcelTools
 		/// <param name="msoBarPosition"></param>
 		public static void SetToolbarPosition(MsoBarPosition msoBarPosition)
 		{
-			if (Registry.LocalMachine.OpenSubKey(SoftwareKey, true) != null)
+			if (OpenSoftwareKeyForWriting() != null)
 			{
 				if (Registry.LocalMachine.OpenSubKey(SoftwareKey, true).OpenSubKey(JalviVioKey, true) != null)
 				{
@@ -154,7 +154,7 @@ namespace JalviVio.BIExcelTools
 		/// <param name="toolbarButtonVisible"></param>
 		public static void SetToolbarButtonVisible(string buttonName, bool toolbarButtonVisible)
 		{
-			if (Registry.LocalMachine.OpenSubKey(SoftwareKey, true) != null)
+			if (OpenSoftwareKeyForWriting() != null)
 			{
 				if (Registry.LocalMachine.OpenSubKey(SoftwareKey, true).OpenSubKey(JalviVioKey, true) != null)
 				{
@@ -187,6 +187,22 @@ namespace JalviVio.BIExcelTools
 					// uninstall can run more than once.
 					Registry.LocalMachine.OpenSubKey(SoftwareKey, true).OpenSubKey(JalviVioKey, true).DeleteSubKey(ExcelAddInKey, false);
 				}
+			}
+		}
+
+		/// <summary>
+		/// Opens SOFTWARE for writing, or returns null when the user has no write access to the
+		/// local machine hive.
+		/// </summary>
+		private static RegistryKey OpenSoftwareKeyForWriting()
+		{
+			try
+			{
+				return Registry.LocalMachine.OpenSubKey(SoftwareKey, true);
+			}
+			catch (System.Security.SecurityException)
+			{
+				return null;
 			}
 		}
 
