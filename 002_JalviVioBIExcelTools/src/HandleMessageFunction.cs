@@ -37,8 +37,8 @@ namespace JalviVio.BIExcelTools
 				// call still sees false.
 				_running = true;
 
-				// Only Command messages are acted on; anything else ends the thread without doing
-				// anything.
+				// Only key-value text messages are acted on; anything else ends the thread without
+				// doing anything.
 				if(keyValueText.MessageType == Messages.MessageType.KeyValueTextMessage)
 				{
 					switch (keyValueText.CommandType)

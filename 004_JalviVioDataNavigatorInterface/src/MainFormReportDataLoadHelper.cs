@@ -38,9 +38,9 @@ namespace JalviVio.DataNavigatorInterface
 					DataSourceProvider providerInfo = (DataSourceProvider)uNode.Tag;
 					if(providerInfo == provider)
 					{
-							// The collection is rebuilt from the configuration file and then
-							// filled with this provider's child nodes, so only the sources of the
-							// matching provider are added before the lookup.
+							// The collection starts empty (the file name only names it in error
+							// messages) and is filled with this provider's child nodes, so the
+							// lookup can only return one of these nodes' sources.
 							this._dataSources = new DataSourcesCollection(Application.StartupPath + ConfigurationManager.Instance.DatasourceInfoFile);
 
 							foreach(Infragistics.Win.UltraWinTree.UltraTreeNode cNode in uNode.Nodes)
